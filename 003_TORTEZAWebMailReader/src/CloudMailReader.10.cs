@@ -287,6 +287,8 @@ namespace TORTEZA.WebMailReader {
                 catch (Exception ex) {
                     m_objLogFile.LogError(CLASS_NAME, "ReadConfigValue", ex);
                 }
+                if (System.Configuration.ConfigurationManager.AppSettings["CLOUD_CONNECTIVITY_HOST"] != null)
+                    m_strConnectivityHost = System.Configuration.ConfigurationManager.AppSettings["CLOUD_CONNECTIVITY_HOST"];
             }
             catch (Exception ex) {
                 m_objLogFile.LogError(CLASS_NAME, "ReadConfigValue", ex);
@@ -344,7 +346,7 @@ namespace TORTEZA.WebMailReader {
 
         private bool InternetConnectionCheck() {
             try {
-                System.Net.IPHostEntry IPHost = System.Net.Dns.GetHostEntry("http://mail.hotmail.com");
+                System.Net.IPHostEntry IPHost = System.Net.Dns.GetHostEntry(m_strConnectivityHost);
                 this.m_bInternetConnection = true;
                 return true;
             }

@@ -433,6 +433,7 @@ namespace TORTEZA.WebMailReader
                     receiverParams = new ReceiveResponseParams();
                     receiverParams.command = ("C SELECT " + containValue.DownloadFolderName + " \r\n");
                     receiverParams.ssl = sslStream;
+                    receiveResponse(receiverParams);
                     if (!receiverParams.result) //Checks if there is error in Folder Selection or not
                         continue;
 

@@ -275,7 +275,7 @@ namespace TORTEZA.WebMailReader
                         {
                             // Skipped UIDs do not count toward the batch size, so each queued
                             // batch holds only new mails.
-                            if (DownloadedMailList.Contains(index)) // Skip Mails Already downloaded
+                            if (DownloadedMailList.Contains(index) || DownloadedMailList.Contains(index + "-READ") || DownloadedMailList.Contains(index + "-UNREAD")) // Skip Mails Already downloaded (bare UID or the mail id's "uid-READ"/"uid-UNREAD")
                             {
                                 continue;
                             }
@@ -483,13 +483,13 @@ namespace TORTEZA.WebMailReader
                             }
                         #endregion demo restriction
 
-                        // The value records the read state to apply, UNSEEN or SEEN, based on the
+                        // The value records the read state to apply, Unread or Read, based on the
                         // Unread flag saved when the mail failed. A UID that appears twice throws
                         // and is logged, and the loop goes on.
                         if (MailInfo.Unread)
-                            DictUIDList.Add(MailInfo.UID, "UNSEEN");
+                            DictUIDList.Add(MailInfo.UID, Flags.Unread.ToString());
                         else
-                            DictUIDList.Add(MailInfo.UID, "SEEN");
+                            DictUIDList.Add(MailInfo.UID, Flags.Read.ToString());
 
                         iCounter++;
                         if (iCounter == nBatchCount)

@@ -238,7 +238,7 @@ namespace TORTEZA.WebMailReader
                                 // (resume) and is skipped without a fetch.
                                 if (m_folderList != null)
 								{
-									if (m_folderList.ContainsKey(folderCollectionKey))
+									lock (m_folderList) if (m_folderList.ContainsKey(folderCollectionKey))
 									{
 										if (m_folderList[folderCollectionKey].MailList != null)
 											if (m_folderList[folderCollectionKey].MailList.ContainsKey(uniqeuMessageId))
@@ -262,10 +262,9 @@ namespace TORTEZA.WebMailReader
 											continue;
 										}
 									}
-									// BODY[] sets the \Seen flag on the server, while the
-									// header-only branch uses BODY.PEEK, which leaves the flag
-									// alone.
-									respParams.command = "UID FETCH " + df + " BODY[]\r\n";
+									// BODY.PEEK[] leaves the \Seen flag on the server alone, as
+									// the header-only branch does.
+									respParams.command = "W3 UID FETCH " + df + " BODY.PEEK[]\r\n";
 									respParams.ssl = sslStreamEmail;
 									respParams.bAppendDataTofile = true;
 									respParams.fileName = FileName;
@@ -323,7 +322,7 @@ namespace TORTEZA.WebMailReader
 								{
 									respParams = null;
 									respParams = new ReceiveResponseParams();
-									respParams.command = "UID FETCH " + df + " BODY.PEEK[HEADER]\r\n";
+									respParams.command = "W3 UID FETCH " + df + " BODY.PEEK[HEADER]\r\n";
 									respParams.ssl = sslStreamEmail;
 									respParams.bAppendDataTofile = true;
 									respParams.fileName = FileName;
@@ -351,7 +350,7 @@ namespace TORTEZA.WebMailReader
 
 								mailManipulator.m_objMail = new TORTEZA.SysMessagingItems.Mail();
 
-								// Mail that was unread is flagged \Seen explicitly after the
+								// Mail that was unread gets \Seen taken off explicitly after the
 								// fetch, and the Mail item keeps UnRead = true so the original
 								// state is kept.
 								if (reader == false)
@@ -359,7 +358,7 @@ namespace TORTEZA.WebMailReader
 									mailManipulator.m_objMail.UnRead = true;
 									respParams = null;
 									respParams = new ReceiveResponseParams();
-									respParams.command = "UID STORE " + df + " +FLAGS (\\SEEN)\r\n";
+									respParams.command = "W4 UID STORE " + df + " -FLAGS.SILENT (\\Seen)\r\n";
 									respParams.ssl = sslStreamEmail;
 									respParams.bAppendDataTofile = false;
 									respParams.fileName = FileName;
@@ -392,6 +391,7 @@ namespace TORTEZA.WebMailReader
                                 {
                                     MailEntry _MailPL = new MailEntry();
                                     _MailPL.Mail_Uid = df;
+                                    _MailPL.EmlFileName = FileName;
 
                                     if (m_bStopProcess)
                                     {
@@ -414,10 +414,10 @@ namespace TORTEZA.WebMailReader
                                         // demo mode. In demo mode the check after the increment
                                         // stops delivery of mail 101, so at most 100 reach the
                                         // receiver.
-                                        m_DemoMailCount++;
+                                        int l_iDemoMailCount = Interlocked.Increment(ref m_DemoMailCount);
                                         if (m_IsDemo)
                                         {
-                                            if (m_DemoMailCount > 100)
+                                            if (l_iDemoMailCount > 100)
                                             {
                                                 LastErrorCode = ErrorCode_Messages.INTERNET_CONN_SUCCESS_MAILS_CREDIT_USED;
                                                 break;
@@ -428,7 +428,7 @@ namespace TORTEZA.WebMailReader
                                     // Recording the UID in MailList makes the duplicate check near
                                     // the top of the loop skip this mail on a later pass;
                                     // LastDownloadedUID tracks the newest UID that was delivered.
-                                    if (m_folderList.ContainsKey(mailId.m_objFolderID.m_strFolderID))
+                                    lock (m_folderList) if (m_folderList.ContainsKey(mailId.m_objFolderID.m_strFolderID))
 									{
 										if (m_folderList[mailId.m_objFolderID.m_strFolderID].MailList == null)
 											m_folderList[mailId.m_objFolderID.m_strFolderID].MailList = new Dictionary<string, MailEntry>();
@@ -554,7 +554,7 @@ namespace TORTEZA.WebMailReader
 			try
 			{
 				f_RespParams = new ReceiveResponseParams();
-				f_RespParams.command = "SELECT \"" + p_FolderName + "\"\r\n";
+				f_RespParams.command = "W2 SELECT " + p_FolderName + "\r\n";
 				f_RespParams.ssl = sslStream;
 				f_RespParams.bAppendDataTofile = false;
 				f_RespParams.ssl.ReadTimeout = 120000;
@@ -747,7 +747,7 @@ namespace TORTEZA.WebMailReader
 					rr_Params = new ReceiveResponseParams();
 					// Both user name and password go through QuoteImapString so that spaces,
 					// quotes or backslashes in them cannot split or end the LOGIN arguments.
-					rr_Params.command = "LOGIN " + QuoteImapString(m_sUserName) + " " + QuoteImapString(m_sPassword) + "\r\n";
+					rr_Params.command = "W1 LOGIN " + QuoteImapString(m_sUserName) + " " + QuoteImapString(m_sPassword) + "\r\n";
 					rr_Params.ssl = p_SslStream;
 					rr_Params.bAppendDataTofile = false;
                     authenticateServerRespons = receiveResponseForEmail(ref p_tcpClient, rr_Params);

@@ -162,6 +162,7 @@ namespace TORTEZA.WebMailReader
                         receivedResponse = System.Text.Encoding.UTF8.GetString(buffer, 0, n);
                         p_FetchStringBuilder.Append(receivedResponse);
                         Console.WriteLine(receivedResponse);
+                        if (IsTaggedReplyEnd(p_param, p_FetchStringBuilder)) break;
                         if (CheckForResponceString(receivedResponse, p_param))
                         {
                             break;
@@ -294,6 +295,7 @@ namespace TORTEZA.WebMailReader
                     {
                         m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD + "Stringbuilder change", exStringBuilder);
                     }
+                    mail = ImapLiteral(receivedResponse) ?? mail;
                     try
                     {
                         fileInfo = new FileInfo(p_param.fileName);
@@ -476,6 +478,7 @@ namespace TORTEZA.WebMailReader
                     {
                         receivedResponse = System.Text.Encoding.UTF8.GetString(buffer, 0, bytes);
                         p_FetchStringBuilder.Append(receivedResponse);
+                        if (IsTaggedReplyEnd(p_param, p_FetchStringBuilder)) break;
 
                         #region Chunk Concept(checking mail_id+"FETCH (BODY[] {19896}\r\n--_9B40D290-7E63-4cc6-9019-8D2743A9C9EA"
                         // Exact whole-string comparison of the previous and current chunk; it
@@ -612,6 +615,7 @@ namespace TORTEZA.WebMailReader
                     }
                     // Not wrapped in its own try, so a write failure goes to the outer IOException
                     // catch, which logs it and leaves result and RetryDownloading unchanged.
+                    p_FetchStringBuilder = new StringBuilder(ImapLiteral(receivedResponse) ?? p_FetchStringBuilder.ToString());
                     writer = new StreamWriter(p_param.fileName, true);
                     writer.Write(p_FetchStringBuilder.ToString());
                     writer.Flush();

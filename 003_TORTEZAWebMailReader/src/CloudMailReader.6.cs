@@ -682,7 +682,7 @@ namespace TORTEZA.WebMailReader
 					#region Set For that Folder
 
 					l_objReceiveParams = new ReceiveResponseParams();
-					l_objReceiveParams.command = TORTEZA.WebMailReader.Strings.select + TORTEZA.WebMailReader.Strings.DOUBLEQUOTES + folderName + TORTEZA.WebMailReader.Strings.DOUBLEQUOTES;
+					l_objReceiveParams.command = TORTEZA.WebMailReader.Strings.select + folderName + "\r\n";
 					l_objReceiveParams.ssl = sslStream;
 					l_objReceiveParams.bAppendDataTofile = false;
 					receiveResponse(l_objReceiveParams);
@@ -725,7 +725,7 @@ namespace TORTEZA.WebMailReader
 				{
 					#region Select the folder
 					l_objReceiveParams = new ReceiveResponseParams();
-					l_objReceiveParams.command = TORTEZA.WebMailReader.Strings.select + TORTEZA.WebMailReader.Strings.DOUBLEQUOTES + folderName + TORTEZA.WebMailReader.Strings.DOUBLEQUOTES;
+					l_objReceiveParams.command = TORTEZA.WebMailReader.Strings.select + folderName + "\r\n";
 					l_objReceiveParams.ssl = sslStream;
 					l_objReceiveParams.bAppendDataTofile = false;
 					receiveResponseForEmail(ref p_tcpClient, l_objReceiveParams);
@@ -778,7 +778,7 @@ namespace TORTEZA.WebMailReader
 				// it.
 				if (!l_objReceiveParams.result) return isEMailwithInDateRange;
 				p_objEmail = new Email();
-				p_objEmail.SetFromMimeText(l_strStaticData);
+				p_objEmail.SetFromMimeText(ImapLiteral(l_strStaticData) ?? l_strStaticData);
 				if (!String.IsNullOrEmpty(m_downLoadParams.FromFilterDate) && !String.IsNullOrEmpty(m_downLoadParams.ToFilterDate))
 				{
 					DateTime l_dtFromDateFilter = Convert.ToDateTime(m_downLoadParams.FromFilterDate);
@@ -824,9 +824,8 @@ namespace TORTEZA.WebMailReader
 				l_objReceiveParams.bAppendDataTofile = false;
 				l_strStaticData = receiveResponse(l_objReceiveParams);
 
-				// Only for these hosts is the deleted flag followed by a UID expunge. On other
-				// hosts the mail is only flagged as deleted.
-				if (m_hostName.ToLower().Contains(TORTEZA.MailExaminerCommon.Strings.WEBDOTDE) || (m_hostName == TORTEZA.MailExaminerCommon.Strings.YAHOODOTCOM) || (m_hostName == TORTEZA.MailExaminerCommon.Strings.YAHOODOTFR) || (m_hostName == TORTEZA.MailExaminerCommon.Strings.AOLDOTCOM))
+				// Once the deleted flag is stored, a UID expunge removes that one mail.
+				if (l_objReceiveParams.result)
 				{
 					l_objReceiveParams = null;
 					l_objReceiveParams = new ReceiveResponseParams();

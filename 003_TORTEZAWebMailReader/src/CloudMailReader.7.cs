@@ -288,8 +288,8 @@ namespace TORTEZA.WebMailReader
                         // earlier. For example, a From date of 5 March gives 4 March.
                         if (isUseOneDayBefore_FromDate)
                             fromfilterDate = fromDate.AddDays(-1);
-                        StartDate = fromfilterDate.ToString(INFO_STRING_CLASS.SEARCH_DATE_FORMAT_EXPRESSION);
-                        EndDate = ToOneDay_After.ToString(INFO_STRING_CLASS.SEARCH_DATE_FORMAT_EXPRESSION);
+                        StartDate = fromfilterDate.ToString(INFO_STRING_CLASS.SEARCH_DATE_FORMAT_EXPRESSION, System.Globalization.CultureInfo.InvariantCulture);
+                        EndDate = ToOneDay_After.ToString(INFO_STRING_CLASS.SEARCH_DATE_FORMAT_EXPRESSION, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     catch (Exception ex) { }
 
@@ -326,7 +326,7 @@ namespace TORTEZA.WebMailReader
                         // removal and the split on spaces below can work on it.
                         RemovetimeStamp(ref ResultString);
                     }
-                    if (String.IsNullOrEmpty(ResultString) && !ResultString.Contains(INFO_STRING_CLASS.SEARCH) && !ResultString.Contains(INFO_STRING_CLASS.GMAIL_RESULT_IN_FIRST_LINE) && UidList_Retried == false)
+                    if ((String.IsNullOrEmpty(ResultString) || !ResultString.Contains(INFO_STRING_CLASS.SEARCH) && !ResultString.Contains(INFO_STRING_CLASS.GMAIL_RESULT_IN_FIRST_LINE)) && UidList_Retried == false)
                     {
                         // Setting UidList_Retried before the recursive call means the retry
                         // happens at most once while the flag stays true.
@@ -439,17 +439,17 @@ namespace TORTEZA.WebMailReader
                                 continue;
                             }
                            
-                            tempString = p_strUid.Substring(0, indexLast);
+                            tempString = p_strUid.Substring(indexLast + INFO_STRING_CLASS.FETCH.Length);
 
                             tempString = tempString.Trim();
-                            // There are two chunk shapes. One starts with the flag list, giving
-                            // flags then UID. The other starts with the untagged marker, giving
+                            // There are two chunk shapes. One starts with the attribute list
+                            // "(UID n FLAGS (...))". The other starts with the untagged marker, giving
                             // UID text before the UID keyword and flags after it.
                             if (tempString.StartsWith(ERROR_STRING.START_BRACES))
                             {
                                 strArrayString = Regex.Split(tempString, @"\s");
-                                uID = strArrayString[1];
-                                MailFlags = strArrayString[0];
+                                uID = Regex.Match(tempString, @"UID (\d+)").Groups[1].Value;
+                                MailFlags = tempString;
 
                             }
                             else if (tempString.StartsWith(INFO_STRING_CLASS.STAR))

@@ -210,14 +210,14 @@ namespace TORTEZA.WebMailReader
                     return false;
                 }
 
-                // Each call opens a new TcpClient and overwrites m_tcpClient without closing the
-                // one it replaces.
+                // A new TcpClient and stream are made only when the caller passes no stream; a
+                // caller's stream (on its own client) is authenticated as it is.
                 if (AttemptToAuthenticateCnt <= 4)
                 {
                     System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
-                    m_tcpClient = new TcpClient(m_hostName, PortNumber);
+                    if (sslStream == null) m_tcpClient = new TcpClient(m_hostName, PortNumber);
                     m_tcpClient.ReceiveTimeout = 120000;
-                    sslStream = new SslStream(m_tcpClient.GetStream());
+                    if (sslStream == null) sslStream = new SslStream(m_tcpClient.GetStream());
                     sslStream.ReadTimeout = 120000;
                     sslStream.AuthenticateAsClient(m_hostName, null, SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12, false);
                     sslStatus = true;
@@ -435,6 +435,7 @@ namespace TORTEZA.WebMailReader
                         // Convert to string
                         str = System.Text.Encoding.UTF8.GetString(data, 0, bytesRead);
                         objStringBuild.Append(str);
+                        if (IsTaggedReplyEnd(param, objStringBuild)) break;
                         // A chunk containing "+OK" ends the reply. Each end marker is matched
                         // within a single chunk, so a marker split across two reads is not seen
                         // and the loop keeps reading.

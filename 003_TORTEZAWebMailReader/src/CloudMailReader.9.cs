@@ -49,7 +49,7 @@ namespace TORTEZA.WebMailReader
                     return;
 
                 rrparams = new ReceiveResponseParams();
-                rrparams.command = "LIST ";
+                rrparams.command = "C LIST \"\" \"*\"\r\n";
                 rrparams.ssl = ssl;
                 rrparams.bAppendDataTofile = false;
 
@@ -85,6 +85,7 @@ namespace TORTEZA.WebMailReader
                 if (resp.EndsWith("Content-Type: message/")) resp = resp.Replace("Content-Type: message/", "").Trim();
 
                 resp = resp.Trim();
+                resp = string.Join("\r\n", System.Text.RegularExpressions.Regex.Matches(resp, "^\\* LIST (\\([^)]*\\) \"[^\"]*\") \"?([^\"\r\n]*?)\"?\r?$", System.Text.RegularExpressions.RegexOptions.Multiline).Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value + " \"" + m.Groups[2].Value + "\""));
 
                 // Splits on CRLF only; a line ending in a bare "\r" is cleaned inside the
                 // quoted-name branch below.
@@ -214,8 +215,6 @@ namespace TORTEZA.WebMailReader
 
         public uint GetFolderItems(GetParams p_objGetParams, FolderID p_objFolderIds)
         {
-            // The MD5 flag of the request is stored as the demo flag before any processing.
-            m_IsDemo = p_objGetParams.IsCalculateMD5;
             return processFolderItems(p_objGetParams, p_objFolderIds);
         }
 
@@ -462,7 +461,7 @@ namespace TORTEZA.WebMailReader
                         isTCPException = true;
                     }
                 }
-                if (LastErrorCode != ErrorCode_Messages.INVALID_USER_NAME_PASSWORD || LastErrorCode != ErrorCode_Messages.CONNECTION_ERROR || m_bInternetConnection)
+                if (LastErrorCode != ErrorCode_Messages.INVALID_USER_NAME_PASSWORD && LastErrorCode != ErrorCode_Messages.CONNECTION_ERROR && m_bInternetConnection)
                 {
                     // After a connection failure, checkForConnection is called to handle the
                     // broken client and stream; otherwise the error code becomes integrity OK or

@@ -72,14 +72,14 @@ namespace TORTEZA.WebMailReader
         private List<Thread> m_ThreadList = new List<Thread>();
         private readonly int MAX_PERCENTAGE = 100;
 
-        private readonly long DEFAULT_KBPS = 5120;
+        private long DEFAULT_KBPS = 5120;
         private readonly float DEFAULT_PERCENT = 100;
 
-        private readonly int RECEIVE_tIMEOUT = 2000;
+        private int RECEIVE_tIMEOUT = 2000;
         private ManualResetEvent m_ManualResetTCP = null;
         private readonly int DETECT_BAD_DATA_ATTEMPT_COUNT = 3;
         private readonly int RETRY_DOWNLOADING_COUNT = 3;
-        private int m_DemoMailCount = 0;
+        internal static int m_DemoMailCount = 0;
         private int m_NumberOf_Zero_Bytes_occur = 0;
         private bool UidList_Retried = false;
 
@@ -178,7 +178,7 @@ namespace TORTEZA.WebMailReader
         /// <summary>
         /// event notify
         /// </summary>
-        Reader.MailFound m_MailFound;
+        Reader.MailFound m_MailFound { get { return eGetMail; } }
 
         /// <summary>
         /// event notify
@@ -188,7 +188,7 @@ namespace TORTEZA.WebMailReader
         /// <summary>
         /// event notify
         /// </summary>
-        Reader.UpdatePercentage m_UpdatePercentage;
+        Reader.UpdatePercentage m_UpdatePercentage { get { return eGetPercentage; } }
 
 
         /// <summary>
@@ -720,7 +720,7 @@ namespace TORTEZA.WebMailReader
             try
             {
                 objRecRespParams = new ReceiveResponseParams();
-                objRecRespParams.command = "snLGT";
+                objRecRespParams.command = "C LOGOUT\r\n";
                 objRecRespParams.ssl = sslStream;
                 objRecRespParams.bAppendDataTofile = false;
                 receiveResponse(objRecRespParams);

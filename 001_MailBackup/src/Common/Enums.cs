@@ -54,6 +54,7 @@ namespace MailBackup.Common
    /// </summary>
    public enum ExportType
     {
+        None = -1,
         ///<summary>
         ///EML
         ///</summary>

@@ -1,0 +1,7 @@
+namespace MailBackup.Model.SettingsManager
+{
+    /// <summary>
+    /// Target of the SessionData alias in AuthenticationHelper; holds nothing.
+    /// </summary>
+    internal static class Settings { }
+}
