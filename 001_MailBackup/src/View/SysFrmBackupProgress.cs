@@ -31,7 +31,8 @@ namespace MailBackup.View
         private float m_fIncrement = 0;
         private string m_strCurrentFolder = string.Empty;
         private string m_strStatus = string.Empty;
-        private string m_strDestPath = string.Empty;
+        /// <summary>Destination the Manager reported as changed; until then the record's one.</summary>
+        private string m_strDestPath = null;
         private bool m_bCompleted = false;
         #endregion
 
@@ -46,7 +47,7 @@ namespace MailBackup.View
                 // The run's record takes the login and the options chosen (or restored from history).
                 ViewDTO.SysFrmBackupOptionDTO lOptions = p_ObjViewDTO.m_ObjSysFrmBackupOptionDTO;
                 m_ObjRecord.UserName = p_ObjViewDTO.m_ObjSysFrmLoginInfoDTO.m_strUserName;
-                m_ObjRecord.DestinationPath = m_strDestPath = lOptions.m_strDestPath;
+                m_ObjRecord.DestinationPath = lOptions.m_strDestPath;
                 m_ObjRecord.IsEmailSelect = lOptions.m_bisEmailSelect;
                 m_ObjRecord.IsCalendarSelect = lOptions.m_bisCalendarSelect;
                 m_ObjRecord.IsContactSelect = lOptions.m_bisContactSelect;
@@ -170,7 +171,7 @@ namespace MailBackup.View
         {
             try
             {
-                lblDestination.Text = "Destination: " + m_strDestPath;
+                lblDestination.Text = "Destination: " + (m_strDestPath ?? m_ObjRecord.DestinationPath);
                 lblCurrentFolder.Text = m_bCompleted ? string.Empty : "Folder: " + m_strCurrentFolder;
                 lblStatus.Text = m_strStatus;
                 pbProgress.Value = (int)m_fPercentage;
@@ -204,7 +205,7 @@ namespace MailBackup.View
                 btnPause.Enabled = false;
                 RefreshView();
                 SaveHistory(false);
-                lblComplete.Text = "Backup completed. The files are in " + m_strDestPath;
+                lblComplete.Text = "Backup completed. The files are in " + (m_strDestPath ?? m_ObjRecord.DestinationPath);
                 Messages.ShowAlert(AppSettings.ProductTitle, lblComplete.Text, Messages.Choice.OK, Messages.IconType.INFORMATION);
             }
             catch (Exception ex)
