@@ -18,7 +18,20 @@ namespace MailBackup
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            FrmMain lMainForm = Start();
+            Application.Run(lMainForm);
 
+            // Reader and writer threads end with the program.
+            Environment.Exit(0);
+        }
+
+        /// <summary>
+        /// Sets up the logger and product, creates the main form with the Navigator and Manager,
+        /// and shows the login view in it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static FrmMain Start()
+        {
             // The program's log (MailBackup.log beside it) serves the mail reader too.
             TORTEZA.WebMailReader.CloudMailReader.m_objLogFile = MessageConst.m_ExceptionLogger;
             Constants.ProductName = Product.HotMailBackup;
@@ -31,10 +44,7 @@ namespace MailBackup
             lMainForm.m_ObjNavigator = lNavigator;
             lMainForm.m_ObjManager = lManager;
             lNavigator.NavigateToView(ViewNames.SysFrmLoginInfo, lManager);
-            Application.Run(lMainForm);
-
-            // Reader and writer threads end with the program.
-            Environment.Exit(0);
+            return lMainForm;
         }
     }
 }
