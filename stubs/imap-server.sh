@@ -7,7 +7,7 @@
 set -e
 D=${IMAP_DIR:-/tmp/mailbackup-imap}; PORT=${IMAP_PORT:-10993}
 U=${IMAP_USER:-tester@hotmail.com}; P=${IMAP_PASS:-secret}; N=${IMAP_SEED_COUNT:-3}
-stop() { [ -f "$D/run/master.pid" ] && kill "$(cat "$D/run/master.pid")" 2>/dev/null || true; sleep 1; }
+stop() { MP=$(cat "$D/run/master.pid" 2>/dev/null || true); [ -n "$MP" ] && kill "$MP" 2>/dev/null && for i in $(seq 1 50); do kill -0 "$MP" 2>/dev/null || break; sleep 0.2; done; sleep 1; }
 msg() { # folder-dir name subject body
   printf 'From: Sender <sender@example.com>\r\nTo: %s\r\nSubject: %s\r\nDate: %s\r\nMessage-ID: <%s@example.com>\r\n\r\n%s\r\n' \
     "$U" "$3" "$(date -R -d "$5")" "$2" "$4" > "$1/cur/$2:2,S"; }
