@@ -21,6 +21,8 @@ namespace MailBackup.Common
         internal static string BuyWebsite = GetValue("BuyWebsite", string.Empty);
         internal static string ImapServerName = GetValue("ImapServerName", "imap-mail.outlook.com");
         internal static string PortNumber = GetValue("PortNumber", "993");
+        internal static string InternetCheckHost = GetValue("INTERNET_CHECK_HOST", "www.google.com");
+        internal static string MicrosoftLoginHost = GetValue("MICROSOFT_LOGIN_HOST", "login.microsoftonline.com");
 
         private static string m_strAppLanguage = null;
 

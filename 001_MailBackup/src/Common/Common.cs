@@ -15,7 +15,6 @@ namespace MailBackup.Common
 
         #region Export options
         internal static string TempFolderPath = CreateTempFolder();
-        internal static string UserName = string.Empty;
         internal static int Naming_Convention = 0;
         internal static int AutoIncrement = 0;
         internal static bool SaveAttachmentOnDisk = false;

@@ -98,7 +98,7 @@ namespace MailBackup.Model
 
             try
             {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://login.microsoftonline.com/common/oauth2/v2.0/token");
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://" + Common.AppSettings.MicrosoftLoginHost + "/common/oauth2/v2.0/token");
                 request.Timeout = 1000000;
                 request.Method = "POST";
                 string postData = "client_id=" + HttpUtility.UrlEncode(client_id) + "&";
@@ -147,11 +147,11 @@ namespace MailBackup.Model
         {
             try
             {
-                if (string.IsNullOrEmpty(TokenForUser) ||( Common.Common.UserName!= p_strUserName))
+                if (string.IsNullOrEmpty(TokenForUser) ||( Constants.UserName!= p_strUserName))
                 {
 
                     {
-                        string authUrl = "https://login.microsoftonline.com/common/oauth2/v2.0/authorize?client_id=" + clientId + "&response_type=code&scope=";
+                        string authUrl = "https://" + Common.AppSettings.MicrosoftLoginHost + "/common/oauth2/v2.0/authorize?client_id=" + clientId + "&response_type=code&scope=";
 
                         authUrl += "openid%20offline_access%20https%3A%2F%2Fgraph.microsoft.com%2Ffiles.readwrite.all";
                         authUrl += "&redirect_uri=";

@@ -64,6 +64,10 @@ namespace MailBackup.Presenter
         /// ReaderMang_OnDownloadCompleted check its count before finishing.
         /// </summary>
         public Queue f_ObjQue = null;
+        /// <summary>
+        /// The dequeue thread StartWriterThread started last; null once it has chosen to end.
+        /// </summary>
+        private Thread m_objDeqThread = null;
         #endregion
 
         #region Public Methods
@@ -155,6 +159,7 @@ namespace MailBackup.Presenter
                     while (f_ObjQue.Count != 0)
                     {
 
+                        Thread.Sleep(100);
                     }
                 }
 
@@ -539,7 +544,7 @@ namespace MailBackup.Presenter
                                 path = path.TrimEnd('\\');
                             }
 
-                            if (path.StartsWith(@"\\"))
+                            if (path.StartsWith(@"\"))
                             {
                                 path = path.TrimStart('\\');
                                 path = path.TrimStart('\\');
@@ -553,7 +558,7 @@ namespace MailBackup.Presenter
                             if ((path.Contains("[Gmail]")))
                             {
                                 path = path.Replace("\\[Gmail]", "");
-                                path.Trim(' ');
+                                path = path.Trim(' ');
                             }
                         }
                         catch (Exception)
@@ -818,8 +823,11 @@ namespace MailBackup.Presenter
                     FolderwiseDownload(p_ObjFolderList, f_strUserName, f_ObjFilter);
                 }
 
-                // On pause, the method returns before logout and before any other category is
-                // processed. A resume continues from the saved state.
+                // A pause holds the run here until the resume. On logout while paused, the method
+                // returns before logout and before any other category is processed; a resume from
+                // the history continues from the saved state.
+                while (Constants.IsPause && !Constants.IsLogOut)
+                    Thread.Sleep(100);
                 if (Constants.IsPause)
                 {
                     return;
@@ -932,10 +940,14 @@ namespace MailBackup.Presenter
                                     icount++;
                                 }
                             }
+                            Thread.Sleep(100);
                         }
                         icount = 0;
                     }
 
+                    // A pause while the last mails are written holds the completion until the resume.
+                    while (Constants.IsPause && !Constants.IsLogOut)
+                        Thread.Sleep(100);
                     DownloadComplete();
                 }
                 #endregion
@@ -1132,6 +1144,7 @@ namespace MailBackup.Presenter
             // The dequeue thread is a foreground thread by default, so it keeps the process alive
             // until its loop exits.
             System.Threading.Thread f_objDeqThread = new System.Threading.Thread(new ThreadStart(DeQueItems));
+            m_objDeqThread = f_objDeqThread;
             f_objDeqThread.Start();
         }
 
@@ -1162,14 +1175,23 @@ namespace MailBackup.Presenter
         {
             try
             {
-                // Resuming starts a fresh dequeue thread, because the previous one exits once
-                // paused with an empty queue.
+                // Resuming lets the reader run again before the pause flag clears (the folder loop
+                // then asks it for the rest), and starts a dequeue thread only when none is left:
+                // the previous one exits once paused with an empty queue (DeQueItems).
                 if (!p_IsPause)
-                    StartWriterThread();
+                {
+                    m_ObjReaderMang.PauseDownloading(false);
+                    lock (m_HTUserIdNQue)
+                    {
+                        Constants.IsPause = false;
+                        if (m_objDeqThread == null || !m_objDeqThread.IsAlive)
+                            StartWriterThread();
+                    }
+                    return;
+                }
 
                 Constants.IsPause = p_IsPause;
-                // The reader's pause or resume runs on its own thread so the caller is not
-                // blocked.
+                // The reader's pause runs on its own thread so the caller is not blocked.
                 Thread f_objPauseThread = new Thread(new ParameterizedThreadStart(m_ObjReaderMang.PauseDownloading));
                 f_objPauseThread.Start(p_IsPause);
             }
@@ -1378,6 +1400,8 @@ namespace MailBackup.Presenter
                         {
                             f_objFolder = p_ObjFolderList[index];
                             int iLastErrorCode = 0;
+                            while (Constants.IsPause && !Constants.IsLogOut)
+                                Thread.Sleep(100);
                             if (!Constants.IsPause)
                             {
 
@@ -1397,19 +1421,19 @@ namespace MailBackup.Presenter
                                 if (OnCurrentFolder != null)
                                     OnCurrentFolder(f_objFolder.m_strFolderName);
                                 string strFolderPath = f_objFolder.m_folderPath;
-                                // A path that starts with "\" is assumed to start with two
-                                // separators, so two characters are removed, then one trailing "\"
-                                // if present. For example, "\\Inbox\Sub\" becomes "Inbox\Sub".
-                                // This has to match the key stored in
-                                // AddCompletedRecordinDataBase.
+                                // Leading and trailing "\" and the "\[Gmail]" segment are removed,
+                                // as for the key stored in AddCompletedRecordinDataBase. For
+                                // example, "\\Inbox\Sub\" becomes "Inbox\Sub".
                                 if (strFolderPath.StartsWith(@"\"))
                                 {
-                                    strFolderPath = strFolderPath.Remove(0, 2);
+                                    strFolderPath = strFolderPath.TrimStart('\\');
                                     if (strFolderPath.EndsWith(@"\"))
                                     {
-                                        strFolderPath = strFolderPath.Remove(strFolderPath.Length - 1, 1);
+                                        strFolderPath = strFolderPath.TrimEnd('\\');
                                     }
                                 }
+                                if (strFolderPath.Contains("[Gmail]"))
+                                    strFolderPath = strFolderPath.Replace("\\[Gmail]", "").Trim(' ');
 
                                 Dictionary<string, List<string>> d_ForlderPath = M_ObjReaderMang_eGetDownloadedUIDListForFolder(strFolderPath);
                                 if (d_ForlderPath.Count > 0)
@@ -1431,9 +1455,19 @@ namespace MailBackup.Presenter
                                 {
                                     if (Constants.IsLogOut)
                                         break;
+                                    Thread.Sleep(100);
                                 }
 
                                 iLastErrorCode = m_ObjReaderMang.GetLastErrorCode();
+                                // A folder the pause stopped (5) is asked for again after the
+                                // resume, of a reader let run again (a pause thread may stop it
+                                // late); the reader skips the mails it has already delivered.
+                                if (iLastErrorCode == 5 && !Constants.IsLogOut)
+                                {
+                                    m_ObjReaderMang.PauseDownloading(false);
+                                    index--;
+                                    continue;
+                                }
 
                                 // Progress is reported only when the folder finished with an error
                                 // code other than 1 or 4 and the process is not paused. Otherwise
@@ -1678,9 +1712,11 @@ namespace MailBackup.Presenter
                         }
 
                         // The thread exits only after the queue is drained once completion or
-                        // pause is flagged. Items already queued are written before it stops.
-                        if ((Constants.IsComplete || Constants.IsPause) && f_ObjQue.Count == 0)
+                        // pause is flagged. Items already queued are written before it stops. The
+                        // choice is made under the lock a resume takes to clear the pause.
+                        lock (m_HTUserIdNQue) if ((Constants.IsComplete || Constants.IsPause) && f_ObjQue.Count == 0)
                         {
+                            if (m_objDeqThread == Thread.CurrentThread) m_objDeqThread = null;
                             break;
                         }
                         f_objItem = null;

@@ -580,7 +580,7 @@ namespace MailBackup.Presenter
         {
             try
             {
-                IPHostEntry hostEntry = Dns.GetHostEntry("www.google.com");
+                IPHostEntry hostEntry = Dns.GetHostEntry(AppSettings.InternetCheckHost);
                 return true;
             }
             catch (Exception ee)
@@ -807,7 +807,7 @@ namespace MailBackup.Presenter
             {
                 Common.MessageConst.m_ExceptionLogger.LogError("SysFrmLoginInfoPresenter", strMethodName, ex);
 
-                if (ex.InnerException.Message == "Error:\"access_denied\", Description:\"\", Uri:\"\"")
+                if (ex.InnerException?.Message == "Error:\"access_denied\", Description:\"\", Uri:\"\"")
                 {
                     if (m_ManResetEve == null)
                     {
@@ -956,6 +956,7 @@ namespace MailBackup.Presenter
                             return false;
                         }
                     }
+                    strResponse = Execute("LOGIN " + Username + " " + Password, Username, Password).ToString();
                     if (strResponse.EndsWith("$ NO [AUTHENTICATIONFAILED] LOGIN Invalid credentials\r\n") || strResponse.Contains("$ NO [AUTHENTICATIONFAILED] Invalid credentials (Failure)\r\n") || strResponse.EndsWith("$ NO LOGIN failed.\r\n"))
                     {
                         this.m_ObjLoginInfoView.ShowLoginError(Common.Common.MESSAGE_INVALID_CREDENTIALS);
@@ -990,7 +991,7 @@ namespace MailBackup.Presenter
             try
             {
                 m_SqlLiteDataBase = SqlLiteDataBase.GetInstance();
-                string path = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\SqlDataBase.db";
+                string path = Constants.DatabasePath;
                 bool isdbexists = false;
                 if (File.Exists(path))
                 {
@@ -1061,7 +1062,7 @@ namespace MailBackup.Presenter
                 }
                 else if (File.Exists(curAssembly + "\\gr.txt"))
                 {
-                    AppSettings.AppLanguage = "de-de";
+                    AppSettings.AppLanguage = "de-De";
                     File.Delete(curAssembly + "\\gr.txt");
                 }
                 else if (File.Exists(curAssembly + "\\ja.txt"))
@@ -1071,12 +1072,12 @@ namespace MailBackup.Presenter
                 }
                 else if (File.Exists(curAssembly + "\\pt.txt"))
                 {
-                    AppSettings.AppLanguage = "pt-pt";
+                    AppSettings.AppLanguage = "pt-PT";
                     File.Delete(curAssembly + "\\pt.txt");
                 }
                 else if (File.Exists(curAssembly + "\\sp.txt"))
                 {
-                    AppSettings.AppLanguage = "es-es";
+                    AppSettings.AppLanguage = "es-ES";
                     File.Delete(curAssembly + "\\sp.txt");
                 }
                 else if (File.Exists(curAssembly + "\\fr.txt"))
@@ -1086,7 +1087,7 @@ namespace MailBackup.Presenter
                 }
                 else if (File.Exists(curAssembly + "\\cn.txt"))
                 {
-                    AppSettings.AppLanguage = "zh-cn";
+                    AppSettings.AppLanguage = "zh-CN";
                     File.Delete(curAssembly + "\\cn.txt");
                 }
                 else if (File.Exists(curAssembly + "\\it.txt"))

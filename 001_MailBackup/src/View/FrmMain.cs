@@ -9,7 +9,7 @@ using MailBackup.View.SysControls;
 namespace MailBackup.View
 {
     /// <summary>
-    /// Main window: a header with the About button over the panel that holds the current view.
+    /// Main window: a header with the About and Activate buttons over the panel that holds the current view.
     /// </summary>
     internal class FrmMain : Form
     {
@@ -17,6 +17,7 @@ namespace MailBackup.View
         private Panel pnlHeader;
         private Label lblTitle;
         private SysButton btnAbout;
+        private SysButton btnActivate;
         private Panel pnlView;
         internal Navigator m_ObjNavigator = null;
         internal Manager m_ObjManager = null;
@@ -31,6 +32,9 @@ namespace MailBackup.View
             btnAbout.Click += new EventHandler(btnAbout_Click);
             pnlHeader.Controls.Add(lblTitle);
             pnlHeader.Controls.Add(btnAbout);
+            btnActivate = new SysButton { Dock = DockStyle.Right, Width = 110, Text = "Activate" };
+            btnActivate.Click += new EventHandler(btnActivate_Click);
+            pnlHeader.Controls.Add(btnActivate);
             pnlView = new Panel { Dock = DockStyle.Fill, BackColor = Color.White };
             Controls.Add(pnlView);
             Controls.Add(pnlHeader);
@@ -79,6 +83,22 @@ namespace MailBackup.View
         private void btnAbout_Click(object sender, EventArgs e)
         {
             m_ObjNavigator.NavigateToView(ViewNames.SysFrmAboutUs, m_ObjManager);
+        }
+
+        /// <summary>
+        /// Opens the licence module's activation window (LicenseModule.MainClass shows it modally).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void btnActivate_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                new LicenseModule.MainClass();
+            }
+            catch (Exception ex)
+            {
+                MessageConst.m_ExceptionLogger.LogError("FrmMain", "btnActivate_Click", ex);
+            }
         }
 
         /// <summary>
