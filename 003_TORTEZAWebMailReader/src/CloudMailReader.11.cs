@@ -82,6 +82,18 @@ namespace TORTEZA.WebMailReader
             }
         }
 
+        /// <summary>
+        /// Leaves to a later Resume only the folders of the run (p_FolderIds): the others are
+        /// marked done.
+        /// </summary>
+        internal void KeepFoldersForResume(System.Collections.Generic.ICollection<string> p_FolderIds)
+        {
+            if (m_folderList != null)
+                foreach (string key in m_folderList.Keys)
+                    if (!p_FolderIds.Contains(key))
+                        m_folderList[key].LastDownloadedUID = "null";
+        }
+
         public bool StopProcess()
         {
             try

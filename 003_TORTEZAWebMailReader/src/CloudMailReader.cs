@@ -529,9 +529,9 @@ namespace TORTEZA.WebMailReader
                         if (m_IsDemo == true)
                             if (m_DemoMailCount >= 100) { break; }
 
-                        // Folders whose last downloaded UID is the literal text "null" are skipped
-                        // entirely.
-                        if (item.LastDownloadedUID == "null")
+                        // Folders whose last downloaded UID is the literal text "null" (or "999999",
+                        // which GetFolderItems sets on a finished folder) are skipped entirely.
+                        if (item.LastDownloadedUID == "null" || item.LastDownloadedUID == "999999")
                             continue;
 
                         RETRY_Connection(ref ssl);

@@ -218,8 +218,8 @@ namespace MailBackup.Model
                 f_objParams.IsDeleteTheServerMails = p_objFilter.f_bIsDeleteAfterDownload;
                 f_objParams.DownloadOnlyHeaders = false;
                 f_objParams.IsUseTimeSloatThrottleList = false;
-                // The reader takes its demo flag from this value (CloudMailReader.9.cs GetFolderItems).
-                f_objParams.IsCalculateMD5 = Constants.IsDemoVersion;
+                // The licence decision made at Start caps the download (the reader was built at sign-in).
+                m_ObjCloudReader.m_IsDemo = Constants.IsDemoVersion;
                 m_LstSkipUids = p_LstSkipUids;
                 return m_ObjCloudReader.GetFolderItems(f_objParams, p_objFolderID);
             }
@@ -338,6 +338,10 @@ namespace MailBackup.Model
                 string f_strFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Cache");
                 Directory.CreateDirectory(f_strFolder);
                 string f_strPath = Path.Combine(f_strFolder, p_strUserName + "_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".dat");
+                // A resume continues only the folders chosen for the run.
+                List<Folder> f_LstFolders = m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_LstSelectedFolders;
+                if (f_LstFolders != null && f_LstFolders.Count > 0)
+                    m_ObjCloudReader.KeepFoldersForResume(f_LstFolders.ConvertAll(f => f.m_objFolderID.m_strFolderID));
                 if (m_ObjCloudReader.Serialize(f_strPath))
                     return f_strPath;
             }

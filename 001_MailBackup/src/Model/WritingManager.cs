@@ -404,7 +404,7 @@ namespace MailBackup.Model
             {
                 if (!File.Exists(p_strDLLFullPathToLoad))
                 {
-                    return false;
+                    return null;
                 }
                 AssemblyObj = Assembly.LoadFrom(p_strDLLFullPathToLoad);
 
@@ -1285,7 +1285,7 @@ namespace MailBackup.Model
 
                             string MailsubjectFixForSignedEmail = emailFileName.Replace(":", "_").Replace('\\', '_');
 
-                            string AttachmentStorageLocation = storageLocation + MailsubjectFixForSignedEmail;
+                            string AttachmentStorageLocation = storageLocation + "\\" + MailsubjectFixForSignedEmail;
                             string attachmentPath = "";
 
                             if (((GenericMessageItem)mailItem).Attachments != null)
@@ -1327,6 +1327,7 @@ namespace MailBackup.Model
             catch (Exception ex)
             {
                 Common.MessageConst.m_ExceptionLogger.LogError("WritingManager", "AddItem", ex);
+                AddFailureCount(p_strDestPathWithUser, p_ItemObj as Mail);
             }
             finally
             {
@@ -1448,7 +1449,6 @@ namespace MailBackup.Model
                         String subStr = p_ObjMail.Subject.Substring(0, 8);
                         subStr += "...";
                         path = subStr + "_" + p_ObjMail.SentOn.Day.ToString() + "_" + p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Year.ToString();
-                        refpath = refpath + "\\" + path + ".eml";
                     }
                     refpath = refpath + "\\" + path + ".eml";
                 }
@@ -1533,7 +1533,6 @@ namespace MailBackup.Model
                         String subStr = p_ObjMail.Subject.Substring(0, 8);
                         subStr += "...";
                         path = p_ObjMail.SenderEmailAddress + "_" + subStr + "_" + p_ObjMail.SentOn.Year.ToString() + "_" + p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Day.ToString() + "_" + p_ObjMail.SentOn.Hour.ToString() + "_" + p_ObjMail.SentOn.Minute.ToString() + "_" + p_ObjMail.SentOn.Second.ToString();
-                        refpath = refpath + "\\" + path + ".eml";
                     }
                     refpath = refpath + "\\" + path + ".eml";
                 }
@@ -1640,7 +1639,7 @@ namespace MailBackup.Model
 
                     if (path.Length > (refpath.Length - 248))
                     {
-                        path = path.Substring(0, (refpath.Length - 240));
+                        path = path.Substring(0, path.Length - (refpath.Length - 248));
                         refpath = p_strDestPath + "\\" + p_ObjMail.m_strFolderPath.Trim(new char[] { '\\' }) + "\\" + path + ".eml";
                     }
 
@@ -1653,7 +1652,7 @@ namespace MailBackup.Model
                         {
                             ExportFileInfo objFileinfo = new ExportFileInfo();
                             objFileinfo.OriginalFileName = refpath;
-                            refpath = p_strDestPath;
+                            refpath = p_strDestPath + "\\" + path + ".eml";
                             objFileinfo.ChangedFileName = refpath;
                             if (eFileNameChanged != null)
                                 eFileNameChanged(objFileinfo);
@@ -1691,6 +1690,7 @@ namespace MailBackup.Model
                     string CreatedFileName =
                     CreateTemporaryEmlFileWithHtmlBody(p_ObjMail.Body, ((GenericMessageItem)p_ObjMail).Attachments, refpath, refpath, p_ObjMail.Subject, out FileCreated, p_ObjMail);
 
+                    if (!FileCreated) throw new IOException("The EML file was not saved: " + refpath);
                     Common.Constants.m_MailCount++;
                     AddSuccessCount(refpath, p_ObjMail);
                 }

@@ -764,6 +764,10 @@ namespace MailBackup.Presenter
                 // dequeue loop depends on IsExporting to keep waiting for items.
                 Constants.IsPause = false;
                 Constants.IsExporting = true;
+                // A fresh run's record takes the login and the options chosen on the screen.
+                m_ObjViewDTO.m_ObjCurrentRecord.UserName = m_ObjViewDTO.m_ObjSysFrmLoginInfoDTO.m_strUserName;
+                m_ObjViewDTO.m_ObjCurrentRecord.DestinationPath = m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_strDestPath;
+                m_ObjViewDTO.m_ObjCurrentRecord.IsEmailSelect = m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisEmailSelect;
                 f_strUserName = m_ObjViewDTO.m_ObjCurrentRecord.UserName;
 
                 string f_strDestPathUserTemp = m_ObjViewDTO.m_ObjCurrentRecord.DestinationPath + "\\" + m_ObjViewDTO.m_ObjCurrentRecord.UserName;
@@ -963,23 +967,22 @@ namespace MailBackup.Presenter
         {
             try
             {
-                // Only the in-memory AppSettings collection is set. Nothing is written to the
-                // config file.
-                ConfigurationManager.AppSettings["MailCount"] = Constants.m_MailCount.ToString();
-                // OnDownloadCompleted fires at most once per run, since IsComplete is set before
-                // raising it. Nothing is raised while paused.
-                if (OnDownloadCompleted != null && !Constants.IsPause)
+                // The mail count is kept in the program's settings file.
+                Settings.SetSettingValue("MailCount", Constants.m_MailCount.ToString());
+                // A run completes once (IsComplete is set first): the reports are written, then
+                // OnDownloadCompleted is raised. Nothing completes while paused.
+                if (!Constants.IsPause)
                 {
                     if (!Constants.IsComplete)
                     {
                         Constants.IsComplete = true;
                         Constants.IsExporting = false;
-                        OnDownloadCompleted();
+                        // write exportreports
+                        WriteStatisticsInCSVFile();
+                        if (OnDownloadCompleted != null)
+                            OnDownloadCompleted();
                     }
                 }
-
-                // write exportreports
-                WriteStatisticsInCSVFile();
             }
             catch (System.Exception ex)
             {
@@ -998,9 +1001,10 @@ namespace MailBackup.Presenter
                     // another header and another set of rows to the same file.
                     File.AppendAllText(m_DestinationPath + "\\ExportReport.csv", " FolderPath ,Success Count, Failed Count " + Environment.NewLine);
 
-                    // Rows come only from folders with at least one success. A folder where every
-                    // item failed gets no row here, but it still appears in the failure details
-                    // file.
+                    // One row per folder: a folder where every item failed gets a success count of 0.
+                    foreach (string keys in m_DicFolderWiseFailureCount.Keys)
+                        if (!m_DicFolderWiseSuccessCount.ContainsKey(keys))
+                            m_DicFolderWiseSuccessCount[keys] = 0;
                     foreach (string keys in m_DicFolderWiseSuccessCount.Keys)
                     {
                         try
@@ -1366,6 +1370,8 @@ namespace MailBackup.Presenter
 
                 string f_strUserName = m_ObjViewDTO.m_ObjCurrentRecord.UserName;
                 string f_strDestPathUser = m_ObjViewDTO.m_ObjCurrentRecord.DestinationPath;
+                // The reports are written to the run's destination, as after ScanFolderList.
+                m_DestinationPath = f_strDestPathUser;
 
                 // The writer is created in resume mode before scanning, so items the reader queues
                 // have a consumer.
@@ -1517,11 +1523,13 @@ namespace MailBackup.Presenter
                 Constants.IsExporting = false;
                 f_strSerializePath = m_ObjReaderMang.getSerializePath(p_strUserName);
 
-                // LastTaskID and LastNotesID are not copied into the history.
+                // The last IDs of every item type go into the history.
                 p_CurrentHistory.LastEmailID = m_ObjViewDTO.m_ObjCurrentRecord.LastEmailID;
                 p_CurrentHistory.LastContactID = m_ObjViewDTO.m_ObjCurrentRecord.LastContactID;
                 p_CurrentHistory.LastCalendarID = m_ObjViewDTO.m_ObjCurrentRecord.LastCalendarID;
                 p_CurrentHistory.LastDocumentID = m_ObjViewDTO.m_ObjCurrentRecord.LastDocumentID;
+                p_CurrentHistory.LastTaskID = m_ObjViewDTO.m_ObjCurrentRecord.LastTaskID;
+                p_CurrentHistory.LastNotesID = m_ObjViewDTO.m_ObjCurrentRecord.LastNotesID;
             }
             catch (System.Exception ex)
             {
@@ -1696,7 +1704,7 @@ namespace MailBackup.Presenter
                         lock (m_HTUserIdNQue)
                         {
                             if (f_ObjQue.Count > 0)
-                                f_objItem = f_ObjQue.Dequeue();
+                                f_objItem = f_ObjQue.Peek();
                         }
 
                         if (Constants.IsLogOut)
@@ -1709,6 +1717,9 @@ namespace MailBackup.Presenter
                         if (f_objItem != null)
                         {
                             m_ObjWriterMang.AddItem(f_objItem, f_strDestPath);
+                            // The item leaves the queue once written, so a drained queue means all are written.
+                            lock (m_HTUserIdNQue)
+                                f_ObjQue.Dequeue();
                         }
 
                         // The thread exits only after the queue is drained once completion or

@@ -134,6 +134,8 @@ namespace MailBackup.Presenter
                 // The start time is set before the worker runs because InsertFolderIdInDataBase
                 // writes this value with each folder row.
                 m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_DtStartDownloadTime = DateTime.Now;
+                // Each run from the options screen is a new record (a new History row).
+                m_ObjViewDTO.m_ObjCurrentRecord = new History();
                 // Clearing the last processed IDs makes documents, contacts and calendars start
                 // from the beginning on this run.
                 m_ObjViewDTO.m_ObjCurrentRecord.LastDocumentID = "";

@@ -255,6 +255,10 @@ namespace MailBackup.View
             rbtnEML.Paint += new PaintEventHandler(rbtnEML_Paint);
             rbtnMsg.CheckedChanged += new EventHandler(rbtnMsg_CheckedChanged);
             rbtnMsg.Paint += new PaintEventHandler(rbtnMsg_Paint);
+            // PST, MBOX, EML and MSG act as radio buttons: checking one clears the others.
+            CheckBoxX[] lFormats = { rbtnPst, rbtnMbox, rbtnEML, rbtnMsg };
+            foreach (CheckBoxX lFormat in lFormats)
+                lFormat.CheckedChanged += (s, e) => { if (((CheckBoxX)s).Checked) foreach (CheckBoxX lOther in lFormats) if (lOther != s) lOther.Checked = false; };
             checkBox_outlookmust.CheckedChanged += new EventHandler(checkBox_outlookmust_CheckedChanged);
             lbl_OutlookMust.Click += new EventHandler(lbl_OutlookMust_Click);
             checkBox_SaveAttachmentOnDisk.CheckedChanged += new EventHandler(checkBox1_CheckedChanged);

@@ -196,7 +196,6 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
                 // else branch which tab to leave selected.
                 if (m_ObjBackupOptionPresenter.ValidateAllFields(out mailFolderProp, ref isMailTabChanged))
                 {
-                    Constants.IsExporting = true;
                     Constants.IsComplete = false;
                     Constants.IsLogOut = false;
                     // In demo mode the user only gets a warning about the trial limits, and the
@@ -245,6 +244,7 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
                     // are bool, so the single | just evaluates both.
                     if (Constants.IsDemoVersion | isValid)
                     {
+                        Constants.IsExporting = true;
                         try
                         {
                             // bq is an optional callback raised before the export starts. Its
@@ -418,9 +418,10 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
                 btnStart.BackgroundImage = Constants.BtnBgImage;
                 Processing.ProgressColor = Constants.ThemeColor;
             }
-            // Mail export in EML format is selected by default for every product.
+            // Mail is selected for every product, in EML format where no format was chosen above.
             m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisEmailSelect = true;
-            m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBEML = true ;
+            ViewDTO.SysFrmBackupOptionDTO lOptions = m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO;
+            lOptions.m_bisRBEML = !(lOptions.m_bisRBPST || lOptions.m_bisRBMBOX || lOptions.m_bisRBMSG || lOptions.m_bisRBPDF);
         }
 
         /// <summary>

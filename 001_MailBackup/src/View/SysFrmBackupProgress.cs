@@ -159,7 +159,11 @@ namespace MailBackup.View
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Manager_OnDownloadCompleted()
         {
-            if (!IsDisposed)
+            // The finished run is stored at once; the screen follows on the UI thread.
+            m_bCompleted = true;
+            m_fPercentage = 100;
+            SaveHistory(false);
+            if (!IsDisposed && IsHandleCreated)
                 BeginInvoke(new Action(DownloadCompleted));
         }
 
@@ -200,11 +204,11 @@ namespace MailBackup.View
         {
             try
             {
-                m_bCompleted = true;
-                m_fPercentage = 100;
+                // A view already left (the program closing) shows nothing.
+                if (IsDisposed)
+                    return;
                 btnPause.Enabled = false;
                 RefreshView();
-                SaveHistory(false);
                 lblComplete.Text = "Backup completed. The files are in " + (m_strDestPath ?? m_ObjRecord.DestinationPath);
                 Messages.ShowAlert(AppSettings.ProductTitle, lblComplete.Text, Messages.Choice.OK, Messages.IconType.INFORMATION);
             }
@@ -280,14 +284,16 @@ namespace MailBackup.View
         }
 
         /// <summary>
-        /// Leaving the program during the run stores it for a later resume.
+        /// Leaving the program during the run (or while it is paused) stores it for a later resume.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Form_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (e.Cancel || m_bCompleted || Constants.IsComplete || Constants.IsPause)
+            if (e.Cancel || m_bCompleted || Constants.IsComplete)
                 return;
-            m_ObjManager.PauseDownlodProcess(true);
+            // A paused run is stored again, with the counts written since the pause.
+            if (!Constants.IsPause)
+                m_ObjManager.PauseDownlodProcess(true);
             SaveHistory(true);
         }
 
