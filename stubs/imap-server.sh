@@ -65,6 +65,6 @@ service imap-login {
   }
 }
 CONF
-dovecot -c "$D/dovecot.conf"
+dovecot -c "$D/dovecot.conf" </dev/null >/dev/null 2>&1
 for i in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/$PORT) 2>/dev/null && break; sleep 0.2; done
 echo "IMAP stand-in on localhost:$PORT, user $U"
