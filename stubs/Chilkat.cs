@@ -116,14 +116,20 @@ namespace Chilkat
         {
             try
             {
-                MimeEntity l_objPart = Builder.LinkedResources.Add(Path.GetFileName(p_strPath), File.ReadAllBytes(p_strPath));
-                l_objPart.ContentId = p_strNameInHtml.StartsWith("cid:") ? p_strNameInHtml.Substring(4) : p_strNameInHtml;
+                AddRelatedData(Path.GetFileName(p_strPath), File.ReadAllBytes(p_strPath), p_strNameInHtml);
                 return true;
             }
             catch (Exception)
             {
                 return false;
             }
+        }
+
+        /// <summary>Adds the data as a related part whose Content-Id is p_strContentId (without "cid:").</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void AddRelatedData(string p_strFileName, byte[] p_byteData, string p_strContentId)
+        {
+            Builder.LinkedResources.Add(p_strFileName, p_byteData).ContentId = p_strContentId.StartsWith("cid:") ? p_strContentId.Substring(4) : p_strContentId;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

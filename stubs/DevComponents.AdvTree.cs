@@ -18,7 +18,7 @@ namespace DevComponents.AdvTree
         public AdvTree()
         {
             CheckBoxes = true;
-            Nodes = new NodeCollection(base.Nodes, this);
+            Nodes = new NodeCollection(base.Nodes);
         }
 
         public new NodeCollection Nodes { get; }
@@ -73,7 +73,7 @@ namespace DevComponents.AdvTree
     {
         public Node()
         {
-            Nodes = new NodeCollection(base.Nodes, null);
+            Nodes = new NodeCollection(base.Nodes);
         }
 
         public new NodeCollection Nodes { get; }
@@ -112,12 +112,10 @@ namespace DevComponents.AdvTree
     public class NodeCollection : IEnumerable<Node>
     {
         private readonly TreeNodeCollection m_Inner;
-        private readonly AdvTree m_Tree;
 
-        internal NodeCollection(TreeNodeCollection p_Inner, AdvTree p_Tree)
+        internal NodeCollection(TreeNodeCollection p_Inner)
         {
             m_Inner = p_Inner;
-            m_Tree = p_Tree;
         }
 
         public Node this[int index] { get { return (Node)m_Inner[index]; } }

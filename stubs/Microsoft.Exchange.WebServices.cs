@@ -6,26 +6,20 @@ using System.Net.Mail;
 
 namespace Microsoft.Exchange.WebServices.Data
 {
-    public enum ExchangeVersion { Exchange2007_SP1, Exchange2010, Exchange2010_SP1, Exchange2010_SP2, Exchange2013, Exchange2013_SP1 }
+    public enum ExchangeVersion { Exchange2013_SP1 }
 
-    [Flags]
-    public enum TraceFlags : long { None = 0, All = long.MaxValue }
+    public enum TraceFlags : long { All = long.MaxValue }
 
-    public abstract class ExchangeCredentials { }
-
-    public sealed class WebCredentials : ExchangeCredentials
+    public sealed class WebCredentials
     {
-        public WebCredentials(string username, string password) { Username = username; Password = password; }
-        public string Username { get; }
-        public string Password { get; }
+        public WebCredentials(string username, string password) { }
     }
 
     public class ExchangeService
     {
-        public ExchangeService(ExchangeVersion requestedServerVersion) { RequestedServerVersion = requestedServerVersion; }
-        public ExchangeVersion RequestedServerVersion { get; }
+        public ExchangeService(ExchangeVersion requestedServerVersion) { }
         public int Timeout { get; set; } = 100000;
-        public ExchangeCredentials Credentials { get; set; }
+        public WebCredentials Credentials { get; set; }
         public bool TraceEnabled { get; set; }
         public TraceFlags TraceFlags { get; set; }
         public Uri Url { get; set; }
@@ -35,7 +29,7 @@ namespace Microsoft.Exchange.WebServices.Data
         {
             string domain = new MailAddress(emailAddress).Host; // FormatException for a malformed address
             string redirection = "https://localhost/EWS/Exchange.asmx?domain=" + Uri.EscapeDataString(domain);
-            if (validateRedirectionUrlCallback != null && !validateRedirectionUrlCallback(redirection))
+            if (!validateRedirectionUrlCallback(redirection))
                 throw new Autodiscover.AutodiscoverLocalException("The redirection URL was refused: " + redirection);
             Url = new Uri(redirection);
         }

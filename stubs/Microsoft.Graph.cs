@@ -26,12 +26,7 @@ namespace Microsoft.Graph
         public ServiceException(string message) : base(message) { }
     }
 
-    public class DriveItem
-    {
-        public string Id { get; set; }
-        public string Name { get; set; }
-        public string WebUrl { get; set; }
-    }
+    public class DriveItem { }
 
     public class GraphServiceClient
     {
@@ -94,10 +89,10 @@ namespace Microsoft.Graph
         {
             using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, RequestUrl))
             {
-                if (m_Client.AuthenticationProvider != null) await m_Client.AuthenticationProvider.AuthenticateRequestAsync(request);
+                await m_Client.AuthenticationProvider.AuthenticateRequestAsync(request);
                 if (request.Headers.Authorization == null || string.IsNullOrEmpty(request.Headers.Authorization.Parameter))
                     throw new ServiceException("InvalidAuthenticationToken: Access token is empty.");
-                return new DriveItem { Id = "root", Name = "root", WebUrl = m_strUrl };
+                return new DriveItem();
             }
         }
     }

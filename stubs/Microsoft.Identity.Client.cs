@@ -10,56 +10,44 @@ namespace Microsoft.Identity.Client
 {
     public interface IUser
     {
-        string Identifier { get; }
         void SignOut();
     }
 
     public class AuthenticationResult
     {
-        internal AuthenticationResult(string p_strToken, DateTimeOffset p_ExpiresOn, IUser p_User)
+        internal AuthenticationResult(string p_strToken, DateTimeOffset p_ExpiresOn)
         {
             Token = p_strToken;
             ExpiresOn = p_ExpiresOn;
-            User = p_User;
         }
 
         public string Token { get; }
         public DateTimeOffset ExpiresOn { get; }
-        public IUser User { get; }
     }
 
     public class PublicClientApplication
     {
         private readonly List<IUser> m_Users = new List<IUser>();
 
-        public PublicClientApplication(string clientId) { ClientId = clientId; }
-
-        public string ClientId { get; }
+        public PublicClientApplication(string clientId) { }
 
         /// <summary>The users signed in through this application (a copy, so a user may sign out while it is walked).</summary>
         public IEnumerable<IUser> Users { get { lock (m_Users) return m_Users.ToArray(); } }
 
         public Task<AuthenticationResult> AcquireTokenSilentAsync(string[] scopes)
         {
-            if (scopes == null || scopes.Length == 0) throw new ArgumentException("At least one scope is needed.", nameof(scopes));
             byte[] bytes = new byte[32];
             using (RandomNumberGenerator rng = RandomNumberGenerator.Create()) rng.GetBytes(bytes);
-            LocalUser user;
             lock (m_Users)
-            {
-                if (m_Users.Count == 0) m_Users.Add(new LocalUser(this, Guid.NewGuid().ToString()));
-                user = (LocalUser)m_Users[0];
-            }
-            return Task.FromResult(new AuthenticationResult(Convert.ToBase64String(bytes), DateTimeOffset.UtcNow.AddHours(1), user));
+                if (m_Users.Count == 0) m_Users.Add(new LocalUser(this));
+            return Task.FromResult(new AuthenticationResult(Convert.ToBase64String(bytes), DateTimeOffset.UtcNow.AddHours(1)));
         }
 
         private sealed class LocalUser : IUser
         {
             private readonly PublicClientApplication m_App;
 
-            internal LocalUser(PublicClientApplication p_App, string p_strIdentifier) { m_App = p_App; Identifier = p_strIdentifier; }
-
-            public string Identifier { get; }
+            internal LocalUser(PublicClientApplication p_App) { m_App = p_App; }
 
             public void SignOut() { lock (m_App.m_Users) m_App.m_Users.Remove(this); }
         }

@@ -34,7 +34,7 @@ namespace SYSLocalLibrary
         public string GetString(string key, string lang)
         {
             List<KeyValuePair<string, Dictionary<string, string>>> sections = m_Sections.Value;
-            if (sections.Count == 0 || key == null) return "";
+            if (sections.Count == 0) return "";
             string code = lang ?? "";
             Dictionary<string, string> section = sections.FirstOrDefault(s => string.Equals(s.Key, code, StringComparison.OrdinalIgnoreCase)).Value;
             if (section == null && code.Length >= 2)

@@ -1,7 +1,5 @@
 // Stand-in for the maker's logging library TORTEZA.Logger (not served): ExceptionLogger appends
-// timestamped lines to one log file. Also the outside namespaces the reader and the program only
-// name in `using` lines (Logger, MessagingHelper, MailExaminerCommon, MailExaminer.Password): a
-// namespace exists in metadata only with a type in it, hence one empty internal class each.
+// timestamped lines to one log file.
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
@@ -64,11 +62,3 @@ namespace TORTEZA.Logger
         }
     }
 }
-
-namespace Logger { internal static class NamespaceAnchor { } }
-
-namespace MessagingHelper { internal static class NamespaceAnchor { } }
-
-namespace MailExaminerCommon { internal static class NamespaceAnchor { } }
-
-namespace MailExaminer.Password { internal static class NamespaceAnchor { } }

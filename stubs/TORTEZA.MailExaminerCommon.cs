@@ -88,7 +88,6 @@ namespace TORTEZA.MailExaminerCommon
     {
         /// <summary>Whether the current backup is incremental (set by the options view).</summary>
         public static bool isIncremental;
-        public bool IsCalculateMD5;
         public TORTEZA.SysMessagingItems.AttachFilterOptions AttachFilter;
     }
 
@@ -105,14 +104,5 @@ namespace TORTEZA.MailExaminerCommon
     public static class EWSCommon
     {
         public static Microsoft.Exchange.WebServices.Data.ExchangeService ObjEWSService;
-    }
-
-    /// <summary>Mail host names the reader treats specially.</summary>
-    public static class Strings
-    {
-        public const string WEBDOTDE = "web.de";
-        public const string YAHOODOTCOM = "yahoo.com";
-        public const string YAHOODOTFR = "yahoo.fr";
-        public const string AOLDOTCOM = "aol.com";
     }
 }

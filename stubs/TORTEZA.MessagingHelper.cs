@@ -35,9 +35,6 @@ namespace TORTEZA.MessagingHelper
         public void MailHeaderPropertiesMapping(string p_strEmlFilePath, string p_strFolderPath, string p_strDestinationPath, AttachFilterOptions p_objAttachFilter)
         {
             MimeMessage l_objMessage = MimeMessage.Load(p_strEmlFilePath);
-            if (m_objMail == null)
-                m_objMail = new Mail();
-            m_objMail.m_strEMLFilePath = p_strEmlFilePath;
             m_objMail.m_strFolderPath = p_strFolderPath;
             m_objMail.Subject = l_objMessage.Subject ?? string.Empty;
             MailboxAddress l_objSender = l_objMessage.From.Mailboxes.FirstOrDefault();
@@ -83,51 +80,41 @@ namespace TORTEZA.MessagingHelper
 
         /// <summary>
         /// Writes the mail (sender, recipients, subject, date, HTML body, attachments, inline parts
-        /// by Content-Id) to p_strEmlFilePath as an .eml. False when it could not be written.
+        /// by Content-Id) to p_strEmlFilePath as an .eml through Chilkat.Email; false on failure.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool convertEmailItemToEml(ref Mail p_objMail, string p_strEmlFilePath, string p_strTempFolderPath)
         {
             try
             {
-                MimeMessage l_objMessage = new MimeMessage();
-                AddAddresses(l_objMessage.From, p_objMail.SenderEmailAddress);
-                AddAddresses(l_objMessage.To, p_objMail.To);
-                AddAddresses(l_objMessage.Cc, p_objMail.CC);
-                l_objMessage.Subject = p_objMail.Subject ?? string.Empty;
-                if (p_objMail.SentOn != DateTime.MinValue)
-                    l_objMessage.Date = p_objMail.SentOn;
-                BodyBuilder l_objBuilder = new BodyBuilder();
-                l_objBuilder.HtmlBody = p_objMail.Body ?? string.Empty;
-                if (p_objMail.Attachments != null)
+                using (Chilkat.Email l_objEmail = new Chilkat.Email())
                 {
-                    foreach (Attachment l_objAttachment in p_objMail.Attachments)
+                    l_objEmail.From = p_objMail.SenderEmailAddress;
+                    l_objEmail.AddTo(p_objMail.To, p_objMail.To);
+                    l_objEmail.AddCC(p_objMail.CC, p_objMail.CC);
+                    l_objEmail.Subject = p_objMail.Subject ?? string.Empty;
+                    l_objEmail.EmailDate = p_objMail.SentOn;
+                    l_objEmail.AddHtmlAlternativeBody(p_objMail.Body ?? string.Empty);
+                    if (p_objMail.Attachments != null)
                     {
-                        if (l_objAttachment.FileName.StartsWith(INLINE_PREFIX) && !string.IsNullOrEmpty(l_objAttachment.ContentID))
-                            l_objBuilder.LinkedResources.Add(l_objAttachment.FileName.Substring(INLINE_PREFIX.Length), l_objAttachment.AsArray).ContentId = l_objAttachment.ContentID;
-                        else
-                            l_objBuilder.Attachments.Add(l_objAttachment.FileName, l_objAttachment.AsArray);
+                        foreach (Attachment l_objAttachment in p_objMail.Attachments)
+                        {
+                            if (l_objAttachment.FileName.StartsWith(INLINE_PREFIX) && !string.IsNullOrEmpty(l_objAttachment.ContentID))
+                                l_objEmail.AddRelatedData(l_objAttachment.FileName.Substring(INLINE_PREFIX.Length), l_objAttachment.AsArray, l_objAttachment.ContentID);
+                            else
+                                l_objEmail.AddDataAttachment(l_objAttachment.FileName, l_objAttachment.AsArray);
+                        }
                     }
+                    string l_strDirectory = Path.GetDirectoryName(p_strEmlFilePath);
+                    if (!string.IsNullOrEmpty(l_strDirectory))
+                        Directory.CreateDirectory(l_strDirectory);
+                    return l_objEmail.SaveEml(p_strEmlFilePath);
                 }
-                l_objMessage.Body = l_objBuilder.ToMessageBody();
-                string l_strDirectory = Path.GetDirectoryName(p_strEmlFilePath);
-                if (!string.IsNullOrEmpty(l_strDirectory))
-                    Directory.CreateDirectory(l_strDirectory);
-                l_objMessage.WriteTo(p_strEmlFilePath);
-                return true;
             }
             catch (Exception)
             {
                 return false;
             }
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void AddAddresses(InternetAddressList p_objList, string p_strAddresses)
-        {
-            InternetAddressList l_objParsed;
-            if (!string.IsNullOrEmpty(p_strAddresses) && InternetAddressList.TryParse(p_strAddresses, out l_objParsed))
-                p_objList.AddRange(l_objParsed);
         }
 
         /// <summary>

@@ -70,7 +70,6 @@ namespace TORTEZA.SysMessagingItems
             m_strMailboxName = p_strMailboxName;
             m_parentFolderID = p_strParentFolderID;
             m_strFolderName = p_strFolderName;
-            m_FolderType = p_objFolderID == null ? FolderType.IPF_Mail : p_objFolderID.m_FolderType;
         }
     }
 

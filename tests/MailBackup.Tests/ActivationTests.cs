@@ -14,7 +14,6 @@ using Xunit;
 
 namespace MailBackup.Tests
 {
-    [Collection("Program statics")]
     public class ActivationTests
     {
         [Fact]
@@ -62,7 +61,7 @@ namespace MailBackup.Tests
         {
             File.Delete(Activate.ActivationFilePath);
             SysFrmBackupOption view = NewOptionsView(false);
-            Button button = (Button)typeof(SysFrmBackupOption).GetField("btn_IncreBackup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+            Button button = HistoryTests.Field<Button>(view, "btn_IncreBackup");
             List<string> shown = ClickClosingMessages(view, "btn_IncreBackup_Click", button);
             Assert.Single(shown);
             Assert.Contains(Common.Common.MESSAGE_PURCHASE_TO_USE_FEATURE, shown[0]);
@@ -77,7 +76,7 @@ namespace MailBackup.Tests
             SysFrmBackupOption view = new SysFrmBackupOption(new Navigator(null), dto, new Manager());
             dto.m_ObjSysFrmBackupOptionDTO.m_bisEmailSelect = p_bValid;
             dto.m_ObjSysFrmBackupOptionDTO.m_LstSelectedFolders = new List<Folder> { new Folder(null, "tester@hotmail.com", null, "INBOX") };
-            ((TextBox)typeof(SysFrmBackupOption).GetField("txtDestinationPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).Text = TestPaths.NewDir();
+            HistoryTests.Field<TextBox>(view, "txtDestinationPath").Text = TestPaths.NewDir();
             return view;
         }
 

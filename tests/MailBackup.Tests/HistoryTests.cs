@@ -165,7 +165,7 @@ namespace MailBackup.Tests
             return StartTests.Descendants(p_Root).OfType<T>().Single();
         }
 
-        private static T Field<T>(object p_Obj, string p_strName)
+        internal static T Field<T>(object p_Obj, string p_strName)
         {
             return (T)p_Obj.GetType().GetField(p_strName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p_Obj);
         }

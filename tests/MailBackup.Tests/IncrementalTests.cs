@@ -13,7 +13,6 @@ namespace MailBackup.Tests
     /// Manager's incremental record (an EML export success, as WritingManager raises it) and the
     /// lookup FolderwiseDownload makes with the folder key "mailbox\folder" (no leading or trailing "\").
     /// </summary>
-    [Collection("Program statics")]
     public class IncrementalTests
     {
         [Fact]
@@ -38,7 +37,7 @@ namespace MailBackup.Tests
         private static Manager NewEmlManager()
         {
             Manager manager = new Manager();
-            ((Filter)Field("m_ObjFilter").GetValue(manager)).f_bisRBEML = true;
+            HistoryTests.Field<Filter>(manager, "m_ObjFilter").f_bisRBEML = true;
             Invoke(manager, "InitIncrementalManager");
             return manager;
         }
@@ -62,11 +61,6 @@ namespace MailBackup.Tests
             {
                 Constants.IsIncremental = wasIncremental;
             }
-        }
-
-        private static FieldInfo Field(string p_strName)
-        {
-            return typeof(Manager).GetField(p_strName, BindingFlags.NonPublic | BindingFlags.Instance);
         }
 
         private static object Invoke(Manager p_Manager, string p_strMethod, params object[] p_Args)

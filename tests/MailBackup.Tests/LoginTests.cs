@@ -13,7 +13,6 @@ namespace MailBackup.Tests
     /// <summary>
     /// The login presenter on its view: field checks, the remembered login, the language switch.
     /// </summary>
-    [Collection("Program statics")]
     public class LoginTests
     {
         [Fact]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using MailBackup.Common;
 using MailBackup.Presenter;
@@ -56,8 +55,7 @@ namespace MailBackup.Tests
         /// </summary>
         private static int ServerMails(string p_strFolder)
         {
-            string dir = Path.Combine((string)typeof(ImapMailbox).GetField("DIR", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null),
-                "mail", ImapMailbox.USER, p_strFolder == "INBOX" ? "" : "." + p_strFolder);
+            string dir = Path.Combine(ImapMailbox.DIR, "mail", ImapMailbox.USER, p_strFolder == "INBOX" ? "" : "." + p_strFolder);
             return Directory.GetFiles(Path.Combine(dir, "cur")).Length + Directory.GetFiles(Path.Combine(dir, "new")).Length;
         }
 

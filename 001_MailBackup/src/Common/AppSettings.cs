@@ -47,8 +47,7 @@ namespace MailBackup.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static string GetValue(string p_strKey, string p_strDefault)
         {
-            string f_strValue = m_Values == null ? null : m_Values[p_strKey];
-            return f_strValue ?? p_strDefault;
+            return m_Values[p_strKey] ?? p_strDefault;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -30,28 +30,12 @@ namespace MailBackup.Common
         #endregion
 
         #region Resources
-        internal static ClassResourceManager m_ResourcesManager = CreateResourceManager();
+        internal static ClassResourceManager m_ResourcesManager = new ClassResourceManager(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Strings.txt"));
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static ClassResourceManager GetResourceManager()
         {
-            if (m_ResourcesManager == null)
-                m_ResourcesManager = CreateResourceManager();
             return m_ResourcesManager;
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static ClassResourceManager CreateResourceManager()
-        {
-            try
-            {
-                return new ClassResourceManager(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Strings.txt"));
-            }
-            catch (Exception ex)
-            {
-                MessageConst.m_ExceptionLogger.LogError(CLASS_NAME, "CreateResourceManager", ex);
-                return null;
-            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -71,6 +71,8 @@ namespace MailBackup.Model
         internal ReadingManager(ViewDTO p_ObjViewDTO)
         {
             m_ObjViewDTO = p_ObjViewDTO;
+            // The reader logs from its constructors on: it writes to the program's log.
+            CloudMailReader.m_objLogFile = MessageConst.m_ExceptionLogger;
         }
 
         #region Reader set-up
@@ -82,7 +84,6 @@ namespace MailBackup.Model
         {
             try
             {
-                CloudMailReader.m_objLogFile = MessageConst.m_ExceptionLogger;
                 CreateCloudParams f_objParams = new CreateCloudParams();
                 f_objParams.HostName = AppSettings.ImapServerName;
                 f_objParams.PortNumber = Convert.ToInt32(AppSettings.PortNumber);
@@ -90,9 +91,7 @@ namespace MailBackup.Model
                 f_objParams.Password = p_strPassword;
                 f_objParams.m_strDestinationPath = MailBackup.Common.Common.TempFolderPath;
                 f_objParams.m_IsDemoVersion = Constants.IsDemoVersion;
-                f_objParams.m_strDeSerialiseFilePath = string.Empty;
-                m_ObjCloudReader = new CloudMailReader(f_objParams, READER_KEY);
-                RegisterReaderEvents();
+                SetReader(new CloudMailReader(f_objParams, READER_KEY));
             }
             catch (Exception ex)
             {
@@ -108,12 +107,10 @@ namespace MailBackup.Model
         {
             try
             {
-                CloudMailReader.m_objLogFile = MessageConst.m_ExceptionLogger;
                 CreateParam f_objParams = new CreateParam();
                 f_objParams.m_strDeSerialiseFilePath = p_strDeserializePath;
                 f_objParams.m_IsDemoVersion = Constants.IsDemoVersion;
-                m_ObjCloudReader = new CloudMailReader(f_objParams, READER_KEY);
-                RegisterReaderEvents();
+                SetReader(new CloudMailReader(f_objParams, READER_KEY));
             }
             catch (Exception ex)
             {
@@ -122,8 +119,9 @@ namespace MailBackup.Model
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RegisterReaderEvents()
+        private void SetReader(CloudMailReader p_ObjReader)
         {
+            m_ObjCloudReader = p_ObjReader;
             m_ObjCloudReader.eGetMail += new MailFound(CloudReader_MailFound);
             m_ObjCloudReader.eGetFolder += new FolderFound(CloudReader_FolderFound);
             m_ObjCloudReader.eventNetWorkFailure += new TORTEZA.Reader.Reader2.ICloudReader.NetworkFailure(CloudReader_NetworkFailure);
@@ -384,21 +382,9 @@ namespace MailBackup.Model
             NoItemsOfType("Contacts", DOWNLOAD_TYPE.CONTACT, true);
         }
 
-        /// <summary>
-        /// In PDF mode the tasks go to &lt;dest&gt;\&lt;user&gt;.pdf\Task.
-        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void CreateTasks(string p_strUserName, string p_strDestPath, bool p_bIsPst, bool p_bIsPdf, string p_strPassword)
         {
-            try
-            {
-                if (p_bIsPdf)
-                    Directory.CreateDirectory(Path.Combine(Path.Combine(p_strDestPath, p_strUserName + ".pdf"), "Task"));
-            }
-            catch (Exception ex)
-            {
-                MessageConst.m_ExceptionLogger.LogError(CLASS_NAME, "CreateTasks", ex);
-            }
             NoItemsOfType("Task", DOWNLOAD_TYPE.TASK, false);
         }
 

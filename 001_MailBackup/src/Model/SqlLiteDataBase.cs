@@ -48,8 +48,7 @@ namespace MailBackup.Model
             {
                 if (m_objInstance == null)
                     m_objInstance = new SqlLiteDataBase();
-                if (m_objInstance.m_oSQLiteConnection == null)
-                    m_objInstance.OpenConnection(m_objInstance.GetConnection(Constants.DatabasePath));
+                m_objInstance.OpenConnection(m_objInstance.m_oSQLiteConnection ?? m_objInstance.GetConnection(Constants.DatabasePath));
                 return m_objInstance;
             }
         }
@@ -99,7 +98,6 @@ namespace MailBackup.Model
         {
             try
             {
-                OpenConnection(p_Connection);
                 using (SQLiteCommand f_Command = new SQLiteCommand(p_strQuery, p_Connection))
                     return f_Command.ExecuteNonQuery();
             }
@@ -119,7 +117,6 @@ namespace MailBackup.Model
             List<string> f_LstNames = new List<string>();
             try
             {
-                OpenConnection(p_Connection);
                 using (SQLiteCommand f_Command = new SQLiteCommand(p_strQuery, p_Connection))
                 using (SQLiteDataReader f_Reader = f_Command.ExecuteReader())
                 {
@@ -144,7 +141,6 @@ namespace MailBackup.Model
             List<string> f_LstValues = new List<string>();
             try
             {
-                OpenConnection(m_oSQLiteConnection);
                 using (SQLiteCommand f_Command = new SQLiteCommand(p_strQuery, m_oSQLiteConnection))
                 using (SQLiteDataReader f_Reader = f_Command.ExecuteReader())
                 {
@@ -300,7 +296,6 @@ namespace MailBackup.Model
         private List<HistoryDetails> ReadHistoryRows(string p_strQuery)
         {
             List<HistoryDetails> f_LstRows = new List<HistoryDetails>();
-            OpenConnection(m_oSQLiteConnection);
             using (SQLiteCommand f_Command = new SQLiteCommand(p_strQuery, m_oSQLiteConnection))
             using (SQLiteDataReader f_Reader = f_Command.ExecuteReader())
             {

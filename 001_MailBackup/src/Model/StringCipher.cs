@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
@@ -20,61 +21,43 @@ namespace MailBackup.Model
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static string Encrypt(string p_strPlainText, string p_strPassPhrase)
         {
-            byte[] f_Salt = RandomBytes(SALT_SIZE);
-            byte[] f_IV = RandomBytes(IV_SIZE);
-            using (Aes f_Aes = CreateAes(p_strPassPhrase, f_Salt, f_IV))
+            byte[] f_Head = new byte[SALT_SIZE + IV_SIZE];
+            using (RandomNumberGenerator f_Rng = RandomNumberGenerator.Create())
+                f_Rng.GetBytes(f_Head);
+            using (Aes f_Aes = CreateAes(p_strPassPhrase, f_Head))
             using (ICryptoTransform f_Encryptor = f_Aes.CreateEncryptor())
             {
-                byte[] f_Plain = Encoding.UTF8.GetBytes(p_strPlainText ?? string.Empty);
-                byte[] f_Cipher = f_Encryptor.TransformFinalBlock(f_Plain, 0, f_Plain.Length);
-                byte[] f_Result = new byte[SALT_SIZE + IV_SIZE + f_Cipher.Length];
-                Buffer.BlockCopy(f_Salt, 0, f_Result, 0, SALT_SIZE);
-                Buffer.BlockCopy(f_IV, 0, f_Result, SALT_SIZE, IV_SIZE);
-                Buffer.BlockCopy(f_Cipher, 0, f_Result, SALT_SIZE + IV_SIZE, f_Cipher.Length);
-                return Convert.ToBase64String(f_Result);
+                byte[] f_Plain = Encoding.UTF8.GetBytes(p_strPlainText);
+                return Convert.ToBase64String(f_Head.Concat(f_Encryptor.TransformFinalBlock(f_Plain, 0, f_Plain.Length)).ToArray());
             }
         }
 
         /// <summary>
-        /// Throws CryptographicException for a wrong passphrase or damaged text.
+        /// Throws for a wrong passphrase or damaged text.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static string Decrypt(string p_strCipherText, string p_strPassPhrase)
         {
             byte[] f_Data = Convert.FromBase64String(p_strCipherText);
-            if (f_Data.Length < SALT_SIZE + IV_SIZE + 16)
-                throw new CryptographicException("Cipher text is too short.");
-            byte[] f_Salt = new byte[SALT_SIZE];
-            byte[] f_IV = new byte[IV_SIZE];
-            Buffer.BlockCopy(f_Data, 0, f_Salt, 0, SALT_SIZE);
-            Buffer.BlockCopy(f_Data, SALT_SIZE, f_IV, 0, IV_SIZE);
-            using (Aes f_Aes = CreateAes(p_strPassPhrase, f_Salt, f_IV))
+            using (Aes f_Aes = CreateAes(p_strPassPhrase, f_Data))
             using (ICryptoTransform f_Decryptor = f_Aes.CreateDecryptor())
-            {
-                byte[] f_Plain = f_Decryptor.TransformFinalBlock(f_Data, SALT_SIZE + IV_SIZE, f_Data.Length - SALT_SIZE - IV_SIZE);
-                return Encoding.UTF8.GetString(f_Plain);
-            }
+                return Encoding.UTF8.GetString(f_Decryptor.TransformFinalBlock(f_Data, SALT_SIZE + IV_SIZE, f_Data.Length - SALT_SIZE - IV_SIZE));
         }
 
-        private static Aes CreateAes(string p_strPassPhrase, byte[] p_Salt, byte[] p_IV)
+        /// <summary>
+        /// AES for the salt and IV at the start of p_Head.
+        /// </summary>
+        private static Aes CreateAes(string p_strPassPhrase, byte[] p_Head)
         {
-            using (Rfc2898DeriveBytes f_Kdf = new Rfc2898DeriveBytes(p_strPassPhrase ?? string.Empty, p_Salt, ITERATIONS, HashAlgorithmName.SHA256))
+            using (Rfc2898DeriveBytes f_Kdf = new Rfc2898DeriveBytes(p_strPassPhrase, p_Head.Take(SALT_SIZE).ToArray(), ITERATIONS, HashAlgorithmName.SHA256))
             {
                 Aes f_Aes = Aes.Create();
                 f_Aes.Mode = CipherMode.CBC;
                 f_Aes.Padding = PaddingMode.PKCS7;
                 f_Aes.Key = f_Kdf.GetBytes(KEY_SIZE);
-                f_Aes.IV = p_IV;
+                f_Aes.IV = p_Head.Skip(SALT_SIZE).Take(IV_SIZE).ToArray();
                 return f_Aes;
             }
-        }
-
-        private static byte[] RandomBytes(int p_iCount)
-        {
-            byte[] f_Bytes = new byte[p_iCount];
-            using (RandomNumberGenerator f_Rng = RandomNumberGenerator.Create())
-                f_Rng.GetBytes(f_Bytes);
-            return f_Bytes;
         }
     }
 }

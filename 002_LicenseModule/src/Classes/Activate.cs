@@ -14,8 +14,6 @@ namespace LicenseModule.Classes
 	{
 		#region Class Member Declarations
 
-		public const string ACTIVATION_FILE_NAME = "Activation.json";
-
 		private readonly LicenseServerClient m_ObjClient = new LicenseServerClient();
 
 		/// <summary>The code the last read or check worked with.</summary>
@@ -26,7 +24,7 @@ namespace LicenseModule.Classes
 		/// <summary>Path of the JSON file that holds the activation code.</summary>
 		public static string ActivationFilePath
 		{
-			get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ACTIVATION_FILE_NAME); }
+			get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Activation.json"); }
 		}
 
 		/// <summary>The server's message on the last request.</summary>
