@@ -1,7 +1,12 @@
 // Stand-in for the Microsoft Graph client library (v1-v4 style; the served package does not compile here).
-// Only the members the login calls. A plain local host: a request is built and handed to the
-// authentication provider, and answered here when it carries a bearer token; nothing is sent.
+// Only the members the login and the document backup (ReadingManager) call. A plain local host: a request
+// is built and handed to the authentication provider, and answered here when it carries a bearer token;
+// nothing is sent. The OneDrive drive is the Drive subfolder of the account folder (setting
+// ACCOUNT_DATA_FOLDER, see Microsoft.Exchange.WebServices.cs); an item's id is its path in the drive.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -26,7 +31,28 @@ namespace Microsoft.Graph
         public ServiceException(string message) : base(message) { }
     }
 
-    public class DriveItem { }
+    public class DriveItem
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public Folder Folder { get; set; }
+        public File File { get; set; }
+    }
+
+    public class Folder { }
+
+    public class File { }
+
+    public interface IDriveItemChildrenCollectionPage : IList<DriveItem>
+    {
+        DriveItemChildrenCollectionRequest NextPageRequest { get; }
+    }
+
+    /// <summary>All of a folder's children in one page.</summary>
+    internal class DriveItemChildrenCollectionPage : List<DriveItem>, IDriveItemChildrenCollectionPage
+    {
+        public DriveItemChildrenCollectionRequest NextPageRequest { get { return null; } }
+    }
 
     public class GraphServiceClient
     {
@@ -59,17 +85,56 @@ namespace Microsoft.Graph
 
         internal DriveRequestBuilder(GraphServiceClient p_Client, string p_strUrl) { m_Client = p_Client; m_strUrl = p_strUrl; }
 
-        public DriveItemRequestBuilder Root { get { return new DriveItemRequestBuilder(m_Client, m_strUrl + "/root"); } }
+        public DriveItemRequestBuilder Root { get { return new DriveItemRequestBuilder(m_Client, m_strUrl + "/root", string.Empty); } }
+
+        public DriveItemsCollectionRequestBuilder Items { get { return new DriveItemsCollectionRequestBuilder(m_Client, m_strUrl + "/items"); } }
+    }
+
+    public class DriveItemsCollectionRequestBuilder
+    {
+        private readonly GraphServiceClient m_Client;
+        private readonly string m_strUrl;
+
+        internal DriveItemsCollectionRequestBuilder(GraphServiceClient p_Client, string p_strUrl) { m_Client = p_Client; m_strUrl = p_strUrl; }
+
+        public DriveItemRequestBuilder this[string id] { get { return new DriveItemRequestBuilder(m_Client, m_strUrl + "/" + Uri.EscapeDataString(id), id); } }
     }
 
     public class DriveItemRequestBuilder
     {
         private readonly GraphServiceClient m_Client;
         private readonly string m_strUrl;
+        private readonly string m_strId;
 
-        internal DriveItemRequestBuilder(GraphServiceClient p_Client, string p_strUrl) { m_Client = p_Client; m_strUrl = p_strUrl; }
+        internal DriveItemRequestBuilder(GraphServiceClient p_Client, string p_strUrl, string p_strId) { m_Client = p_Client; m_strUrl = p_strUrl; m_strId = p_strId; }
 
         public DriveItemRequest Request() { return new DriveItemRequest(m_Client, m_strUrl); }
+
+        public DriveItemChildrenCollectionRequestBuilder Children { get { return new DriveItemChildrenCollectionRequestBuilder(m_Client, m_strUrl + "/children", m_strId); } }
+
+        public DriveItemContentRequestBuilder Content { get { return new DriveItemContentRequestBuilder(m_Client, m_strUrl + "/content", m_strId); } }
+    }
+
+    public class DriveItemChildrenCollectionRequestBuilder
+    {
+        private readonly GraphServiceClient m_Client;
+        private readonly string m_strUrl;
+        private readonly string m_strId;
+
+        internal DriveItemChildrenCollectionRequestBuilder(GraphServiceClient p_Client, string p_strUrl, string p_strId) { m_Client = p_Client; m_strUrl = p_strUrl; m_strId = p_strId; }
+
+        public DriveItemChildrenCollectionRequest Request() { return new DriveItemChildrenCollectionRequest(m_Client, m_strUrl, m_strId); }
+    }
+
+    public class DriveItemContentRequestBuilder
+    {
+        private readonly GraphServiceClient m_Client;
+        private readonly string m_strUrl;
+        private readonly string m_strId;
+
+        internal DriveItemContentRequestBuilder(GraphServiceClient p_Client, string p_strUrl, string p_strId) { m_Client = p_Client; m_strUrl = p_strUrl; m_strId = p_strId; }
+
+        public DriveItemContentRequest Request() { return new DriveItemContentRequest(m_Client, m_strUrl, m_strId); }
     }
 
     public class DriveItemRequest
@@ -84,16 +149,75 @@ namespace Microsoft.Graph
 
         public DriveItemRequest Expand(string value) { m_strExpand = value; return this; }
 
-        /// <summary>Lets the provider sign the request; answers with the drive root when it holds a bearer token.</summary>
+        /// <summary>Answers with the drive root once the provider has signed the request.</summary>
         public async Task<DriveItem> GetAsync()
         {
-            using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, RequestUrl))
+            await LocalDrive.AuthorizeAsync(m_Client, RequestUrl);
+            return new DriveItem();
+        }
+    }
+
+    public class DriveItemChildrenCollectionRequest
+    {
+        private readonly GraphServiceClient m_Client;
+        private readonly string m_strUrl;
+        private readonly string m_strId;
+
+        internal DriveItemChildrenCollectionRequest(GraphServiceClient p_Client, string p_strUrl, string p_strId) { m_Client = p_Client; m_strUrl = p_strUrl; m_strId = p_strId; }
+
+        /// <summary>The folder's files and subfolders (name order).</summary>
+        public async Task<IDriveItemChildrenCollectionPage> GetAsync()
+        {
+            await LocalDrive.AuthorizeAsync(m_Client, m_strUrl);
+            string folder = LocalDrive.PathOf(m_strId);
+            if (!Directory.Exists(folder))
+                throw new ServiceException("itemNotFound: " + m_strId);
+            DriveItemChildrenCollectionPage page = new DriveItemChildrenCollectionPage();
+            foreach (string entry in Directory.GetFileSystemEntries(folder).OrderBy(e => e, StringComparer.Ordinal))
             {
-                await m_Client.AuthenticationProvider.AuthenticateRequestAsync(request);
+                bool isFolder = Directory.Exists(entry);
+                string name = Path.GetFileName(entry);
+                page.Add(new DriveItem { Id = m_strId.Length == 0 ? name : m_strId + "/" + name, Name = name, Folder = isFolder ? new Folder() : null, File = isFolder ? null : new File() });
+            }
+            return page;
+        }
+    }
+
+    public class DriveItemContentRequest
+    {
+        private readonly GraphServiceClient m_Client;
+        private readonly string m_strUrl;
+        private readonly string m_strId;
+
+        internal DriveItemContentRequest(GraphServiceClient p_Client, string p_strUrl, string p_strId) { m_Client = p_Client; m_strUrl = p_strUrl; m_strId = p_strId; }
+
+        /// <summary>The file's content.</summary>
+        public async Task<Stream> GetAsync()
+        {
+            await LocalDrive.AuthorizeAsync(m_Client, m_strUrl);
+            string file = LocalDrive.PathOf(m_strId);
+            if (!System.IO.File.Exists(file))
+                throw new ServiceException("itemNotFound: " + m_strId);
+            return new FileStream(file, FileMode.Open, FileAccess.Read);
+        }
+    }
+
+    internal static class LocalDrive
+    {
+        /// <summary>Lets the provider sign the request; refuses it without a bearer token.</summary>
+        internal static async Task AuthorizeAsync(GraphServiceClient p_Client, string p_strUrl)
+        {
+            using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, p_strUrl))
+            {
+                await p_Client.AuthenticationProvider.AuthenticateRequestAsync(request);
                 if (request.Headers.Authorization == null || string.IsNullOrEmpty(request.Headers.Authorization.Parameter))
                     throw new ServiceException("InvalidAuthenticationToken: Access token is empty.");
-                return new DriveItem();
             }
+        }
+
+        internal static string PathOf(string p_strId)
+        {
+            return Path.Combine(Microsoft.Exchange.WebServices.Data.StandInAccountFolder.Get(), "Drive", p_strId);
         }
     }
 }

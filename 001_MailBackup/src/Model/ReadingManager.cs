@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using TORTEZA.Export.WriterCommon;
 using TORTEZA.MailExaminerCommon;
@@ -10,14 +11,16 @@ using TORTEZA.SysMessagingItems;
 using TORTEZA.WebMailReader;
 using TORTEZA.Writer;
 using MailBackup.Common;
+using EWS = Microsoft.Exchange.WebServices.Data;
 
 namespace MailBackup.Model
 {
     /// <summary>
     /// Manager's bridge to the IMAP reader (CloudMailReader): builds it from the login and the
     /// server settings, drives scan, download, pause, logout and resume, and relays the reader's
-    /// mails and folders as its own events. The IMAP reader has no source for calendar, contact,
-    /// task, note or document items: those steps report nothing found.
+    /// mails and folders as its own events. Calendar, contacts, tasks and notes come from Exchange
+    /// Web Services (Common.ObjEWSService) and documents from OneDrive (Common.graphClient), both
+    /// set at sign-in.
     /// </summary>
     internal class ReadingManager
     {
@@ -33,6 +36,14 @@ namespace MailBackup.Model
         /// UIDs to skip in the folder GetFolderItems is downloading (null: ask Manager).
         /// </summary>
         private List<string> m_LstSkipUids = null;
+        /// <summary>
+        /// Items asked of Exchange at a time.
+        /// </summary>
+        private const int EWS_PAGE_SIZE = 100;
+        /// <summary>
+        /// Longest file name made from an item's subject or name.
+        /// </summary>
+        private const int MAX_FILE_NAME = 100;
         #endregion
 
         #region Events
@@ -369,58 +380,217 @@ namespace MailBackup.Model
         }
         #endregion
 
-        #region Other item types (no source in the IMAP reader)
+        #region Other item types (Exchange Web Services and OneDrive)
+        /// <summary>
+        /// Calendar items as .ics files under dest\Calendar (to the writer for PST or PDF).
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void CreateICSFile(string p_strUserName, string p_strDestPath, bool p_bIsPst, bool p_bIsPdf, string p_strPassword, ViewDTO p_ObjViewDTO)
         {
-            NoItemsOfType("Calendar", DOWNLOAD_TYPE.CALENDER, true);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void CreateVCard(string p_strUserName, string p_strDestPath, bool p_bIsPst, bool p_bIsPdf, string p_strPassword)
-        {
-            NoItemsOfType("Contacts", DOWNLOAD_TYPE.CONTACT, true);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void CreateTasks(string p_strUserName, string p_strDestPath, bool p_bIsPst, bool p_bIsPdf, string p_strPassword)
-        {
-            NoItemsOfType("Task", DOWNLOAD_TYPE.TASK, false);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void CreateNotes(string p_strUserName, string p_strDestPath, bool p_bIsPst, bool p_bIsPdf, string p_strPassword)
-        {
-            NoItemsOfType("Notes", DOWNLOAD_TYPE.NOTES, false);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void DownloadDocs(string p_strDestPath)
-        {
-            NoItemsOfType("Documents", DOWNLOAD_TYPE.DOCUMENT, true);
+            SaveFolderItems(EWS.WellKnownFolderName.Calendar, DOWNLOAD_TYPE.CALENDER, p_strUserName, p_strDestPath, ".ics", p_bIsPst || p_bIsPdf, null, MailBackup.Common.Common.TempFolderPath);
+            AfterProgressStep();
         }
 
         /// <summary>
-        /// Reports zero items of the type and, for the steps the progress counts (calendar,
-        /// contacts, documents), the end of the step.
+        /// Contacts as .vcf files under dest\Contacts, or all in Contacts.vcf there when the
+        /// merge option is set (to the writer for PST or PDF).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void NoItemsOfType(string p_strFolderName, DOWNLOAD_TYPE p_enmType, bool p_bIsProgressStep)
+        internal void CreateVCard(string p_strUserName, string p_strDestPath, bool p_bIsPst, bool p_bIsPdf, string p_strPassword)
         {
+            SaveFolderItems(EWS.WellKnownFolderName.Contacts, DOWNLOAD_TYPE.CONTACT, p_strUserName, p_strDestPath, ".vcf", p_bIsPst || p_bIsPdf, MailBackup.Common.Common.isVcardMerge ? "Contacts.vcf" : null, MailBackup.Common.Common.TempFolderPath);
+            AfterProgressStep();
+        }
+
+        /// <summary>
+        /// Tasks as their MIME content (.eml) under dest\Tasks; for PDF they go to the writer
+        /// through dest\user.pdf\Task, which Manager removes afterwards.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void CreateTasks(string p_strUserName, string p_strDestPath, bool p_bIsPst, bool p_bIsPdf, string p_strPassword)
+        {
+            string f_strTempPath = MailBackup.Common.Common.TempFolderPath;
             try
             {
-                MessageConst.m_ExceptionLogger.LogInformation(CLASS_NAME + "::" + p_enmType + ":: the IMAP reader has no source for this item type");
-                if (OnCurrentFolder != null)
-                    OnCurrentFolder(p_strFolderName);
-                if (OnOtherItemFound != null)
-                    OnOtherItemFound(0, p_enmType);
-                if (p_bIsProgressStep && OnAfterDownloadFolder != null)
-                    OnAfterDownloadFolder();
+                if (p_bIsPdf)
+                {
+                    f_strTempPath = p_strDestPath + "\\" + p_strUserName + ".pdf" + "\\Task";
+                    Directory.CreateDirectory(f_strTempPath);
+                }
             }
             catch (Exception ex)
             {
-                MessageConst.m_ExceptionLogger.LogError(CLASS_NAME, "NoItemsOfType", ex);
+                MessageConst.m_ExceptionLogger.LogError(CLASS_NAME, "CreateTasks", ex);
             }
+            SaveFolderItems(EWS.WellKnownFolderName.Tasks, DOWNLOAD_TYPE.TASK, p_strUserName, p_strDestPath, ".eml", p_bIsPst || p_bIsPdf, null, f_strTempPath);
+        }
+
+        /// <summary>
+        /// Notes as their MIME content (.eml) under dest\Notes (to the writer for PST or PDF).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void CreateNotes(string p_strUserName, string p_strDestPath, bool p_bIsPst, bool p_bIsPdf, string p_strPassword)
+        {
+            SaveFolderItems(EWS.WellKnownFolderName.Notes, DOWNLOAD_TYPE.NOTES, p_strUserName, p_strDestPath, ".eml", p_bIsPst || p_bIsPdf, null, MailBackup.Common.Common.TempFolderPath);
+        }
+
+        /// <summary>
+        /// Copies the OneDrive files, folder by folder, under dest\Documents.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void DownloadDocs(string p_strDestPath)
+        {
+            try
+            {
+                if (OnCurrentFolder != null)
+                    OnCurrentFolder("Documents");
+                if (OnOtherItemFound != null)
+                    OnOtherItemFound(0, DOWNLOAD_TYPE.DOCUMENT);
+                Microsoft.Graph.GraphServiceClient f_objClient = MailBackup.Common.Common.graphClient;
+                DownloadDriveFolder(f_objClient, f_objClient.Me.Drive.Root.Children.Request().GetAsync().Result, Path.Combine(p_strDestPath, "Documents"), 0);
+            }
+            catch (Exception ex)
+            {
+                MessageConst.m_ExceptionLogger.LogError(CLASS_NAME, "DownloadDocs", ex);
+            }
+            AfterProgressStep();
+        }
+
+        /// <summary>
+        /// Writes the files of a drive folder's pages into p_strDestPath and its subfolders into
+        /// subfolders of it; returns the count of files so far.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private int DownloadDriveFolder(Microsoft.Graph.GraphServiceClient p_objClient, Microsoft.Graph.IDriveItemChildrenCollectionPage p_objPage, string p_strDestPath, int p_iCount)
+        {
+            while (p_objPage != null)
+            {
+                foreach (Microsoft.Graph.DriveItem f_objItem in p_objPage)
+                {
+                    string f_strName = FileNameOf(f_objItem.Name, "Document");
+                    if (f_objItem.Folder != null)
+                        p_iCount = DownloadDriveFolder(p_objClient, p_objClient.Me.Drive.Items[f_objItem.Id].Children.Request().GetAsync().Result, Path.Combine(p_strDestPath, f_strName), p_iCount);
+                    else if (f_objItem.File != null)
+                    {
+                        Directory.CreateDirectory(p_strDestPath);
+                        using (Stream f_objContent = p_objClient.Me.Drive.Items[f_objItem.Id].Content.Request().GetAsync().Result)
+                        using (FileStream f_objFile = File.Create(NewFilePath(p_strDestPath, Path.GetFileNameWithoutExtension(f_strName), Path.GetExtension(f_strName))))
+                            f_objContent.CopyTo(f_objFile);
+                        p_iCount++;
+                        if (OnOtherItemFound != null)
+                            OnOtherItemFound(p_iCount, DOWNLOAD_TYPE.DOCUMENT);
+                    }
+                }
+                p_objPage = p_objPage.NextPageRequest == null ? null : p_objPage.NextPageRequest.GetAsync().Result;
+            }
+            return p_iCount;
+        }
+
+        /// <summary>
+        /// Reads every item of an Exchange well-known folder with its MIME content and writes it to
+        /// dest\folder (into p_strMergeFile there when given), or, for a writer format, hands
+        /// it to the writer through a file in p_strTempPath. Counts go out as OnOtherItemFound.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void SaveFolderItems(EWS.WellKnownFolderName p_enmFolder, DOWNLOAD_TYPE p_enmType, string p_strUserName, string p_strDestPath, string p_strExtension, bool p_bIsWriter, string p_strMergeFile, string p_strTempPath)
+        {
+            string f_strFolderName = p_enmFolder.ToString();
+            int f_iCount = 0;
+            try
+            {
+                if (OnCurrentFolder != null)
+                    OnCurrentFolder(f_strFolderName);
+                if (OnOtherItemFound != null)
+                    OnOtherItemFound(0, p_enmType);
+                Folder f_objFolder = null;
+                if (p_bIsWriter)
+                {
+                    f_objFolder = new Folder(new FolderID(string.Empty, p_strUserName, f_strFolderName, FolderType.IPF_Mail), p_strUserName, p_strUserName, f_strFolderName);
+                    if (OnUpdatePstFolders != null)
+                        OnUpdatePstFolders(f_objFolder);
+                }
+                string f_strFolderPath = Path.Combine(p_strDestPath, f_strFolderName);
+                EWS.ItemView f_objView = new EWS.ItemView(EWS_PAGE_SIZE);
+                EWS.PropertySet f_objProperties = new EWS.PropertySet(EWS.ItemSchema.Subject, EWS.ItemSchema.MimeContent);
+                EWS.FindItemsResults<EWS.Item> f_objResults;
+                do
+                {
+                    f_objResults = MailBackup.Common.Common.ObjEWSService.FindItems(p_enmFolder, f_objView);
+                    foreach (EWS.Item f_objItem in f_objResults)
+                    {
+                        f_objItem.Load(f_objProperties);
+                        byte[] f_Content = f_objItem.MimeContent.Content;
+                        string f_strName = FileNameOf(f_objItem.Subject, f_strFolderName);
+                        if (p_bIsWriter)
+                        {
+                            string f_strTempFile = Path.Combine(p_strTempPath, f_strName + p_strExtension);
+                            File.WriteAllBytes(f_strTempFile, f_Content);
+                            CreateParams f_objParams = new CreateParams();
+                            f_objParams.DestinationFolderPath = p_strDestPath;
+                            f_objParams.DestinationFileNameWithoutExtension = f_strName;
+                            f_objParams.ShortFolderPath = f_strFolderName;
+                            f_objParams.TempStorageFolderPath = p_strTempPath;
+                            if (OnUpdatePstItems != null && OnUpdatePstItems(f_objParams, f_objFolder))
+                                f_iCount++;
+                            File.Delete(f_strTempFile);
+                        }
+                        else
+                        {
+                            Directory.CreateDirectory(f_strFolderPath);
+                            if (p_strMergeFile == null)
+                                File.WriteAllBytes(NewFilePath(f_strFolderPath, f_strName, p_strExtension), f_Content);
+                            else
+                                using (FileStream f_objFile = new FileStream(Path.Combine(f_strFolderPath, p_strMergeFile), FileMode.Append))
+                                {
+                                    f_objFile.Write(f_Content, 0, f_Content.Length);
+                                    if (f_Content.Length > 0 && f_Content[f_Content.Length - 1] != (byte)'\n')
+                                        f_objFile.Write(new byte[] { (byte)'\r', (byte)'\n' }, 0, 2);
+                                }
+                            f_iCount++;
+                        }
+                        if (OnOtherItemFound != null)
+                            OnOtherItemFound(f_iCount, p_enmType);
+                    }
+                    f_objView.Offset += f_objResults.Items.Count;
+                }
+                while (f_objResults.MoreAvailable);
+            }
+            catch (Exception ex)
+            {
+                MessageConst.m_ExceptionLogger.LogError(CLASS_NAME, "SaveFolderItems::" + f_strFolderName, ex);
+            }
+        }
+
+        /// <summary>
+        /// Ends a step the progress counts (calendar, contacts, documents).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void AfterProgressStep()
+        {
+            if (OnAfterDownloadFolder != null)
+                OnAfterDownloadFolder();
+        }
+
+        /// <summary>
+        /// The name as a file name (p_strDefault when it is empty).
+        /// </summary>
+        private static string FileNameOf(string p_strName, string p_strDefault)
+        {
+            string f_strName = string.IsNullOrWhiteSpace(p_strName) ? p_strDefault : p_strName.Trim();
+            foreach (char f_Char in Path.GetInvalidFileNameChars().Concat("\\/:*?\"<>|"))
+                f_strName = f_strName.Replace(f_Char, '_');
+            return f_strName.Length > MAX_FILE_NAME ? f_strName.Substring(0, MAX_FILE_NAME) : f_strName;
+        }
+
+        /// <summary>
+        /// A path in the folder for the name that no file has yet: name, name(1), name(2), ...
+        /// </summary>
+        private static string NewFilePath(string p_strFolder, string p_strName, string p_strExtension)
+        {
+            string f_strPath = Path.Combine(p_strFolder, p_strName + p_strExtension);
+            for (int i = 1; File.Exists(f_strPath); i++)
+                f_strPath = Path.Combine(p_strFolder, p_strName + "(" + i + ")" + p_strExtension);
+            return f_strPath;
         }
         #endregion
     }

@@ -241,6 +241,7 @@ namespace MailBackup.View
                 {
                     this.btnContacts.Enabled = false;
                 }
+                this.m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisContactSelect = true;
                 this.cmb_Vcardversion.Enabled = true;
                 this.cmb_Vcardversion.Visible = true;
                 this.lbl_cardversion.Visible = true;
