@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MailBackup.Common;
+using MailBackup.Model;
 using MailBackup.Presenter;
 using MailBackup.View;
 using Xunit;
@@ -115,6 +116,9 @@ namespace MailBackup.Tests
             {
                 SysFrmLoginInfoPresenter presenter = new SysFrmLoginInfoPresenter(new Navigator(main), manager, new SysFrmLoginInfo(), dto);
                 Assert.True(presenter.AutheticateSigleUserForBackUp(ImapMailbox.USER, ImapMailbox.PASSWORD));
+                // A token already held for the user: the token request (whose HttpUtility loads
+                // System.Web, which on Mono swaps the test host's settings for empty ones) is skipped.
+                AuthenticationHelper.TokenForUser = "local token";
                 presenter.AuthenticateGraphApiForBackup(ImapMailbox.USER, ImapMailbox.PASSWORD);
             }
             ViewDTO.SysFrmBackupOptionDTO options = dto.m_ObjSysFrmBackupOptionDTO;
