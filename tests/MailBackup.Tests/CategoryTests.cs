@@ -73,10 +73,12 @@ namespace MailBackup.Tests
         [Fact]
         public void AWriterFormatOrAnEmptyAccountWritesNothingAndTheRunCompletes()
         {
-            // PST hands the items to the writer, which stops at the protected writer list; the
-            // documents are copied as they are.
+            // PDF hands the items to the writer, which stops at the protected writer list (the
+            // tasks through dest/user.pdf/Task, removed afterwards); the documents are copied as
+            // they are.
             Dictionary<DOWNLOAD_TYPE, int> counts = new Dictionary<DOWNLOAD_TYPE, int>();
             string dest = Run(true, counts, () => { });
+            Assert.False(Directory.Exists(Path.Combine(dest, ImapMailbox.USER + ".pdf")));
             Assert.Equal(new[] { "Reports" }, Directory.GetDirectories(Path.Combine(dest, "Documents")).Select(Path.GetFileName));
             Assert.Equal(2, Directory.GetFiles(dest, "*", SearchOption.AllDirectories).Count(f => !f.EndsWith(".csv")));
             Assert.Equal(0, counts[DOWNLOAD_TYPE.CALENDER] + counts[DOWNLOAD_TYPE.CONTACT] + counts[DOWNLOAD_TYPE.TASK] + counts[DOWNLOAD_TYPE.NOTES]);
@@ -104,10 +106,10 @@ namespace MailBackup.Tests
         }
 
         /// <summary>
-        /// Signs in as the login does, then runs a backup of every category but mail (EML or PST)
+        /// Signs in as the login does, then runs a backup of every category but mail (EML or PDF)
         /// on the worker's body; records the last count of each type; returns the run's folder.
         /// </summary>
-        private static string Run(bool p_bIsPst, Dictionary<DOWNLOAD_TYPE, int> p_Counts, Action p_OnStep)
+        private static string Run(bool p_bIsPdf, Dictionary<DOWNLOAD_TYPE, int> p_Counts, Action p_OnStep)
         {
             Manager manager = new Manager();
             ViewDTO dto = new ViewDTO();
@@ -125,8 +127,8 @@ namespace MailBackup.Tests
             options.m_LstSelectedFolders = new List<TORTEZA.SysMessagingItems.Folder>();
             options.m_strDestPath = TestPaths.NewDir();
             options.m_bisCalendarSelect = options.m_bisContactSelect = options.m_bisTaskSelect = options.m_bisNotesSelect = options.m_bisDocSelect = true;
-            options.m_bisRBEML = !p_bIsPst;
-            options.m_bisRBPST = p_bIsPst;
+            options.m_bisRBEML = !p_bIsPdf;
+            options.m_bisRBPDF = p_bIsPdf;
             manager.OnItemFound += e => { lock (p_Counts) p_Counts[((EntryFound)e).m_enmDownloadType] = ((EntryFound)e).m_iCount; };
             manager.OnDownloadFolder += () => p_OnStep();
             Constants.IsExporting = true;
