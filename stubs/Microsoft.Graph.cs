@@ -68,45 +68,42 @@ namespace Microsoft.Graph
         public UserRequestBuilder Me { get { return new UserRequestBuilder(this, BaseUrl + "/me"); } }
     }
 
-    public class UserRequestBuilder
+    /// <summary>What every request and builder holds: the client, the request's URL and the drive item's id.</summary>
+    public abstract class LocalRequestBase
     {
-        private readonly GraphServiceClient m_Client;
-        private readonly string m_strUrl;
+        protected readonly GraphServiceClient m_Client;
+        protected readonly string m_strUrl;
+        protected readonly string m_strId;
 
-        internal UserRequestBuilder(GraphServiceClient p_Client, string p_strUrl) { m_Client = p_Client; m_strUrl = p_strUrl; }
+        internal LocalRequestBase(GraphServiceClient p_Client, string p_strUrl, string p_strId) { m_Client = p_Client; m_strUrl = p_strUrl; m_strId = p_strId; }
+    }
+
+    public class UserRequestBuilder : LocalRequestBase
+    {
+        internal UserRequestBuilder(GraphServiceClient p_Client, string p_strUrl) : base(p_Client, p_strUrl, null) { }
 
         public DriveRequestBuilder Drive { get { return new DriveRequestBuilder(m_Client, m_strUrl + "/drive"); } }
     }
 
-    public class DriveRequestBuilder
+    public class DriveRequestBuilder : LocalRequestBase
     {
-        private readonly GraphServiceClient m_Client;
-        private readonly string m_strUrl;
-
-        internal DriveRequestBuilder(GraphServiceClient p_Client, string p_strUrl) { m_Client = p_Client; m_strUrl = p_strUrl; }
+        internal DriveRequestBuilder(GraphServiceClient p_Client, string p_strUrl) : base(p_Client, p_strUrl, null) { }
 
         public DriveItemRequestBuilder Root { get { return new DriveItemRequestBuilder(m_Client, m_strUrl + "/root", string.Empty); } }
 
         public DriveItemsCollectionRequestBuilder Items { get { return new DriveItemsCollectionRequestBuilder(m_Client, m_strUrl + "/items"); } }
     }
 
-    public class DriveItemsCollectionRequestBuilder
+    public class DriveItemsCollectionRequestBuilder : LocalRequestBase
     {
-        private readonly GraphServiceClient m_Client;
-        private readonly string m_strUrl;
-
-        internal DriveItemsCollectionRequestBuilder(GraphServiceClient p_Client, string p_strUrl) { m_Client = p_Client; m_strUrl = p_strUrl; }
+        internal DriveItemsCollectionRequestBuilder(GraphServiceClient p_Client, string p_strUrl) : base(p_Client, p_strUrl, null) { }
 
         public DriveItemRequestBuilder this[string id] { get { return new DriveItemRequestBuilder(m_Client, m_strUrl + "/" + Uri.EscapeDataString(id), id); } }
     }
 
-    public class DriveItemRequestBuilder
+    public class DriveItemRequestBuilder : LocalRequestBase
     {
-        private readonly GraphServiceClient m_Client;
-        private readonly string m_strUrl;
-        private readonly string m_strId;
-
-        internal DriveItemRequestBuilder(GraphServiceClient p_Client, string p_strUrl, string p_strId) { m_Client = p_Client; m_strUrl = p_strUrl; m_strId = p_strId; }
+        internal DriveItemRequestBuilder(GraphServiceClient p_Client, string p_strUrl, string p_strId) : base(p_Client, p_strUrl, p_strId) { }
 
         public DriveItemRequest Request() { return new DriveItemRequest(m_Client, m_strUrl); }
 
@@ -115,35 +112,25 @@ namespace Microsoft.Graph
         public DriveItemContentRequestBuilder Content { get { return new DriveItemContentRequestBuilder(m_Client, m_strUrl + "/content", m_strId); } }
     }
 
-    public class DriveItemChildrenCollectionRequestBuilder
+    public class DriveItemChildrenCollectionRequestBuilder : LocalRequestBase
     {
-        private readonly GraphServiceClient m_Client;
-        private readonly string m_strUrl;
-        private readonly string m_strId;
-
-        internal DriveItemChildrenCollectionRequestBuilder(GraphServiceClient p_Client, string p_strUrl, string p_strId) { m_Client = p_Client; m_strUrl = p_strUrl; m_strId = p_strId; }
+        internal DriveItemChildrenCollectionRequestBuilder(GraphServiceClient p_Client, string p_strUrl, string p_strId) : base(p_Client, p_strUrl, p_strId) { }
 
         public DriveItemChildrenCollectionRequest Request() { return new DriveItemChildrenCollectionRequest(m_Client, m_strUrl, m_strId); }
     }
 
-    public class DriveItemContentRequestBuilder
+    public class DriveItemContentRequestBuilder : LocalRequestBase
     {
-        private readonly GraphServiceClient m_Client;
-        private readonly string m_strUrl;
-        private readonly string m_strId;
-
-        internal DriveItemContentRequestBuilder(GraphServiceClient p_Client, string p_strUrl, string p_strId) { m_Client = p_Client; m_strUrl = p_strUrl; m_strId = p_strId; }
+        internal DriveItemContentRequestBuilder(GraphServiceClient p_Client, string p_strUrl, string p_strId) : base(p_Client, p_strUrl, p_strId) { }
 
         public DriveItemContentRequest Request() { return new DriveItemContentRequest(m_Client, m_strUrl, m_strId); }
     }
 
-    public class DriveItemRequest
+    public class DriveItemRequest : LocalRequestBase
     {
-        private readonly GraphServiceClient m_Client;
-        private readonly string m_strUrl;
         private string m_strExpand;
 
-        internal DriveItemRequest(GraphServiceClient p_Client, string p_strUrl) { m_Client = p_Client; m_strUrl = p_strUrl; }
+        internal DriveItemRequest(GraphServiceClient p_Client, string p_strUrl) : base(p_Client, p_strUrl, null) { }
 
         public string RequestUrl { get { return m_strExpand == null ? m_strUrl : m_strUrl + "?$expand=" + Uri.EscapeDataString(m_strExpand); } }
 
@@ -157,13 +144,9 @@ namespace Microsoft.Graph
         }
     }
 
-    public class DriveItemChildrenCollectionRequest
+    public class DriveItemChildrenCollectionRequest : LocalRequestBase
     {
-        private readonly GraphServiceClient m_Client;
-        private readonly string m_strUrl;
-        private readonly string m_strId;
-
-        internal DriveItemChildrenCollectionRequest(GraphServiceClient p_Client, string p_strUrl, string p_strId) { m_Client = p_Client; m_strUrl = p_strUrl; m_strId = p_strId; }
+        internal DriveItemChildrenCollectionRequest(GraphServiceClient p_Client, string p_strUrl, string p_strId) : base(p_Client, p_strUrl, p_strId) { }
 
         /// <summary>The folder's files and subfolders (name order).</summary>
         public async Task<IDriveItemChildrenCollectionPage> GetAsync()
@@ -183,13 +166,9 @@ namespace Microsoft.Graph
         }
     }
 
-    public class DriveItemContentRequest
+    public class DriveItemContentRequest : LocalRequestBase
     {
-        private readonly GraphServiceClient m_Client;
-        private readonly string m_strUrl;
-        private readonly string m_strId;
-
-        internal DriveItemContentRequest(GraphServiceClient p_Client, string p_strUrl, string p_strId) { m_Client = p_Client; m_strUrl = p_strUrl; m_strId = p_strId; }
+        internal DriveItemContentRequest(GraphServiceClient p_Client, string p_strUrl, string p_strId) : base(p_Client, p_strUrl, p_strId) { }
 
         /// <summary>The file's content.</summary>
         public async Task<Stream> GetAsync()
