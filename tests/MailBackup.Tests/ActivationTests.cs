@@ -70,7 +70,7 @@ namespace MailBackup.Tests
         }
 
         /// <summary>The options view; with p_bValid its fields pass validation (mail, one folder, an existing destination).</summary>
-        private static SysFrmBackupOption NewOptionsView(bool p_bValid)
+        internal static SysFrmBackupOption NewOptionsView(bool p_bValid)
         {
             ViewDTO dto = new ViewDTO();
             SysFrmBackupOption view = new SysFrmBackupOption(new Navigator(null), dto, new Manager());
@@ -81,7 +81,7 @@ namespace MailBackup.Tests
         }
 
         /// <summary>Runs the view's handler; every message box it opens is read and closed. Returns their texts.</summary>
-        private static List<string> ClickClosingMessages(SysFrmBackupOption p_View, string p_strHandler, object p_Sender = null)
+        internal static List<string> ClickClosingMessages(SysFrmBackupOption p_View, string p_strHandler, object p_Sender = null)
         {
             List<string> shown = new List<string>();
             using (Timer timer = new Timer { Interval = 100 })

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using MailBackup.Common;
 using MailBackup.Model;
 using MailBackup.Presenter;
+using MailBackup.View;
 using TORTEZA.SysMessagingItems;
 using Xunit;
 
@@ -64,6 +66,20 @@ namespace MailBackup.Tests
             string lUserDir = Run(TestPaths.NewDir(), false, new[] { new DateTime(2024, 1, 31), new DateTime(2024, 2, 2) }, false);
             Assert.Single(Directory.GetFiles(lUserDir, "*.eml", SearchOption.AllDirectories));
             Assert.Single(Directory.GetFiles(Path.Combine(lUserDir, ImapMailbox.USER, "Work"), "*.eml"));
+        }
+
+        [Fact]
+        public void TheFromDayChosenInTheOptionsViewIsIncluded()
+        {
+            SysFrmBackupOption lView = ActivationTests.NewOptionsView(true);
+            ViewDTO.SysFrmBackupOptionDTO lOptions = HistoryTests.Field<ViewDTO>(lView, "m_ObjViewDTO").m_ObjSysFrmBackupOptionDTO;
+            lOptions.m_bIsApplyFilter = lOptions.m_bIsTimeIntervals = true;
+            // A day picked in the calendar keeps the picker's time of day.
+            DateTimePicker lFrom = HistoryTests.Field<DateTimePicker>(lView, "dateTimeFrom");
+            lFrom.Value = new DateTime(2024, 2, 1) + lFrom.Value.TimeOfDay;
+            ActivationTests.ClickClosingMessages(lView, "btnStart_Click");
+            string lUserDir = Run(TestPaths.NewDir(), false, new[] { lOptions.m_DtFromDate, lOptions.m_DtToDate }, false);
+            Assert.Equal("Work message", MimeKit.MimeMessage.Load(Directory.GetFiles(lUserDir, "*.eml", SearchOption.AllDirectories).Single()).Subject);
         }
 
         [Fact]

@@ -42,22 +42,32 @@ namespace MailBackup.Tests
             lMain.Dispose();
         }
 
-        [Fact]
-        public void ResumeWritesTheRemainingMailsOfTheChosenFolderOnly()
+        /// <summary>
+        /// Without an activation (demo) the resumed run stops at the cap of 100 mails and completes.
+        /// </summary>
+        [Theory]
+        [InlineData(false, 106)]
+        [InlineData(true, 100)]
+        public void ResumeWritesTheRemainingMailsOfTheChosenFolderOnly(bool p_bIsDemo, int p_iMails)
         {
             string lDest = TestPaths.NewDir();
             int lWritten = PauseAndClose(lDest, true);
-            Assert.InRange(lWritten, 10, 105);
+            Assert.InRange(lWritten, 10, 99);
 
             FrmMain lMain = Start(out Manager lManager, out ViewDTO lDTO);
+            // A new process: no activation read yet, the reader's demo count at 0.
+            Constants.IsDemoVersion = p_bIsDemo;
+            TORTEZA.WebMailReader.CloudMailReader.m_DemoMailCount = 0;
             ImapMailbox.SignIn(lManager, lDTO, ImapMailbox.PASSWORD);
             Assert.True(Login(lMain).CheckRecentHistory(ImapMailbox.USER, lDTO));
             Resume(lMain, lManager, Field<ListView>(Single<SysFrmBackupHistory>(lMain), "lvHistory").Items[0]);
             string[] lSubjects = Subjects(lDest);
-            Assert.Equal(106, lSubjects.Length);
-            Assert.Equal(106, lSubjects.Distinct().Count());
+            Assert.Equal(p_iMails, lSubjects.Length);
+            Assert.Equal(p_iMails, lSubjects.Distinct().Count());
             Assert.DoesNotContain("Work message", lSubjects);
-            Assert.Equal(106, SqlLiteDataBase.GetInstance().GetRecentHistory("select * from History").Single().EmailCount);
+            History lRow = SqlLiteDataBase.GetInstance().GetRecentHistory("select * from History").Single();
+            Assert.Equal(p_iMails, lRow.EmailCount);
+            Assert.Equal(100, lRow.Percentage);
             lMain.Dispose();
         }
 

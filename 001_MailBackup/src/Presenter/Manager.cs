@@ -156,9 +156,17 @@ namespace MailBackup.Presenter
             {
                 if (f_ObjQue != null)
                 {
+                    int icount = 0;
                     while (f_ObjQue.Count != 0)
                     {
-
+                        // In demo mode the wait is bounded, as in ScanFolderList: the writer stops
+                        // taking items at the cap.
+                        if (Constants.IsDemoVersion)
+                        {
+                            if (icount == f_ObjQue.Count)
+                                break;
+                            icount++;
+                        }
                         Thread.Sleep(100);
                     }
                 }

@@ -166,9 +166,9 @@ namespace MailBackup.View
             pnlTimeIntervals = new Panel { Dock = DockStyle.Fill };
             pnlTimeIntervals.Controls.Add(btnTimeInterval);
             lblFrom = new Label { Location = new Point(4, 10), AutoSize = true, Text = "From", Enabled = false };
-            dateTimeFrom = new DateTimePicker { Location = new Point(60, 6), Width = 150, Format = DateTimePickerFormat.Short, Enabled = false };
+            dateTimeFrom = new DateTimePicker { Location = new Point(60, 6), Width = 150, Value = DateTime.Today, Format = DateTimePickerFormat.Short, Enabled = false };
             lblTo = new Label { Location = new Point(230, 10), AutoSize = true, Text = "To", Enabled = false };
-            dateTimeTo = new DateTimePicker { Location = new Point(270, 6), Width = 150, Format = DateTimePickerFormat.Short, Enabled = false };
+            dateTimeTo = new DateTimePicker { Location = new Point(270, 6), Width = 150, Value = DateTime.Today, Format = DateTimePickerFormat.Short, Enabled = false };
             pnlDateControls = new Panel { Dock = DockStyle.Fill };
             pnlDateControls.Controls.AddRange(new Control[] { lblFrom, dateTimeFrom, lblTo, dateTimeTo });
             tlpDateFilter = NewTable(2, 42);
