@@ -156,17 +156,12 @@ namespace MailBackup.Presenter
             {
                 if (f_ObjQue != null)
                 {
-                    int icount = 0;
                     while (f_ObjQue.Count != 0)
                     {
-                        // In demo mode the wait is bounded, as in ScanFolderList: the writer stops
-                        // taking items at the cap.
-                        if (Constants.IsDemoVersion)
-                        {
-                            if (icount == f_ObjQue.Count)
-                                break;
-                            icount++;
-                        }
+                        // In demo mode the wait ends, as in ScanFolderList, once the writer has
+                        // stopped taking items at the cap.
+                        if (Constants.IsDemoVersion && Constants.m_MailCount >= 100)
+                            break;
                         Thread.Sleep(100);
                     }
                 }
@@ -936,25 +931,19 @@ namespace MailBackup.Presenter
                 {
                     if (f_ObjQue != null)
                     {
-                        int icount = 0;
                         while (f_ObjQue.Count != 0)
                         {
-                            // In demo mode the wait ends after a bounded number of passes rather
-                            // than only when the queue is empty.
+                            // In demo mode the wait ends once the writer has stopped taking items
+                            // at the cap (DeQueItems); the mails still in the queue stay unwritten.
                             if (Constants.IsDemoVersion)
                             {
-                                if (icount == f_ObjQue.Count)
+                                if (Constants.m_MailCount >= 100)
                                 {
                                     break;
-                                }
-                                else
-                                {
-                                    icount++;
                                 }
                             }
                             Thread.Sleep(100);
                         }
-                        icount = 0;
                     }
 
                     // A pause while the last mails are written holds the completion until the resume.
