@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -105,7 +106,8 @@ namespace MailBackup.Tests
                 Field<ReadingManager>(lManager, "m_ObjReaderMang").OnItemFound += m => { if (Interlocked.Increment(ref lCount) == 10) lHold(); };
             else
                 lManager.OnCurrentFolder += f => { if (++lCount == 2) lHold(); };
-            new SysFrmBackupOptionPresenter(null, lMain.m_ObjNavigator, lDTO, lManager).LoadBackupProgressView();
+            SysFrmBackupOptionPresenter lPresenter = new SysFrmBackupOptionPresenter(null, lMain.m_ObjNavigator, lDTO, lManager);
+            lPresenter.LoadBackupProgressView();
             Assert.True(lHeld.WaitOne(60000));
             Field<Button>(Single<SysFrmBackupProgress>(lMain), "btnPause").PerformClick();
             Thread.Sleep(500);
@@ -114,8 +116,16 @@ namespace MailBackup.Tests
             do { lWritten = Mails(Path.Combine(p_strDest, ImapMailbox.USER)).Length; Thread.Sleep(2000); }
             while (lWritten != Mails(Path.Combine(p_strDest, ImapMailbox.USER)).Length);
             lMain.Close();
-            // The paused run's worker sees the program end and returns.
-            Thread.Sleep(500);
+            // The paused run's worker and writer see the program end and return before the next
+            // start clears the flags they wait on (a new process would not have them).
+            BackgroundWorker lWorker = Field<AbortableBackgroundWorker>(lPresenter, "m_objBackWorker");
+            Thread lWriter = Field<Thread>(lManager, "m_objDeqThread");
+            for (int i = 0; i < 1200 && (lWorker.IsBusy || (lWriter != null && lWriter.IsAlive)); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            Assert.False(lWorker.IsBusy);
             return lWritten;
         }
 
