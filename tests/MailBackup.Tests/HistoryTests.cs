@@ -135,7 +135,8 @@ namespace MailBackup.Tests
         private static void Resume(FrmMain p_Main, Manager p_ObjManager, ListViewItem p_Row)
         {
             ManualResetEvent lCompleted = new ManualResetEvent(false);
-            p_ObjManager.OnDownloadCompleted += () => lCompleted.Set();
+            // Subscribed once the progress view is shown, so it runs after the view has stored the run.
+            Field<Panel>(p_Main, "pnlView").ControlAdded += (s, e) => { if (e.Control is SysFrmBackupProgress) p_ObjManager.OnDownloadCompleted += () => lCompleted.Set(); };
             p_Row.Selected = true;
             Field<Button>(Single<SysFrmBackupHistory>(p_Main), "btnResume").PerformClick();
             Assert.True(lCompleted.WaitOne(120000));

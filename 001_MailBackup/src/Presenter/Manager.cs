@@ -160,7 +160,7 @@ namespace MailBackup.Presenter
                     {
                         // In demo mode the wait ends, as in ScanFolderList, once the writer has
                         // stopped taking items at the cap.
-                        if (Constants.IsDemoVersion && Constants.m_MailCount >= 100)
+                        if (IsWriterStoppedAtDemoCap())
                             break;
                         Thread.Sleep(100);
                     }
@@ -406,6 +406,10 @@ namespace MailBackup.Presenter
                 lock (m_HTUserIdNQue)
                 {
                     f_objQue.Enqueue(p_ItemObj);
+                    // A mail the reader still delivers as a pause stops the writer (DeQueItems) is
+                    // written too: the reader already counts it as delivered for the resume.
+                    if (Constants.IsPause && m_objDeqThread == null)
+                        StartWriterThread();
                 }
             }
             catch (Exception ex)
@@ -935,12 +939,9 @@ namespace MailBackup.Presenter
                         {
                             // In demo mode the wait ends once the writer has stopped taking items
                             // at the cap (DeQueItems); the mails still in the queue stay unwritten.
-                            if (Constants.IsDemoVersion)
+                            if (IsWriterStoppedAtDemoCap())
                             {
-                                if (Constants.m_MailCount >= 100)
-                                {
-                                    break;
-                                }
+                                break;
                             }
                             Thread.Sleep(100);
                         }
@@ -957,6 +958,17 @@ namespace MailBackup.Presenter
             {
                 MessageConst.m_ExceptionLogger.LogError("Manager->", "ScanFolderList :: ", ex.Message);
             }
+        }
+
+        /// <summary>
+        /// In demo mode: the writer has reached the cap and its thread has ended, so its last mail
+        /// is written and reported (the count rises before the mail is reported).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool IsWriterStoppedAtDemoCap()
+        {
+            Thread lWriter = m_objDeqThread;
+            return Constants.IsDemoVersion && Constants.m_MailCount >= 100 && (lWriter == null || !lWriter.IsAlive);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
