@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -118,7 +117,7 @@ namespace MailBackup.Tests
             lMain.Close();
             // The paused run's worker and writer see the program end and return before the next
             // start clears the flags they wait on (a new process would not have them).
-            BackgroundWorker lWorker = Field<AbortableBackgroundWorker>(lPresenter, "m_objBackWorker");
+            AbortableBackgroundWorker lWorker = Field<AbortableBackgroundWorker>(lPresenter, "m_objBackWorker");
             Thread lWriter = Field<Thread>(lManager, "m_objDeqThread");
             for (int i = 0; i < 1200 && (lWorker.IsBusy || (lWriter != null && lWriter.IsAlive)); i++)
             {
