@@ -29,5 +29,30 @@ namespace MailBackup.Tests
             Assert.Equal("Quarterly report", back.Subject);
             Assert.Contains("The numbers.", back.HtmlBody);
         }
+
+        [Fact]
+        public void EmlExportOfAShortSubjectInADeeplyNestedFolderIsWritten()
+        {
+            string dir = TestPaths.NewDir();
+            string source = Path.Combine(dir, "source.eml");
+            File.WriteAllText(source, "From: a@example.com\r\nSubject: Hi\r\n\r\nHello.\r\n");
+            string dest = Path.Combine(dir, "out");
+            string folder = "\\Inbox\\" + new string('a', 200 - dest.Length) + "\\" + new string('b', 30);
+            Mail mail = new Mail { m_strEMLFilePath = source, m_strFolderPath = folder, Subject = "Hi", Body = "Hello.", SenderEmailAddress = "a@example.com", SentOn = new DateTime(2024, 1, 1) };
+
+            Common.Common.Naming_Convention = 1;
+            try
+            {
+                WritingManager writer = new WritingManager();
+                writer.CreateBackupFile(ExportType.EML, dest);
+                writer.AddItem(mail, dest);
+            }
+            finally
+            {
+                Common.Common.Naming_Convention = 0;
+            }
+
+            Assert.Single(Directory.GetFiles(dest, "*.eml", SearchOption.AllDirectories));
+        }
     }
 }

@@ -39,7 +39,7 @@ namespace MailBackup.Model
         public static GraphServiceClient m_graphClient { get; set; }
         public static string RefershTokenForUser =null;
         public static string TokenForUser = null;
-        public static string m_TokenPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)+"/PrinoVex";
+        public static string m_TokenPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)+"/PrinoVex";
         public static string m_userName = "";
         public static string m_TokenFilePath = "";
         public static DateTimeOffset Expiration;
@@ -104,16 +104,17 @@ namespace MailBackup.Model
                 string postData = "client_id=" + HttpUtility.UrlEncode(client_id) + "&";
                 postData += "redirect_uri=" + HttpUtility.UrlEncode("https://login.microsoftonline.com/common/oauth2/nativeclient") + "&";
                 postData += "refresh_token=" + HttpUtility.UrlEncode(RefershTokenForUser) + "&";
-                postData += "openid%20offline_access%20https%3A%2F%2Fgraph.microsoft.com%2Ffiles.readwrite.all&";
+                postData += "scope=openid%20offline_access%20https%3A%2F%2Fgraph.microsoft.com%2Ffiles.readwrite.all&";
                 postData += "grant_type=" + HttpUtility.UrlEncode("refresh_token");
                 UTF8Encoding encoding = new UTF8Encoding();
                 byte[] byteArray = encoding.GetBytes(postData);
                 request.ContentLength = byteArray.Length;
 
                 //post data via request stream
-                Stream post = request.GetRequestStream();
-                post.Write(byteArray, 0, byteArray.Length);
-                post.Close();
+                using (Stream post = request.GetRequestStream())
+                {
+                    post.Write(byteArray, 0, byteArray.Length);
+                }
 
                 //get response and deserialize json
                 string jsonresult;
@@ -157,7 +158,7 @@ namespace MailBackup.Model
                         authUrl += "&redirect_uri=";
                         authUrl += HttpUtility.UrlEncode(redirectURL);
                         authUrl += "&login_hint=";
-                        authUrl += p_strUserName;
+                        authUrl += HttpUtility.UrlEncode(p_strUserName);
 
                         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(authUrl);
                         request.Timeout = 1000000;

@@ -760,7 +760,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".msg";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = fileName + "_" + mailItem.SentOn.Day.ToString() + "_" + mailItem.SentOn.Month.ToString() + "_" + mailItem.SentOn.Year.ToString();
                             }
@@ -772,7 +772,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".msg";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SenderEmailAddress + "_" + fileName + "_" + mailItem.SentOn.Year.ToString() + "_" + mailItem.SentOn.Month.ToString() + "_" + mailItem.SentOn.Day.ToString();
                             }
@@ -784,7 +784,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".msg";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Day.ToString() + "_" + mailItem.SentOn.Month.ToString() + "_" + mailItem.SentOn.Year.ToString() + mailItem.SenderEmailAddress + "_" + fileName;
                             }
@@ -796,7 +796,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".msg";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Year.ToString() + "_" + mailItem.SentOn.Month.ToString() + "_" + mailItem.SentOn.Day.ToString() + mailItem.SenderEmailAddress + "_" + fileName;
                             }
@@ -808,7 +808,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".msg";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Month.ToString() + "_" + mailItem.SentOn.Day.ToString() + "_" + mailItem.SentOn.Year.ToString() + "_" + fileName + "_" + mailItem.SenderEmailAddress;
                             }
@@ -820,7 +820,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".msg";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Year.ToString() + "_" + mailItem.SentOn.Month.ToString() + "_" + mailItem.SentOn.Day.ToString() + "_" + fileName;
                             }
@@ -832,7 +832,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".msg";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = fileName + "_" + mailItem.SentOn.Day.ToString() + "_" + mailItem.SentOn.Month.ToString() + "_" + mailItem.SentOn.Year.ToString() + "_" + mailItem.SentOn.Hour.ToString() + "_" + mailItem.SentOn.Minute.ToString() + "_" + mailItem.SentOn.Second.ToString();
                             }
@@ -844,7 +844,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".msg";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SenderEmailAddress + "_" + fileName + "_" + mailItem.SentOn.Year.ToString() + "_" + mailItem.SentOn.Month.ToString() + "_" + mailItem.SentOn.Day.ToString() + "_" + mailItem.SentOn.Hour.ToString() + "_" + mailItem.SentOn.Minute.ToString() + "_" + mailItem.SentOn.Second.ToString();
                             }
@@ -856,7 +856,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".msg";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Day.ToString() + "_" + mailItem.SentOn.Month.ToString() + "_" + mailItem.SentOn.Year.ToString() + "_" + mailItem.SentOn.Hour.ToString() + "_" + mailItem.SentOn.Minute.ToString() + "_" + mailItem.SentOn.Second.ToString() + "_" + mailItem.SenderEmailAddress + "_" + fileName;
                             }
@@ -868,7 +868,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".msg";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Year.ToString() + "_" + mailItem.SentOn.Month.ToString() + "_" + mailItem.SentOn.Day.ToString() + "_" + mailItem.SentOn.Hour.ToString() + "_" + mailItem.SentOn.Minute.ToString() + "_" + mailItem.SentOn.Second.ToString() + "_" + mailItem.SenderEmailAddress + "_" + fileName;
                             }
@@ -880,7 +880,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".msg";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Month.ToString() + "_" + mailItem.SentOn.Day.ToString() + "_" + mailItem.SentOn.Year.ToString() + "_" + mailItem.SentOn.Hour.ToString() + "_" + mailItem.SentOn.Minute.ToString() + "_" + mailItem.SentOn.Second.ToString() + "_" + fileName + "_" + mailItem.SenderEmailAddress;
                             }
@@ -892,7 +892,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".msg";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Year.ToString() + "_" + mailItem.SentOn.Month.ToString() + "_" + mailItem.SentOn.Day.ToString() + "_" + mailItem.SentOn.Hour.ToString() + "_" + mailItem.SentOn.Minute.ToString() + "_" + mailItem.SentOn.Second.ToString() + "_" + fileName;
                             }
@@ -991,7 +991,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName2.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".pdf";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = fileName + "_" + mailItem.SentOn.Day + "_" + mailItem.SentOn.Month + "_" + mailItem.SentOn.Year;
                             }
@@ -1003,7 +1003,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName2.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".pdf";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SenderEmailAddress + "_" + fileName + "_" + mailItem.SentOn.Year + "_" + mailItem.SentOn.Month + "_" + mailItem.SentOn.Day;
                             }
@@ -1015,7 +1015,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName2.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".pdf";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Day + "_" + mailItem.SentOn.Month + "_" + mailItem.SentOn.Year + mailItem.SenderEmailAddress + "_" + fileName;
                             }
@@ -1027,7 +1027,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName2.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".pdf";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Year + "_" + mailItem.SentOn.Month + "_" + mailItem.SentOn.Day + mailItem.SenderEmailAddress + "_" + fileName;
                             }
@@ -1039,7 +1039,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName2.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".pdf";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Month + "_" + mailItem.SentOn.Day + "_" + mailItem.SentOn.Year + "_" + fileName + "_" + mailItem.SenderEmailAddress;
                             }
@@ -1051,7 +1051,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName2.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".pdf";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Year + "_" + mailItem.SentOn.Month + "_" + mailItem.SentOn.Day + "_" + fileName;
                             }
@@ -1063,7 +1063,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName2.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".pdf";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = fileName + "_" + mailItem.SentOn.Day + "_" + mailItem.SentOn.Month + "_" + mailItem.SentOn.Year + "_" + mailItem.SentOn.Hour + "_" + mailItem.SentOn.Minute + "_" + mailItem.SentOn.Second;
                             }
@@ -1075,7 +1075,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName2.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".pdf";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SenderEmailAddress + "_" + fileName + "_" + mailItem.SentOn.Year + "_" + mailItem.SentOn.Month + "_" + mailItem.SentOn.Day + "_" + mailItem.SentOn.Hour + "_" + mailItem.SentOn.Minute + "_" + mailItem.SentOn.Second;
                             }
@@ -1087,7 +1087,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName2.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".pdf";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Day + "_" + mailItem.SentOn.Month + "_" + mailItem.SentOn.Year + "_" + mailItem.SentOn.Hour + "_" + mailItem.SentOn.Minute + "_" + mailItem.SentOn.Second + "_" + mailItem.SenderEmailAddress + "_" + fileName;
                             }
@@ -1099,7 +1099,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName2.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".pdf";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Year + "_" + mailItem.SentOn.Month + "_" + mailItem.SentOn.Day + "_" + mailItem.SentOn.Hour + "_" + mailItem.SentOn.Minute + "_" + mailItem.SentOn.Second + "_" + mailItem.SenderEmailAddress + "_" + fileName;
                             }
@@ -1111,7 +1111,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName2.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".pdf";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Month + "_" + mailItem.SentOn.Day + "_" + mailItem.SentOn.Year + "_" + mailItem.SentOn.Hour + "_" + mailItem.SentOn.Minute + "_" + mailItem.SentOn.Second + "_" + fileName + "_" + mailItem.SenderEmailAddress;
                             }
@@ -1123,7 +1123,7 @@ namespace MailBackup.Model
                             string strDestinationFolderPath = p_strDestPathWithUser + "\\" + strFolderName2.TrimStart(new char[] { '\\' }) + "\\" + objCreateParams.DestinationFileNameWithoutExtension + ".pdf";
                             if (strDestinationFolderPath.Length >= 245)
                             {
-                                String fileName = mailItem.Subject.Substring(0, 8);
+                                String fileName = mailItem.Subject.Substring(0, Math.Min(8, mailItem.Subject.Length));
                                 fileName += "...";
                                 objCreateParams.DestinationFileNameWithoutExtension = mailItem.SentOn.Year + "_" + mailItem.SentOn.Month + "_" + mailItem.SentOn.Day + "_" + mailItem.SentOn.Hour + "_" + mailItem.SentOn.Minute + "_" + mailItem.SentOn.Second + "_" + fileName;
                             }
@@ -1283,7 +1283,7 @@ namespace MailBackup.Model
                                 emailFileName = mailItem.Subject;
                             }
 
-                            string MailsubjectFixForSignedEmail = emailFileName.Replace(":", "_").Replace('\\', '_');
+                            string MailsubjectFixForSignedEmail = RemoveInvalidChar(emailFileName.Replace(":", "_").Replace('\\', '_')).TrimEnd('.');
 
                             string AttachmentStorageLocation = storageLocation + "\\" + MailsubjectFixForSignedEmail;
                             string attachmentPath = "";
@@ -1446,7 +1446,7 @@ namespace MailBackup.Model
                     string strSubjectValidation = refpath + "\\" + path + ".eml";
                     if (strSubjectValidation.Length > 248)
                     {
-                        String subStr = p_ObjMail.Subject.Substring(0, 8);
+                        String subStr = p_ObjMail.Subject.Substring(0, Math.Min(8, p_ObjMail.Subject.Length));
                         subStr += "...";
                         path = subStr + "_" + p_ObjMail.SentOn.Day.ToString() + "_" + p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Year.ToString();
                     }
@@ -1458,7 +1458,7 @@ namespace MailBackup.Model
                     string strSubjectValidation = refpath + "\\" + path + ".eml";
                     if (strSubjectValidation.Length > 248)
                     {
-                        String subStr = p_ObjMail.Subject.Substring(0, 8);
+                        String subStr = p_ObjMail.Subject.Substring(0, Math.Min(8, p_ObjMail.Subject.Length));
                         subStr += "...";
                         path = p_ObjMail.SenderEmailAddress + "_" + subStr + "_" + p_ObjMail.SentOn.Year.ToString() + "_" + p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Day.ToString();
                     }
@@ -1470,7 +1470,7 @@ namespace MailBackup.Model
                     string strSubjectValidation = refpath + "\\" + path + ".eml";
                     if (strSubjectValidation.Length > 248)
                     {
-                        String subStr = p_ObjMail.Subject.Substring(0, 8);
+                        String subStr = p_ObjMail.Subject.Substring(0, Math.Min(8, p_ObjMail.Subject.Length));
                         subStr += "...";
                         path = p_ObjMail.SentOn.Day.ToString() + "_" + p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Year.ToString() + p_ObjMail.SenderEmailAddress + "_" + subStr;
                     }
@@ -1482,7 +1482,7 @@ namespace MailBackup.Model
                     string strSubjectValidation = refpath + "\\" + path + ".eml";
                     if (strSubjectValidation.Length > 248)
                     {
-                        String subStr = p_ObjMail.Subject.Substring(0, 8);
+                        String subStr = p_ObjMail.Subject.Substring(0, Math.Min(8, p_ObjMail.Subject.Length));
                         subStr += "...";
                         path = p_ObjMail.SentOn.Year.ToString() + "_" + p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Day.ToString() + p_ObjMail.SenderEmailAddress + "_" + subStr;
                     }
@@ -1494,7 +1494,7 @@ namespace MailBackup.Model
                     string strSubjectValidation = refpath + "\\" + path + ".eml";
                     if (strSubjectValidation.Length > 248)
                     {
-                        String subStr = p_ObjMail.Subject.Substring(0, 8);
+                        String subStr = p_ObjMail.Subject.Substring(0, Math.Min(8, p_ObjMail.Subject.Length));
                         subStr += "...";
                         path = p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Day.ToString() + "_" + p_ObjMail.SentOn.Year.ToString() + "_" + subStr + "_" + p_ObjMail.SenderEmailAddress;
                     }
@@ -1506,7 +1506,7 @@ namespace MailBackup.Model
                     string strSubjectValidation = refpath + "\\" + path + ".eml";
                     if (strSubjectValidation.Length > 248)
                     {
-                        String subStr = p_ObjMail.Subject.Substring(0, 8);
+                        String subStr = p_ObjMail.Subject.Substring(0, Math.Min(8, p_ObjMail.Subject.Length));
                         subStr += "...";
                         path = p_ObjMail.SentOn.Year.ToString() + "_" + p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Day.ToString() + "_" + subStr;
                     }
@@ -1518,7 +1518,7 @@ namespace MailBackup.Model
                     string strSubjectValidation = refpath + "\\" + path + ".eml";
                     if (strSubjectValidation.Length > 248)
                     {
-                        String subStr = p_ObjMail.Subject.Substring(0, 8);
+                        String subStr = p_ObjMail.Subject.Substring(0, Math.Min(8, p_ObjMail.Subject.Length));
                         subStr += "...";
                         path = subStr + "_" + p_ObjMail.SentOn.Day.ToString() + "_" + p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Year.ToString() + "_" + p_ObjMail.SentOn.Hour.ToString() + "_" + p_ObjMail.SentOn.Minute.ToString() + "_" + p_ObjMail.SentOn.Second.ToString();
                     }
@@ -1530,7 +1530,7 @@ namespace MailBackup.Model
                     string strSubjectValidation = refpath + "\\" + path + ".eml";
                     if (strSubjectValidation.Length > 248)
                     {
-                        String subStr = p_ObjMail.Subject.Substring(0, 8);
+                        String subStr = p_ObjMail.Subject.Substring(0, Math.Min(8, p_ObjMail.Subject.Length));
                         subStr += "...";
                         path = p_ObjMail.SenderEmailAddress + "_" + subStr + "_" + p_ObjMail.SentOn.Year.ToString() + "_" + p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Day.ToString() + "_" + p_ObjMail.SentOn.Hour.ToString() + "_" + p_ObjMail.SentOn.Minute.ToString() + "_" + p_ObjMail.SentOn.Second.ToString();
                     }
@@ -1542,7 +1542,7 @@ namespace MailBackup.Model
                     string strSubjectValidation = refpath + "\\" + path + ".eml";
                     if (strSubjectValidation.Length > 248)
                     {
-                        String subStr = p_ObjMail.Subject.Substring(0, 8);
+                        String subStr = p_ObjMail.Subject.Substring(0, Math.Min(8, p_ObjMail.Subject.Length));
                         subStr += "...";
                         path = p_ObjMail.SentOn.Day.ToString() + "_" + p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Year.ToString() + "_" + p_ObjMail.SentOn.Hour.ToString() + "_" + p_ObjMail.SentOn.Minute.ToString() + "_" + p_ObjMail.SentOn.Second.ToString() + "_" + p_ObjMail.SenderEmailAddress + "_" + subStr;
                     }
@@ -1554,7 +1554,7 @@ namespace MailBackup.Model
                     string strSubjectValidation = refpath + "\\" + path + ".eml";
                     if (strSubjectValidation.Length > 248)
                     {
-                        String subStr = p_ObjMail.Subject.Substring(0, 8);
+                        String subStr = p_ObjMail.Subject.Substring(0, Math.Min(8, p_ObjMail.Subject.Length));
                         subStr += "...";
                         path = p_ObjMail.SentOn.Year.ToString() + "_" + p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Day.ToString() + "_" + p_ObjMail.SentOn.Hour.ToString() + "_" + p_ObjMail.SentOn.Minute.ToString() + "_" + p_ObjMail.SentOn.Second.ToString() + "_" + p_ObjMail.SenderEmailAddress + "_" + subStr;
                     }
@@ -1566,7 +1566,7 @@ namespace MailBackup.Model
                     string strSubjectValidation = refpath + "\\" + path + ".eml";
                     if (strSubjectValidation.Length > 248)
                     {
-                        String subStr = p_ObjMail.Subject.Substring(0, 8);
+                        String subStr = p_ObjMail.Subject.Substring(0, Math.Min(8, p_ObjMail.Subject.Length));
                         subStr += "...";
                         path = p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Day.ToString() + "_" + p_ObjMail.SentOn.Year.ToString() + "_" + p_ObjMail.SentOn.Hour.ToString() + "_" + p_ObjMail.SentOn.Minute.ToString() + "_" + p_ObjMail.SentOn.Second.ToString() + "_" + subStr + "_" + p_ObjMail.SenderEmailAddress;
                     }
@@ -1578,7 +1578,7 @@ namespace MailBackup.Model
                     string strSubjectValidation = refpath + "\\" + path + ".eml";
                     if (strSubjectValidation.Length > 248)
                     {
-                        String subStr = p_ObjMail.Subject.Substring(0, 8);
+                        String subStr = p_ObjMail.Subject.Substring(0, Math.Min(8, p_ObjMail.Subject.Length));
                         subStr += "...";
                         path = p_ObjMail.SentOn.Year.ToString() + "_" + p_ObjMail.SentOn.Month.ToString() + "_" + p_ObjMail.SentOn.Day.ToString() + "_" + p_ObjMail.SentOn.Hour.ToString() + "_" + p_ObjMail.SentOn.Minute.ToString() + "_" + p_ObjMail.SentOn.Second.ToString() + "_" + subStr;
                     }

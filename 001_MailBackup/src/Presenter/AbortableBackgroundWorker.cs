@@ -36,6 +36,11 @@ namespace MailBackup.Presenter
                 // catch and the pool thread would be lost.
                 Thread.ResetAbort();
             }
+            finally
+            {
+                // The pool thread goes back to the pool, so Abort must no longer reach it.
+                workerThread = null;
+            }
         }
 
         /// <summary>
@@ -44,8 +49,8 @@ namespace MailBackup.Presenter
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Abort()
         {
-            // The field stays null before the first OnDoWork call and after an abort, so repeated
-            // calls do nothing.
+            // The field stays null before the first OnDoWork call, after the work ends and after an
+            // abort, so those calls do nothing.
             if (workerThread != null)
             {
                 workerThread.Abort();

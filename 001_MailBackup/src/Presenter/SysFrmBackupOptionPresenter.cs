@@ -302,16 +302,16 @@ namespace MailBackup.Presenter
                     }
                 }
 
-                
+                // Reaching this line means no rule failed.
+                return true;
             }
             catch (Exception ex)
             {
                 MessageConst.m_ExceptionLogger.LogError("SysFrmBackupOptionPresenter", "ValidateAllFields", ex.Message);
                 MessageConst.m_ExceptionLogger.LogError("SysFrmBackupOptionPresenter", "ValidateAllFields", ex.StackTrace);
             }
-            // Reaching this line means no rule failed, and so does an exception caught above. An
-            // exception is only logged, and the options are still reported as valid.
-            return true;
+            // An exception is logged, and the options are reported as not valid.
+            return false;
         }
 
         /// <summary>

@@ -85,6 +85,7 @@ namespace MailBackup.View
                 this.lblNoteCalendarSelect.Visible = false;
                 this.lbl_NamingConvention.Enabled = true;
                 this.cmb_NamingConvention.Enabled = true;
+                cmb_NamingConvention_SelectedIndexChanged(this, System.EventArgs.Empty);
                 this.btnCalendar.Visible = true;
                 this.btnMails.Visible = true;
                 this.btnTask.Visible = true;
@@ -149,6 +150,7 @@ namespace MailBackup.View
                 this.btnTask.Visible = false;
                 this.lbl_NamingConvention.Enabled = true;
                 this.cmb_NamingConvention.Enabled = true;
+                cmb_NamingConvention_SelectedIndexChanged(this, System.EventArgs.Empty);
                 this.btnCalendar.Visible = true;
                 this.btnMails.Visible = true;
                 this.btnDocument.Visible = true;
@@ -184,6 +186,7 @@ namespace MailBackup.View
                 this.lblNoteCalendarSelect.Visible = false;
                 this.lbl_NamingConvention.Enabled = true;
                 this.cmb_NamingConvention.Enabled = true;
+                cmb_NamingConvention_SelectedIndexChanged(this, System.EventArgs.Empty);
                 this.btnCalendar.Visible = true;
                 this.btnMails.Visible = true;
                 this.btnTask.Visible = true;

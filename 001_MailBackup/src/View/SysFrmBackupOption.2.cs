@@ -114,31 +114,31 @@ namespace MailBackup.View
             CheckBoxX radiobtn = sender as CheckBoxX;
             // DrawRectangle with a one-pixel pen covers width + 1 pixels, hence the -1. On a
             // 100-pixel wide control, the right edge is drawn at x = 99, inside the control.
-            e.Graphics.DrawRectangle(new Pen(Brushes.White), 0, 0, radiobtn.Width - 1, radiobtn.Height - 1);
+            e.Graphics.DrawRectangle(Pens.White, 0, 0, radiobtn.Width - 1, radiobtn.Height - 1);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void rbtnMbox_Paint(object sender, PaintEventArgs e)
         {
             CheckBoxX radiobtn = sender as CheckBoxX;
-            e.Graphics.DrawRectangle(new Pen(Brushes.White), 0, 0, radiobtn.Width - 1, radiobtn.Height - 1);
+            e.Graphics.DrawRectangle(Pens.White, 0, 0, radiobtn.Width - 1, radiobtn.Height - 1);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void rbtnPst_Paint(object sender, PaintEventArgs e)
         {
             CheckBoxX radiobtn = sender as CheckBoxX;
-            e.Graphics.DrawRectangle(new Pen(Brushes.White), 0, 0, radiobtn.Width - 1, radiobtn.Height - 1);
+            e.Graphics.DrawRectangle(Pens.White, 0, 0, radiobtn.Width - 1, radiobtn.Height - 1);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void rbtnICS_Paint(object sender, PaintEventArgs e)
         {
             CheckBoxX radiobtn = sender as CheckBoxX;
-            e.Graphics.DrawRectangle(new Pen(Brushes.White), 0, 0, radiobtn.Width - 1, radiobtn.Height - 1);
+            e.Graphics.DrawRectangle(Pens.White, 0, 0, radiobtn.Width - 1, radiobtn.Height - 1);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void rbtnMsg_Paint(object sender, PaintEventArgs e)
         {
             CheckBoxX radiobtn = sender as CheckBoxX;
-            e.Graphics.DrawRectangle(new Pen(Brushes.White), 0, 0, radiobtn.Width - 1, radiobtn.Height - 1);
+            e.Graphics.DrawRectangle(Pens.White, 0, 0, radiobtn.Width - 1, radiobtn.Height - 1);
         }
         #endregion
 
@@ -293,6 +293,7 @@ namespace MailBackup.View
             e.Graphics.DrawLine(borderPen, x1, y1, x1, y2);
             e.Graphics.DrawLine(borderPen, x2, y1, x2, y2);
             e.Graphics.DrawLine(borderPen, x1, y2, x2, y2);
+            borderPen.Dispose();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -308,6 +309,7 @@ namespace MailBackup.View
             e.Graphics.DrawLine(borderPen, x1, y1, x1, y2);
             e.Graphics.DrawLine(borderPen, x2, y1, x2, y2);
             e.Graphics.DrawLine(borderPen, x1, y2, x2, y2);
+            borderPen.Dispose();
         }
 
 
@@ -464,9 +466,10 @@ namespace MailBackup.View
         {
             // This draws straight onto the control surface, so the border is not kept. The next
             // repaint of the picker draws over it.
-            Graphics myGraph = dateTimeFrom.CreateGraphics();
             Color ThemeColor = Constants.ThemeColor;
-            myGraph.DrawRectangle(new Pen(ThemeColor), 0, 0, dateTimeFrom.Width - 1, dateTimeFrom.Height - 1);
+            using (Graphics myGraph = dateTimeFrom.CreateGraphics())
+            using (Pen lPen = new Pen(ThemeColor))
+                myGraph.DrawRectangle(lPen, 0, 0, dateTimeFrom.Width - 1, dateTimeFrom.Height - 1);
             // Pumps pending window messages so the border appears while the mouse is still
             // hovering.
             Application.DoEvents();
@@ -474,9 +477,10 @@ namespace MailBackup.View
          [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void dateTimeTo_MouseHover(object sender, EventArgs e)
         {
-            Graphics myGraph = dateTimeTo.CreateGraphics();
             Color ThemeColor = Constants.ThemeColor;
-            myGraph.DrawRectangle(new Pen(ThemeColor), 0, 0, dateTimeTo.Width - 1, dateTimeTo.Height - 1);
+            using (Graphics myGraph = dateTimeTo.CreateGraphics())
+            using (Pen lPen = new Pen(ThemeColor))
+                myGraph.DrawRectangle(lPen, 0, 0, dateTimeTo.Width - 1, dateTimeTo.Height - 1);
             Application.DoEvents();
         }
 
@@ -487,7 +491,7 @@ namespace MailBackup.View
             {
                 CircularProgress CircularBar = sender as CircularProgress;
                 // Other senders are ignored, so this handler can be shared by several controls.
-                e.Graphics.DrawRectangle(new Pen(Brushes.White), 0, 0, CircularBar.Width - 1, CircularBar.Height - 1);
+                e.Graphics.DrawRectangle(Pens.White, 0, 0, CircularBar.Width - 1, CircularBar.Height - 1);
             }
         }
 
@@ -686,7 +690,7 @@ namespace MailBackup.View
         private void rbtnPdf_Paint(object sender, PaintEventArgs e)
         {
             CheckBoxX radiobtn = sender as CheckBoxX;
-            e.Graphics.DrawRectangle(new Pen(Brushes.White), 0, 0, radiobtn.Width - 1, radiobtn.Height - 1);
+            e.Graphics.DrawRectangle(Pens.White, 0, 0, radiobtn.Width - 1, radiobtn.Height - 1);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

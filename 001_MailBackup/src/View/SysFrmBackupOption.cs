@@ -35,7 +35,9 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
                 // thread. Controls can only be created and added on the thread that owns them.
                 if (pnlFolder.InvokeRequired)
                 {
-                    pnlFolder.Invoke(new AddSelectAllFolder(AddSelectAllButton), new object[] { f_BtnPoint });
+                    object[] lArgs = new object[] { f_BtnPoint };
+                    pnlFolder.Invoke(new AddSelectAllFolder(AddSelectAllButton), lArgs);
+                    f_BtnPoint = (Point)lArgs[0];
                 }
                 else
                 {
@@ -433,8 +435,7 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         {
             try
             {
-                FolderBrowserDialog objFolderBrowser = new FolderBrowserDialog();
-
+                using (FolderBrowserDialog objFolderBrowser = new FolderBrowserDialog())
                 if (DialogResult.OK == objFolderBrowser.ShowDialog())
                 {
                     txtDestinationPath.Text = objFolderBrowser.SelectedPath;
