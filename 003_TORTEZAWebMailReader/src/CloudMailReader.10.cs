@@ -210,7 +210,7 @@ namespace TORTEZA.WebMailReader {
                     break;
                 }
                 #endregion
-                ProcessMAIL(null, objentry);
+                objMail = ProcessMAIL(null, objentry);
 
                 if (this.x != null
                     && objMail != null

@@ -223,10 +223,9 @@ namespace TORTEZA.WebMailReader
             {
                 if (m_tcpClient != null)
                 {
-                    // The check reads ssl, which is still null if the method returned before the
-                    // SslStream was created (stop flag, or an exception before construction), so
-                    // any of those paths reaches here with a null ssl.
-                    if (!((m_tcpClient.Connected && ssl.CanRead) && ssl.CanWrite))
+                    // ssl is still null if the method returned before the SslStream was created
+                    // (stop flag, or an exception before construction); that counts as a failure.
+                    if (!((m_tcpClient.Connected && ssl != null && ssl.CanRead) && ssl.CanWrite))
                     {
                         if (m_tcpClient == null)
                         {

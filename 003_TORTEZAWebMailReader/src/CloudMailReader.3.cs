@@ -196,7 +196,7 @@ namespace TORTEZA.WebMailReader
                         if (strFolderPath.Contains(@"(Web Mail - 0)"))
                         {
                             strFolderPath = strFolderPath.Replace(@"(Web Mail - 0)", "");
-                            strFolderPath.Trim(new char[] { ' ' });
+                            strFolderPath = strFolderPath.Trim(new char[] { ' ' });
                         }
                     }
                     catch (Exception exc)
@@ -512,6 +512,9 @@ namespace TORTEZA.WebMailReader
                             {
                                 m_objLogFile.LogInformation("stop process by user request. cancaling!");
                                 LastErrorCode = ErrorCode_Messages.UserCanceled;
+                                // The slot taken above and the batch go unused.
+                                System.Threading.Interlocked.Decrement(ref m_intThreadCounter);
+                                DictUIDList.Clear();
                                 break;
                             }
 

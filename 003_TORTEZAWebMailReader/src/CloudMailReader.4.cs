@@ -288,9 +288,8 @@ namespace TORTEZA.WebMailReader
 									}
 
 									// The loop goes on only while the socket is down and a retry
-									// is wanted. After RETRY_DOWNLOADING_COUNT tries, an
-									// unsuccessful UID is added to SkippedUids and the loop stops;
-									// without a skip list it keeps retrying.
+									// is wanted. After RETRY_DOWNLOADING_COUNT tries the loop
+									// stops, and an unsuccessful UID is added to SkippedUids.
 									while ((!clientEmail.Connected) && (respParams.RetryDownloading))
 									{
                                         if (InternetConnectionCheck() == false)
@@ -307,6 +306,7 @@ namespace TORTEZA.WebMailReader
 													m_folderList[folderID.m_strFolderID].SkippedUids.Add(df);
 													break;
 												}
+											break;
 										}
 
 										rr_Params = retryDownloading(df, strfolderName, FileName, ref clientEmail, ref sslStreamEmail);

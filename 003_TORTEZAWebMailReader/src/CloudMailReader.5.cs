@@ -215,29 +215,27 @@ namespace TORTEZA.WebMailReader
 
                     try
                     {
-                        // Every Remove below takes its index from the snapshot in receivedResponse
-                        // made at 184, not from the builder's current text, so the positions stay
-                        // right only while no earlier step has shortened the builder ahead of that
-                        // spot.
-                        if (receivedResponse.Contains("\r\nOK Success"))
-                            p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("\r\nOK Success"), "\r\nOK Success".Length);
-                        if (receivedResponse.Contains("\r\nOK FETCH Success"))
-                            p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("\r\nOK FETCH Success"), "\r\nOK FETCH Success".Length);
-                        else if (receivedResponse.Contains("OK Success"))
-                            p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("OK Success"), "OK Success".Length);
-                        else if (receivedResponse.Contains("OK FETCH Success"))
-                            p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("OK FETCH Success"), "OK FETCH Success".Length);
+                        // Every Remove below takes its index from the builder's current text, so
+                        // an earlier removal does not shift the positions of a later one.
+                        if (p_FetchStringBuilder.ToString().Contains("\r\nOK Success"))
+                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK Success"), "\r\nOK Success".Length);
+                        if (p_FetchStringBuilder.ToString().Contains("\r\nOK FETCH Success"))
+                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK FETCH Success"), "\r\nOK FETCH Success".Length);
+                        else if (p_FetchStringBuilder.ToString().Contains("OK Success"))
+                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("OK Success"), "OK Success".Length);
+                        else if (p_FetchStringBuilder.ToString().Contains("OK FETCH Success"))
+                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("OK FETCH Success"), "OK FETCH Success".Length);
 
                         if (receivedResponse.Contains("OK Completed"))
                             p_FetchStringBuilder.Replace("OK Completed", "");
 
-                        if (receivedResponse.Contains("\r\nOK Success"))
-                            p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("\r\nOK Success"), "\r\nOK Success".Length);
-                        if (receivedResponse.Contains("\r\nOK FETCH Success"))
-                            p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("\r\nOK FETCH Success"), "\r\nOK FETCH Success".Length);
+                        if (p_FetchStringBuilder.ToString().Contains("\r\nOK Success"))
+                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK Success"), "\r\nOK Success".Length);
+                        if (p_FetchStringBuilder.ToString().Contains("\r\nOK FETCH Success"))
+                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK FETCH Success"), "\r\nOK FETCH Success".Length);
 
-                        if (receivedResponse.Contains("OK Success"))
-                            p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("OK Success"), "OK Success".Length);
+                        if (p_FetchStringBuilder.ToString().Contains("OK Success"))
+                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("OK Success"), "OK Success".Length);
 
                         if (receivedResponse.EndsWith("OK Completed Success\r\n"))
                             p_FetchStringBuilder.Replace("OK Completed Success\r\n", "");
@@ -470,10 +468,14 @@ namespace TORTEZA.WebMailReader
                         #endregion
                         bytes = p_param.ssl.Read(buffer, 0, bufferSize);
                     }
-                    // With chkforOK_MSG false, only the first chunk is read and nothing is checked
-                    // for an end marker.
+                    // With chkforOK_MSG false, only the first chunk is read (and kept) and nothing
+                    // is checked for an end marker.
                     if (p_param.chkforOK_MSG == false)
+                    {
+                        if (bytes > 0)
+                            p_FetchStringBuilder.Append(System.Text.Encoding.UTF8.GetString(buffer, 0, bytes));
                         break;
+                    }
                     if (bytes > 0)
                     {
                         receivedResponse = System.Text.Encoding.UTF8.GetString(buffer, 0, bytes);
@@ -509,7 +511,7 @@ namespace TORTEZA.WebMailReader
                             {
                                 break;
                             }
-                            else if (receivedResponse.Contains(".\r\n"))
+                            else if (receivedResponse.EndsWith("\r\n.\r\n"))
                             {
                                 break;
                             }
@@ -584,24 +586,24 @@ namespace TORTEZA.WebMailReader
                         p_FetchStringBuilder.Append(receivedResponse);
                     }
 
-                    if (receivedResponse.Contains("\r\nOK Success"))
-                        p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("\r\nOK Success"), "\r\nOK Success".Length);
-                    if (receivedResponse.Contains("\r\nOK FETCH Success"))
-                        p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("\r\nOK FETCH Success"), "\r\nOK FETCH Success".Length);
-                    else if (receivedResponse.Contains("OK Success"))
-                        p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("OK Success"), "OK Success".Length);
-                    else if (receivedResponse.Contains("OK FETCH Success"))
-                        p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("OK FETCH Success"), "OK FETCH Success".Length);
+                    if (p_FetchStringBuilder.ToString().Contains("\r\nOK Success"))
+                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK Success"), "\r\nOK Success".Length);
+                    if (p_FetchStringBuilder.ToString().Contains("\r\nOK FETCH Success"))
+                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK FETCH Success"), "\r\nOK FETCH Success".Length);
+                    else if (p_FetchStringBuilder.ToString().Contains("OK Success"))
+                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("OK Success"), "OK Success".Length);
+                    else if (p_FetchStringBuilder.ToString().Contains("OK FETCH Success"))
+                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("OK FETCH Success"), "OK FETCH Success".Length);
 
                     if (receivedResponse.Contains("OK Completed"))
                         p_FetchStringBuilder.Replace("OK Completed", "");
 
-                    if (receivedResponse.Contains("\r\nOK Success"))
-                        p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("\r\nOK Success"), "\r\nOK Success".Length);
-                    if (receivedResponse.Contains("\r\nOK FETCH Success"))
-                        p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("\r\nOK FETCH Success"), "\r\nOK FETCH Success".Length);
-                    if (receivedResponse.Contains("OK Success"))
-                        p_FetchStringBuilder.Remove(receivedResponse.LastIndexOf("OK Success"), "OK Success".Length);
+                    if (p_FetchStringBuilder.ToString().Contains("\r\nOK Success"))
+                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK Success"), "\r\nOK Success".Length);
+                    if (p_FetchStringBuilder.ToString().Contains("\r\nOK FETCH Success"))
+                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK FETCH Success"), "\r\nOK FETCH Success".Length);
+                    if (p_FetchStringBuilder.ToString().Contains("OK Success"))
+                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("OK Success"), "OK Success".Length);
 
                     try
                     {

@@ -326,6 +326,8 @@ namespace TORTEZA.WebMailReader
 					if (!(retryConnection(l_strFolderName, ref l_sslStream) && l_sslStream.CanRead) || !m_tcpClient.Connected)
 						return;
 				}
+				else
+					l_sslStream = sslGlobalStream;
 				// UIDs that ended up in SkippedUids, for example after running out of retries
 				// below, are never fetched again in this run.
 				if (m_folderList[l_folderId.m_strFolderID].SkippedUids.Contains(l_strUid))
@@ -373,7 +375,15 @@ namespace TORTEZA.WebMailReader
 						l_strStaticData = receiveResponse(l_objReceiveParams);
 						if (l_objReceiveParams.isForceFullyCloseConnection)
 						{
-							retryConnection(l_strFolderName, ref l_sslStream);
+							// The fetch is sent again on the new connection, into a fresh file.
+							if (retryConnection(l_strFolderName, ref l_sslStream))
+							{
+								if (File.Exists(l_strEMLPath)) File.Delete(l_strEMLPath);
+								l_objReceiveParams.ssl = l_sslStream;
+								l_objReceiveParams.isForceFullyCloseConnection = false;
+								l_objReceiveParams.isMailProper = true;
+								l_strStaticData = receiveResponse(l_objReceiveParams);
+							}
 							if (l_prevReceiveParams != null)
 								l_objReceiveParams = l_prevReceiveParams;
 							else
@@ -483,7 +493,7 @@ namespace TORTEZA.WebMailReader
 
 						m_objLogFile.LogInformation(CLASS_NAME + "readEmailData :: emailitem count increased");
 						String l_strUniqueID = l_objMailID.GetUniqueID();
-						if ((m_InvalidMailList != null) && (m_InvalidMailList.ContainsKey(l_strUniqueID)))
+						if (m_InvalidMailList != null) lock (m_InvalidMailList) if (m_InvalidMailList.ContainsKey(l_strUniqueID))
 						{
 							m_InvalidMailList.Remove(l_strUniqueID);
 							l_strUniqueID = null;
@@ -508,7 +518,7 @@ namespace TORTEZA.WebMailReader
 							l_objInfo.FolderId = l_folderId;
 							l_objInfo.FolderPath = l_objMail.m_strFolderPath;
 							l_strUniqueID = l_objMailID.GetUniqueID();
-							if (!m_InvalidMailList.ContainsKey(l_strUniqueID))
+							lock (m_InvalidMailList) if (!m_InvalidMailList.ContainsKey(l_strUniqueID))
 							{
 								m_objLogFile.LogError("readEmailData :: adding invlaid mail to invlaid xml with uniqueid=" + l_strUniqueID, "", "folder Name=" + l_strFolderName);
 								m_InvalidMailList.Add(l_strUniqueID, l_objInfo);

@@ -476,11 +476,11 @@ namespace TORTEZA.WebMailReader
                             }
                             
                             // With both filter dates set, only UIDs present in the search result
-                            // are kept.
-                            if (dateFilteredList != null && !String.IsNullOrEmpty(m_downLoadParams.ToFilterDate) && !String.IsNullOrEmpty(m_downLoadParams.FromFilterDate))
+                            // are kept; none when the search failed.
+                            if (!String.IsNullOrEmpty(m_downLoadParams.ToFilterDate) && !String.IsNullOrEmpty(m_downLoadParams.FromFilterDate))
                             {
 
-                                if (dateFilteredList.Contains(uID))
+                                if (dateFilteredList != null && dateFilteredList.Contains(uID))
                                 {
 
                                     // Convert.ToInt32 throws for a UID that is not numeric. The
@@ -574,7 +574,7 @@ namespace TORTEZA.WebMailReader
 
                 if (!ResultString.Contains(INFO_STRING_CLASS.SEEN_FLAG_STRING)) FlagValue = Flags.Unread.ToString();
 
-                if (!ResultString.Contains(INFO_STRING_CLASS.SEEN_FLAG_STRING)) FlagValue = Flags.Unread.ToString();
+                if (ResultString.Contains(INFO_STRING_CLASS.SEEN_FLAG_STRING)) FlagValue = Flags.Read.ToString();
             }
             catch (Exception ex)
             {
@@ -705,7 +705,7 @@ namespace TORTEZA.WebMailReader
             {
                 // Text made only of printable characters is returned unchanged.
                 for (int i = 0; printable_ASCII && i < text.Length; i++)
-                    printable_ASCII = isPrintable(text[i]) && text != "&";
+                    printable_ASCII = isPrintable(text[i]) && text[i] != '&';
                 if (printable_ASCII)
                     return text;   // return original text if it is all ascii characters
 
@@ -737,6 +737,11 @@ namespace TORTEZA.WebMailReader
                     else
                         modUTF7_Char.Append(textChar);
                 }
+                // A run that ends the name is encoded the same way.
+                if (modUTF7_Char.Length > 0)
+                    retVal.Append(Encoding.UTF8.GetString(
+                        Encoding.UTF7.GetBytes(modUTF7_Char.ToString()))
+                                         .Replace('/', ',').Replace('+', '&'));
 
             }
             catch (Exception ex)

@@ -136,9 +136,9 @@ namespace TORTEZA.WebMailReader
 
                     // login
                     receiveRessponseParams = new ReceiveResponseParams();
-                    // The command text carries the credentials as they are, unquoted. A user name
-                    // or password that contains a space or a quote changes the command.
-                    receiveRessponseParams.command = "A01 login " + m_sUserName + " " + m_sPassword + "\r\n";
+                    // The credentials are quoted (QuoteImapString), so a space or a quote in them
+                    // keeps the command's shape.
+                    receiveRessponseParams.command = "A01 login " + QuoteImapString(m_sUserName) + " " + QuoteImapString(m_sPassword) + "\r\n";
                     receiveRessponseParams.ssl = ssl;
                     receiveRessponseParams.bAppendDataTofile = false;
 
@@ -472,10 +472,9 @@ namespace TORTEZA.WebMailReader
                                 break;
                             }
 
-                            // "BAD" is a substring test, so any chunk containing those letters,
-                            // including message content, ends the read and marks the mail as not
-                            // proper.
-                            if (str.Contains("BAD"))
+                            // A BAD status line (tagged or untagged) ends the read and marks the
+                            // mail as not proper; the letters inside message content do not.
+                            if (System.Text.RegularExpressions.Regex.IsMatch(str, "(^|\r\n)\\S+ BAD\\b"))
                             {
                                 m_objLogFile.LogError(CLASS_NAME, "Error occurs while fetching the email", str);
                                 param.isMailProper = false;

@@ -452,11 +452,11 @@ namespace TORTEZA.WebMailReader
                 if (m_tcpClient != null)
                 {
                     // If the client is no longer connected, not logged in, or the stream cannot
-                    // both read and write, the run is treated as a connection failure. ssl is null
-                    // here if the connection failed before the stream was built.
-                    if (!(m_tcpClient.Connected && authenticated != false && ssl.CanRead && ssl.CanWrite))
+                    // both read and write, the run is treated as a connection failure; so is a
+                    // null ssl, left when the connection failed before the stream was built.
+                    if (!(m_tcpClient.Connected && authenticated != false && ssl != null && ssl.CanRead && ssl.CanWrite))
                     {
-                        m_objLogFile.LogInformation("Connecte=" + m_tcpClient.Connected.ToString() + "-Authed=" + authenticated.ToString() + "-Read=" + ssl.CanRead.ToString() + "-Write=" + ssl.CanWrite.ToString());
+                        m_objLogFile.LogInformation("Connecte=" + m_tcpClient.Connected.ToString() + "-Authed=" + authenticated.ToString() + "-Read=" + (ssl != null && ssl.CanRead).ToString() + "-Write=" + (ssl != null && ssl.CanWrite).ToString());
                         m_objLogFile.LogInformation("DownloadSelectedFolderMails - Inside finalize, couldn't able to connect with server");
                         isTCPException = true;
                     }

@@ -583,7 +583,7 @@ namespace TORTEZA.WebMailReader
             finally
             {
                 strMethodName = null;
-                if (!m_tcpClient.Connected || !ssl.CanRead || !ssl.CanWrite)
+                if (m_tcpClient == null || !m_tcpClient.Connected || ssl == null || !ssl.CanRead || !ssl.CanWrite)
                 {
                     m_objLogFile.LogInformation("sslGlobalStream or tcpConnectGlobal connection lost!");
                     retryConnection = true;

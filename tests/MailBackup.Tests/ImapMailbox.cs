@@ -19,14 +19,15 @@ namespace MailBackup.Tests
     /// </summary>
     public sealed class ImapMailbox : IDisposable
     {
-        internal const string USER = "tester@hotmail.com", PASSWORD = "secret";
+        // The password holds a space: every login command must quote it.
+        internal const string USER = "tester@hotmail.com", PASSWORD = "my secret";
         private static readonly string PORT = FreePort();
         internal static readonly string DIR = "/tmp/mailbackup-tests-imap-" + PORT;
         private readonly string m_strOldPort = AppSettings.PortNumber, m_strOldHost = AppSettings.ImapServerName;
 
         public ImapMailbox()
         {
-            Script("start", "IMAP_SEED_COUNT=105 IMAP_SEED_EXTRA=1");
+            Script("start", "IMAP_SEED_COUNT=105 IMAP_SEED_EXTRA=1 IMAP_PASS='" + PASSWORD + "'");
             AppSettings.ImapServerName = "localhost";
             AppSettings.PortNumber = PORT;
         }
