@@ -328,10 +328,10 @@ namespace TORTEZA.WebMailReader
 									respParams.fileName = FileName;
 
                                     // When the host is unreachable here, the method ends with
-                                    // STORAGE_LOW, not INTERNET_CONNECTION_LOST.
+                                    // INTERNET_CONNECTION_LOST.
                                     if (InternetConnectionCheck() == false)
                                     {
-                                        LastErrorCode = ErrorCode_Messages.STORAGE_LOW;
+                                        LastErrorCode = ErrorCode_Messages.INTERNET_CONNECTION_LOST;
                                         return;
                                     }
                                     receiveResponseForEmail(ref clientEmail, respParams);

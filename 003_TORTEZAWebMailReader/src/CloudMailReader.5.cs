@@ -395,8 +395,8 @@ namespace TORTEZA.WebMailReader
         }
 
         /// <summary>
-        /// Appends to any file that already exists. A write failure is logged and not rethrown, so
-        /// the caller cannot tell whether the save worked.
+        /// Appends to any file that already exists. A write failure is logged, the file released,
+        /// and the failure rethrown to the caller.
         /// </summary>
         private void SaveEmailToFile(string fileName, string f_objStrBuilder, ref StreamWriter f_writer)
         {
@@ -413,6 +413,10 @@ namespace TORTEZA.WebMailReader
             catch (Exception ex)
             {
                 m_objLogFile.LogError(CLASS_NAME, "Unable to save", ex);
+                if (f_writer != null)
+                    try { f_writer.Dispose(); } catch (IOException) { }
+                f_writer = null;
+                throw;
             }
         }
         /// <summary>
@@ -635,9 +639,11 @@ namespace TORTEZA.WebMailReader
             }
             catch (IOException ioex)
             {
-                // Unlike the general catch below, an IOException here neither clears result nor
-                // asks for a retry.
+                // A dropped connection or a failed write marks this message for another try.
                 m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD + "IOException occurs", (Exception)ioex);
+                p_param.isMailProper = false;
+                p_param.result = false;
+                p_param.RetryDownloading = true;
             }
             catch (Exception ex)
             {
@@ -652,6 +658,9 @@ namespace TORTEZA.WebMailReader
                 p_FetchStringBuilder = null;
                 buffer = null;
                 receivedResponse = null;
+                // A writer left open by a failed write releases its file.
+                if (writer != null)
+                    try { writer.Dispose(); } catch (IOException) { }
                 writer = null;
             }
         }

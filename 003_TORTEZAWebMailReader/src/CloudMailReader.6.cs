@@ -550,7 +550,7 @@ namespace TORTEZA.WebMailReader
 			}
 			catch (Exception ptex)
 			{
-
+				m_objLogFile.LogError(CLASS_NAME, "readEmailData", ptex);
 			}
 			finally
 			{

@@ -436,10 +436,10 @@ namespace TORTEZA.WebMailReader
                         str = System.Text.Encoding.UTF8.GetString(data, 0, bytesRead);
                         objStringBuild.Append(str);
                         if (IsTaggedReplyEnd(param, objStringBuild)) break;
-                        // A chunk containing "+OK" ends the reply. Each end marker is matched
+                        // A chunk with a line starting "+OK" ends the reply. Each end marker is matched
                         // within a single chunk, so a marker split across two reads is not seen
                         // and the loop keeps reading.
-                        if (!str.Contains("+OK"))
+                        if (!System.Text.RegularExpressions.Regex.IsMatch(str, "(^|\r\n)\\+OK"))
                         {
                             // The pattern is a verbatim string, so it holds a literal
                             // backslash-r-backslash-n, not CR LF.
@@ -600,6 +600,9 @@ namespace TORTEZA.WebMailReader
                 objStringBuild = null;
                 data = null;
                 str = null;
+                // A writer left open by a failed write releases its file.
+                if (writer != null)
+                    try { writer.Dispose(); } catch (IOException) { }
                 writer = null;
             }
         }
