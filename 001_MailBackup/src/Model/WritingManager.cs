@@ -1747,7 +1747,7 @@ namespace MailBackup.Model
                             if (item.FileName.Contains("Inline"))
                             {
                                 string inlineName = Path.GetFileName(item.FileName.Remove(0, 6));
-                                String newTempPath = TemporaryEmlStorageFolderPath.TrimEnd((FileNameWithoutExtension + ".eml").ToCharArray());
+                                String newTempPath = TemporaryEmlStorageFolderPath.Substring(0, TemporaryEmlStorageFolderPath.LastIndexOf('\\') + 1);
                                 File.WriteAllBytes(newTempPath + inlineName, item.AsArray);
                                 String rePath = newTempPath + inlineName;
                                 string cid = "cid:" + item.ContentID;

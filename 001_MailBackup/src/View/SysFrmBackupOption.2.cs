@@ -214,6 +214,7 @@ namespace MailBackup.View
                             {
                                 m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_LstSelectedFolders.Add((Folder)folderCtrl.Tag);
                             }
+                            SetButtonCheckedProperties((Button)folderCtrl);
                         }
                     }
                 }
