@@ -74,6 +74,19 @@ namespace TORTEZA.WebMailReader
             return Encoding.UTF8.GetString(l_byteData, 0, Math.Min(int.Parse(l_objMatch.Groups[1].Value), l_byteData.Length));
         }
 
+        /// <summary>
+        /// Removes the last p_strMarker from the builder's current text; false when it holds none.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool RemoveLastMarker(StringBuilder p_objText, string p_strMarker)
+        {
+            int l_iAt = p_objText.ToString().LastIndexOf(p_strMarker, StringComparison.Ordinal);
+            if (l_iAt < 0)
+                return false;
+            p_objText.Remove(l_iAt, p_strMarker.Length);
+            return true;
+        }
+
         #endregion
     }
 }

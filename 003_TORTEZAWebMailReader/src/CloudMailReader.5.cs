@@ -215,27 +215,19 @@ namespace TORTEZA.WebMailReader
 
                     try
                     {
-                        // Every Remove below takes its index from the builder's current text, so
-                        // an earlier removal does not shift the positions of a later one.
-                        if (p_FetchStringBuilder.ToString().Contains("\r\nOK Success"))
-                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK Success"), "\r\nOK Success".Length);
-                        if (p_FetchStringBuilder.ToString().Contains("\r\nOK FETCH Success"))
-                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK FETCH Success"), "\r\nOK FETCH Success".Length);
-                        else if (p_FetchStringBuilder.ToString().Contains("OK Success"))
-                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("OK Success"), "OK Success".Length);
-                        else if (p_FetchStringBuilder.ToString().Contains("OK FETCH Success"))
-                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("OK FETCH Success"), "OK FETCH Success".Length);
+                        // Each marker is removed at its last place in the builder's current text
+                        // (RemoveLastMarker), so an earlier removal does not shift a later one.
+                        RemoveLastMarker(p_FetchStringBuilder, "\r\nOK Success");
+                        if (!RemoveLastMarker(p_FetchStringBuilder, "\r\nOK FETCH Success") && !RemoveLastMarker(p_FetchStringBuilder, "OK Success"))
+                            RemoveLastMarker(p_FetchStringBuilder, "OK FETCH Success");
 
                         if (receivedResponse.Contains("OK Completed"))
                             p_FetchStringBuilder.Replace("OK Completed", "");
 
-                        if (p_FetchStringBuilder.ToString().Contains("\r\nOK Success"))
-                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK Success"), "\r\nOK Success".Length);
-                        if (p_FetchStringBuilder.ToString().Contains("\r\nOK FETCH Success"))
-                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK FETCH Success"), "\r\nOK FETCH Success".Length);
+                        RemoveLastMarker(p_FetchStringBuilder, "\r\nOK Success");
+                        RemoveLastMarker(p_FetchStringBuilder, "\r\nOK FETCH Success");
 
-                        if (p_FetchStringBuilder.ToString().Contains("OK Success"))
-                            p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("OK Success"), "OK Success".Length);
+                        RemoveLastMarker(p_FetchStringBuilder, "OK Success");
 
                         if (receivedResponse.EndsWith("OK Completed Success\r\n"))
                             p_FetchStringBuilder.Replace("OK Completed Success\r\n", "");
@@ -590,24 +582,16 @@ namespace TORTEZA.WebMailReader
                         p_FetchStringBuilder.Append(receivedResponse);
                     }
 
-                    if (p_FetchStringBuilder.ToString().Contains("\r\nOK Success"))
-                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK Success"), "\r\nOK Success".Length);
-                    if (p_FetchStringBuilder.ToString().Contains("\r\nOK FETCH Success"))
-                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK FETCH Success"), "\r\nOK FETCH Success".Length);
-                    else if (p_FetchStringBuilder.ToString().Contains("OK Success"))
-                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("OK Success"), "OK Success".Length);
-                    else if (p_FetchStringBuilder.ToString().Contains("OK FETCH Success"))
-                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("OK FETCH Success"), "OK FETCH Success".Length);
+                    RemoveLastMarker(p_FetchStringBuilder, "\r\nOK Success");
+                    if (!RemoveLastMarker(p_FetchStringBuilder, "\r\nOK FETCH Success") && !RemoveLastMarker(p_FetchStringBuilder, "OK Success"))
+                        RemoveLastMarker(p_FetchStringBuilder, "OK FETCH Success");
 
                     if (receivedResponse.Contains("OK Completed"))
                         p_FetchStringBuilder.Replace("OK Completed", "");
 
-                    if (p_FetchStringBuilder.ToString().Contains("\r\nOK Success"))
-                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK Success"), "\r\nOK Success".Length);
-                    if (p_FetchStringBuilder.ToString().Contains("\r\nOK FETCH Success"))
-                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("\r\nOK FETCH Success"), "\r\nOK FETCH Success".Length);
-                    if (p_FetchStringBuilder.ToString().Contains("OK Success"))
-                        p_FetchStringBuilder.Remove(p_FetchStringBuilder.ToString().LastIndexOf("OK Success"), "OK Success".Length);
+                    RemoveLastMarker(p_FetchStringBuilder, "\r\nOK Success");
+                    RemoveLastMarker(p_FetchStringBuilder, "\r\nOK FETCH Success");
+                    RemoveLastMarker(p_FetchStringBuilder, "OK Success");
 
                     try
                     {
