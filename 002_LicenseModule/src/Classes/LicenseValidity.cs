@@ -1,6 +1,3 @@
-using System.Diagnostics;
-using System.Runtime.CompilerServices;
-
 namespace LicenseModule.Classes
 {
 	/// <summary>
@@ -9,113 +6,20 @@ namespace LicenseModule.Classes
 	/// </summary>
 	public class LicenseValidity
 	{
-		/// <summary>
-		/// Hides the backing fields in the debugger so each value shows once, under its property.
-		/// </summary>
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private long activationId;
+		public long ActivationID { get; set; }
 
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool activationStatus;
-
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int quota;
-
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int remaining;
-
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int consumed;
-
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private string message;
-
-		public long ActivationID
-		{
-			[CompilerGenerated]
-			get
-			{
-				return activationId;
-			}
-			[CompilerGenerated]
-			set
-			{
-				activationId = value;
-			}
-		}
-
-		public bool ActivationStatus
-		{
-			[CompilerGenerated]
-			get
-			{
-				return activationStatus;
-			}
-			[CompilerGenerated]
-			set
-			{
-				activationStatus = value;
-			}
-		}
+		public bool ActivationStatus { get; set; }
 
 		/// <summary>
 		/// Stored as given; may be zero or negative, nothing here rejects it.
 		/// </summary>
-		public int Quota
-		{
-			[CompilerGenerated]
-			get
-			{
-				return quota;
-			}
-			[CompilerGenerated]
-			set
-			{
-				quota = value;
-			}
-		}
+		public int Quota { get; set; }
 
-		public int Remaining
-		{
-			[CompilerGenerated]
-			get
-			{
-				return remaining;
-			}
-			[CompilerGenerated]
-			set
-			{
-				remaining = value;
-			}
-		}
+		public int Remaining { get; set; }
 
-		public int Consumed
-		{
-			[CompilerGenerated]
-			get
-			{
-				return consumed;
-			}
-			[CompilerGenerated]
-			set
-			{
-				consumed = value;
-			}
-		}
+		public int Consumed { get; set; }
 
-		public string Message
-		{
-			[CompilerGenerated]
-			get
-			{
-				return message;
-			}
-			[CompilerGenerated]
-			set
-			{
-				message = value;
-			}
-		}
+		public string Message { get; set; }
 
 		/// <summary>
 		/// Leaves Message null and the numbers zero until set.
