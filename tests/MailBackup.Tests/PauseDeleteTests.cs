@@ -22,7 +22,7 @@ namespace MailBackup.Tests
             run.Start();
             Assert.True(SpinWait.SpinUntil(() => run.Manager.GetQue(ImapMailbox.USER).Count + run.Written >= 5, 60000));
 
-            run.Manager.PauseDownlodProcess(true);
+            run.Manager.PauseDownloadProcess(true);
             History record = run.Dto.m_ObjCurrentRecord;
             run.Manager.getSerializePath(ImapMailbox.USER, ref record);
             int paused = run.WaitUntilSteady();
@@ -32,7 +32,7 @@ namespace MailBackup.Tests
             Assert.InRange(paused, 1, ServerMails("INBOX") - 1);
 
             Constants.IsExporting = true;
-            run.Manager.PauseDownlodProcess(false);
+            run.Manager.PauseDownloadProcess(false);
             Assert.True(run.Completed.WaitOne(120000));
             run.WaitUntilSteady();
             List<string> subjects = run.EmlSubjects();

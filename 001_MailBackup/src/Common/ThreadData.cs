@@ -1,7 +1,7 @@
 namespace MailBackup.Common
 {
     /// <summary>
-    /// Login passed to Manager.ReadMaibox.
+    /// Login passed to Manager.ReadMailbox.
     /// </summary>
     internal class ReadThreadData
     {

@@ -371,7 +371,7 @@ namespace MailBackup.Presenter
             Queue f_objQue = null;
             try
             {
-                // Returns null when the user has no queue. The queue is created only by ReadMaibox
+                // Returns null when the user has no queue. The queue is created only by ReadMailbox
                 // or CreateReaderObject.
                 if (m_HTUserIdNQue.ContainsKey(p_strUserName))
                 {
@@ -714,7 +714,7 @@ namespace MailBackup.Presenter
                 ReadThreadData f_objReadThreadData = new ReadThreadData();
                 f_objReadThreadData.m_strUserName = m_ObjViewDTO.m_ObjSysFrmLoginInfoDTO.m_strUserName;
                 f_objReadThreadData.m_strPassWord = m_ObjViewDTO.m_ObjSysFrmLoginInfoDTO.m_strPassword;
-                ReadMaibox(f_objReadThreadData);
+                ReadMailbox(f_objReadThreadData);
 
                 // The incremental database is opened after the folder scan. CreateWriterObject
                 // opens it again with a new manager instance.
@@ -1184,7 +1184,7 @@ namespace MailBackup.Presenter
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void PauseDownlodProcess(bool p_IsPause)
+        internal void PauseDownloadProcess(bool p_IsPause)
         {
             try
             {
@@ -1210,7 +1210,7 @@ namespace MailBackup.Presenter
             }
             catch (System.Exception ex)
             {
-                MessageConst.m_ExceptionLogger.LogError("Manager", "PauseDownlodProcess", ex);
+                MessageConst.m_ExceptionLogger.LogError("Manager", "PauseDownloadProcess", ex);
             }
         }
 
@@ -1552,7 +1552,7 @@ namespace MailBackup.Presenter
         /// </summary>
         /// <param name="p_ObjThreadData">read thread data holding user name and password</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void ReadMaibox(Object p_ObjThreadData)
+        internal void ReadMailbox(Object p_ObjThreadData)
         {
             string f_strUserName = string.Empty;
             string f_strPassWord = string.Empty;
@@ -1576,8 +1576,8 @@ namespace MailBackup.Presenter
             }
             catch (System.Exception ex)
             {
-                MessageConst.m_ExceptionLogger.LogError("Manager", "ReadMaibox", ex.Message);
-                MessageConst.m_ExceptionLogger.LogError("Manager", "ReadMaibox", ex.StackTrace);
+                MessageConst.m_ExceptionLogger.LogError("Manager", "ReadMailbox", ex.Message);
+                MessageConst.m_ExceptionLogger.LogError("Manager", "ReadMailbox", ex.StackTrace);
             }
         }
 

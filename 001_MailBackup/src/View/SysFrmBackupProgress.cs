@@ -255,14 +255,14 @@ namespace MailBackup.View
             {
                 if (!Constants.IsPause)
                 {
-                    m_ObjManager.PauseDownlodProcess(true);
+                    m_ObjManager.PauseDownloadProcess(true);
                     SaveHistory(true);
                     btnPause.Text = "Resume";
                 }
                 else
                 {
                     Constants.IsExporting = true;
-                    m_ObjManager.PauseDownlodProcess(false);
+                    m_ObjManager.PauseDownloadProcess(false);
                     btnPause.Text = "Pause";
                 }
             }
@@ -293,7 +293,7 @@ namespace MailBackup.View
                 return;
             // A paused run is stored again, with the counts written since the pause.
             if (!Constants.IsPause)
-                m_ObjManager.PauseDownlodProcess(true);
+                m_ObjManager.PauseDownloadProcess(true);
             SaveHistory(true);
         }
 
