@@ -117,7 +117,7 @@ namespace MailBackup.Tests
             using (FrmMain main = new FrmMain())
             {
                 SysFrmLoginInfoPresenter presenter = new SysFrmLoginInfoPresenter(new Navigator(main), manager, new SysFrmLoginInfo(), dto);
-                Assert.True(presenter.AutheticateSigleUserForBackUp(ImapMailbox.USER, ImapMailbox.PASSWORD));
+                Assert.True(presenter.AuthenticateSingleUserForBackUp(ImapMailbox.USER, ImapMailbox.PASSWORD));
                 // A token already held for the user: the token request (whose HttpUtility loads
                 // System.Web, which on Mono swaps the test host's settings for empty ones) is skipped.
                 AuthenticationHelper.TokenForUser = "local token";

@@ -174,7 +174,7 @@ namespace MailBackup.Presenter
         /// <summary>
         /// to Intilize controls hard coded strings
         /// </summary>
-        internal void InitilizeStringResources()
+        internal void InitializeStringResources()
         {
             try
             {
@@ -218,8 +218,8 @@ namespace MailBackup.Presenter
             }
             catch (Exception ex)
             {
-                MessageConst.m_ExceptionLogger.LogError("SysFrmBackupOptionPresenter", "InitilizeStringResources", ex.Message);
-                MessageConst.m_ExceptionLogger.LogError("SysFrmBackupOptionPresenter", "InitilizeStringResources", ex.StackTrace);
+                MessageConst.m_ExceptionLogger.LogError("SysFrmBackupOptionPresenter", "InitializeStringResources", ex.Message);
+                MessageConst.m_ExceptionLogger.LogError("SysFrmBackupOptionPresenter", "InitializeStringResources", ex.StackTrace);
             }
         }
 

@@ -474,7 +474,7 @@ namespace MailBackup.Presenter
                     }
                 }
 
-                isAuthenticated = AutheticateSigleUserForBackUp(p_strUserName, p_strPassword);
+                isAuthenticated = AuthenticateSingleUserForBackUp(p_strUserName, p_strPassword);
 
                 if (Constants.ProductName == Product.HotMailBackup && isAuthenticated)
                 {
@@ -483,7 +483,7 @@ namespace MailBackup.Presenter
 
                 if (Constants.ProductName == Product.GmailBackup && isAuthenticated)
                 {
-                    isAuthenticated = this.AutheticateSigleUserForBackUp(p_strUserName, ref p_BGWorker);
+                    isAuthenticated = this.AuthenticateSingleUserForBackUp(p_strUserName, ref p_BGWorker);
                 }
 
                 if (isAuthenticated)
@@ -711,16 +711,16 @@ namespace MailBackup.Presenter
 
 
         /// <summary>
-        /// AutheticateSigleUserForBackUp
+        /// AuthenticateSingleUserForBackUp
         /// </summary>
         /// <param name="Username"></param>
         /// <param name="p_BGworkerObj"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool AutheticateSigleUserForBackUp(string Username, ref object p_BGworkerObj)
+        public bool AuthenticateSingleUserForBackUp(string Username, ref object p_BGworkerObj)
         {
             bool isSucceeded = false;
-            string strMethodName = "AutheticateSigleUserForBackUp (String)";
+            string strMethodName = "AuthenticateSingleUserForBackUp (String)";
             Google.Apis.Drive.v2.DriveService service = null;
 
             try
@@ -833,7 +833,7 @@ namespace MailBackup.Presenter
             {
                 if (!this.TcpClientObj.Connected)
                 {
-                    AutheticateSigleUserForBackUp(User, Password);
+                    AuthenticateSingleUserForBackUp(User, Password);
                 }
                 stream = SslStreamObj;
                 lServerResponse = new StringBuilder();
@@ -916,13 +916,13 @@ namespace MailBackup.Presenter
         }
 
         /// <summary>
-        /// AutheticateSigleUserForBackUp
+        /// AuthenticateSingleUserForBackUp
         /// </summary>
         /// <param name="Username"></param>
         /// <param name="Password"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool AutheticateSigleUserForBackUp(string Username, string Password)
+        public bool AuthenticateSingleUserForBackUp(string Username, string Password)
         {
             try
             {
@@ -974,7 +974,7 @@ namespace MailBackup.Presenter
             }
             catch (Exception ex)
             {
-                Common.MessageConst.m_ExceptionLogger.LogError("SysFrmLoginInfoPresenter", "AutheticateSigleUserForBackUp", ex);
+                Common.MessageConst.m_ExceptionLogger.LogError("SysFrmLoginInfoPresenter", "AuthenticateSingleUserForBackUp", ex);
                 return false;
             }
             return false;

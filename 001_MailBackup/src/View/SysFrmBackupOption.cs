@@ -301,7 +301,7 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SysFrmBackupOption_Load(object sender, EventArgs e)
         {
             // The Processing indicator is shown over the form while the folder list loads.
-            m_ObjBackupOptionPresenter.InitilizeStringResources();
+            m_ObjBackupOptionPresenter.InitializeStringResources();
             Processing.IsRunning = true;
             Processing.BringToFront();
             Processing.Visible = true;
