@@ -1106,7 +1106,7 @@ namespace MailBackup.Presenter
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CreateWriterObject(ViewDTO p_ObjViewDTO, string p_strUserName, string p_strDestPathUser, bool p_IsResume)
         {
-            WriteThreadData f_objWriteThreaData = null;
+            WriteThreadData f_objWriteThreadData = null;
 
             try
             {
@@ -1116,12 +1116,12 @@ namespace MailBackup.Presenter
                 RegisterWriterManagerEvents();
 
                 #region Writer mailBox
-                f_objWriteThreaData = new WriteThreadData();
-                f_objWriteThreaData.m_strUserName = p_strUserName;
-                f_objWriteThreaData.m_strDestPath = m_ObjViewDTO.m_ObjCurrentRecord.DestinationPath;
-                f_objWriteThreaData.m_enmExportType = checkExportType(p_ObjViewDTO);
-                f_objWriteThreaData.isResume = p_IsResume;
-                WriteMailbox(f_objWriteThreaData);
+                f_objWriteThreadData = new WriteThreadData();
+                f_objWriteThreadData.m_strUserName = p_strUserName;
+                f_objWriteThreadData.m_strDestPath = m_ObjViewDTO.m_ObjCurrentRecord.DestinationPath;
+                f_objWriteThreadData.m_enmExportType = checkExportType(p_ObjViewDTO);
+                f_objWriteThreadData.isResume = p_IsResume;
+                WriteMailbox(f_objWriteThreadData);
                 // The dequeue thread is started only when email is selected. Without it, nothing
                 // drains the item queue.
                 if (m_ObjViewDTO.m_ObjCurrentRecord.IsEmailSelect)
@@ -1450,10 +1450,10 @@ namespace MailBackup.Presenter
                                 if (strFolderPath.Contains("[Gmail]"))
                                     strFolderPath = strFolderPath.Replace("\\[Gmail]", "").Trim(' ');
 
-                                Dictionary<string, List<string>> d_ForlderPath = M_ObjReaderMang_eGetDownloadedUIDListForFolder(strFolderPath);
-                                if (d_ForlderPath.Count > 0)
+                                Dictionary<string, List<string>> d_FolderPath = M_ObjReaderMang_eGetDownloadedUIDListForFolder(strFolderPath);
+                                if (d_FolderPath.Count > 0)
                                 {
-                                    m_ObjReaderMang.GetFolderItems(f_strUserName, f_objFolder.m_objFolderID, f_ObjFilter, d_ForlderPath[strFolderPath]);
+                                    m_ObjReaderMang.GetFolderItems(f_strUserName, f_objFolder.m_objFolderID, f_ObjFilter, d_FolderPath[strFolderPath]);
                                 }
                                 else
                                 {
@@ -1563,9 +1563,9 @@ namespace MailBackup.Presenter
             {
                 f_objQue = new Queue();
 
-                ReadThreadData f_objReadThreaadData = (ReadThreadData)p_ObjThreadData;
-                f_strUserName = f_objReadThreaadData.m_strUserName;
-                f_strPassWord = f_objReadThreaadData.m_strPassWord;
+                ReadThreadData f_objReadThreadData = (ReadThreadData)p_ObjThreadData;
+                f_strUserName = f_objReadThreadData.m_strUserName;
+                f_strPassWord = f_objReadThreadData.m_strPassWord;
                 // The email flag is always true at this point.
                 m_ObjReaderMang.IntializeReader(f_strUserName, f_strPassWord, f_bisEmailSelect);
 
