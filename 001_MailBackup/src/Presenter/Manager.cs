@@ -701,8 +701,6 @@ namespace MailBackup.Presenter
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void ReadUserMailBox(ViewDTO p_ObjViewDTO)
         {
-            string f_strUserName = string.Empty;
-            string f_strPassword = string.Empty;
             try
             {
                 //Read Mailbox 
@@ -1596,13 +1594,9 @@ namespace MailBackup.Presenter
                 enmExportType = ExportType.EML;
             }
 
-
-            bool IsIncrementalBackup = false;
-
             // The chosen type is stored on the current record. DeQueItems and checkExportType read
             // it back later.
             m_ObjViewDTO.m_ObjCurrentRecord.ExportType = (int)enmExportType;
-            string f_strDestPathTemp = string.Empty;
             try
             {
                 f_objWriteThreadData = (WriteThreadData)p_ObjWriteThreadData;
@@ -1612,7 +1606,6 @@ namespace MailBackup.Presenter
                 f_strDestPath = f_objWriteThreadData.m_strDestPath;
 
                 m_ObjWriterMang.m_isResume = f_objWriteThreadData.isResume;
-                string processedPST = f_strDestPath;
                 // PST needs at least one item category selected before the writer is initialized.
                 // MSG, MBOX and PDF are always initialized. EML gets no IntializeWriter call here.
                 if (enmExportType == ExportType.PST
@@ -1621,11 +1614,11 @@ namespace MailBackup.Presenter
                     || m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisContactSelect
                     || m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisNotesSelect || m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisTaskSelect))
                 {
-                    m_ObjWriterMang.IntializeWriter(processedPST, GetWriterType(), f_strUserName, f_strDestPath);
+                    m_ObjWriterMang.IntializeWriter(f_strDestPath, GetWriterType(), f_strUserName, f_strDestPath);
                 }
                 else if (enmExportType == ExportType.MSG || enmExportType == ExportType.MBOX || enmExportType == ExportType.PDF)
                 {
-                    m_ObjWriterMang.IntializeWriter(processedPST, GetWriterType(), f_strUserName, f_strDestPath);
+                    m_ObjWriterMang.IntializeWriter(f_strDestPath, GetWriterType(), f_strUserName, f_strDestPath);
                 }
             }
             catch (System.Exception ex)
@@ -1669,15 +1662,12 @@ namespace MailBackup.Presenter
         {
             string f_strUserName = string.Empty;
             string f_strDestPath = string.Empty;
-            string f_strDestPath1 = string.Empty;
             object f_objItem = null;
             try
             {
                 ManualResetEvent f_objThreadSleep = new ManualResetEvent(false);
                 f_strUserName = m_ObjViewDTO.m_ObjSysFrmLoginInfoDTO.m_strUserName;
                 f_strDestPath = m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_strDestPath;
-
-                f_strDestPath1 = f_strDestPath;
 
                 if (m_HTUserIdNQue.ContainsKey(f_strUserName))
                     f_ObjQue = (Queue)m_HTUserIdNQue[f_strUserName];
