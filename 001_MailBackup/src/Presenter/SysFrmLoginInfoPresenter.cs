@@ -659,12 +659,10 @@ namespace MailBackup.Presenter
             bool result = false;
             try
             {
-                bool response = System.Threading.Tasks.Task.Run(async () =>
+                result = System.Threading.Tasks.Task.Run(async () =>
                 {
                     return await this.GetAuthenticatedClient(Username, Password);
                 }).Result;
-
-                result = response;
             }
             catch (Exception ex)
             {
@@ -680,7 +678,6 @@ namespace MailBackup.Presenter
 
             Microsoft.Graph.DriveItem res = null;
             bool result = false;
-            Exception ex = null;
             try
             {
                 AuthenticationHelper.m_graphClient = AuthenticationHelper.GetAuthenticatedClient(p_strUserName);
@@ -701,9 +698,8 @@ namespace MailBackup.Presenter
                 }
 
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                ex = ex1;
                 Common.MessageConst.m_ExceptionLogger.LogError("SysFrmLoginInfoPresenter", "GetAuthenticatedClient", ex);
             }
             return result;
