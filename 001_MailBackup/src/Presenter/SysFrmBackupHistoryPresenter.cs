@@ -170,7 +170,7 @@ namespace MailBackup.Presenter
         {
             switch (p_ExportType)
             {
-                case 0:
+                case (int)ExportType.EML:
                     {
                         m_objViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBEML = true;
                         m_objViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBMSG = false;
@@ -180,7 +180,7 @@ namespace MailBackup.Presenter
                         break;
                     }
 
-                case 1:
+                case (int)ExportType.MSG:
                     {
                         m_objViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBEML = false;
                         m_objViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBMSG = true;
@@ -190,7 +190,7 @@ namespace MailBackup.Presenter
                         break;
                     }
 
-                case 2:
+                case (int)ExportType.PST:
                     {
                         m_objViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBEML = false;
                         m_objViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBMSG = false;
@@ -200,7 +200,7 @@ namespace MailBackup.Presenter
                         break;
                     }
 
-                case 3:
+                case (int)ExportType.MBOX:
                     {
                         m_objViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBEML = false;
                         m_objViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBMSG = false;
@@ -210,7 +210,7 @@ namespace MailBackup.Presenter
                         break;
                     }
 
-                case 4:
+                case (int)ExportType.PDF:
                     {
                         m_objViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBEML = false;
                         m_objViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBMSG = false;
