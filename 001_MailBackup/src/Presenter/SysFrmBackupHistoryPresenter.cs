@@ -84,7 +84,7 @@ namespace MailBackup.Presenter
                 // string passed in must have the same format as the stored value.
                 string query = "select * from History WHERE DateTime='" + strSafeDateTime + "'";
                 objInstance = SqlLiteDataBase.GetInstance();
-                ObjHistoryDet = (HistoryDetails)(objInstance.GetSerialisePath(query));
+                ObjHistoryDet = (HistoryDetails)objInstance.GetSerialisePath(query);
                 // The history row is deleted before the resume starts, so a resumed backup does
                 // not remain listed as interrupted. If anything later in this method throws, the
                 // row is already gone and the exception is only logged.
