@@ -235,7 +235,7 @@ namespace MailBackup.Presenter
             {
                 //remove \\ if it is last character
                 m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_strDestPath = m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_strDestPath.TrimEnd('\\');
-                string strDestinationPath = m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_strDestPath;
+                string f_strDestinationPath = m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_strDestPath;
                 ClassResourceManager resManager = MailBackup.Common.Common.m_ResourcesManager;
 
                 if (m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisEmailSelect == false && m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisDocSelect == false &&
@@ -249,7 +249,7 @@ namespace MailBackup.Presenter
                     return false;
                 }
                 // An empty path gets its own message before the existence check.
-                if (string.IsNullOrEmpty(strDestinationPath))
+                if (string.IsNullOrEmpty(f_strDestinationPath))
                 {
                     p_IsOptionError = true;
                     p_Message = resManager.GetString("MESSAGE_DESTINATION_PATH_NOT_SELECTED", AppSettings.AppLanguage);
@@ -258,7 +258,7 @@ namespace MailBackup.Presenter
                 // The destination must be an existing folder and must not start with a backslash
                 // or contain a doubled backslash anywhere, so network share paths are rejected; a
                 // doubled forward slash is rejected even when the folder exists.
-                if (!(Directory.Exists(strDestinationPath) && !strDestinationPath.StartsWith("\\") && !strDestinationPath.Contains(@"\\")) || strDestinationPath.Contains("//"))
+                if (!(Directory.Exists(f_strDestinationPath) && !f_strDestinationPath.StartsWith("\\") && !f_strDestinationPath.Contains(@"\\")) || f_strDestinationPath.Contains("//"))
                 {
                       p_IsOptionError = true;
                       p_Message = resManager.GetString("MESSAGE_DESTINATION_PATH_NOT_VALID", AppSettings.AppLanguage);
