@@ -25,7 +25,7 @@ namespace MailBackup.Tests
                 List<Folder> lFolders = new List<Folder>();
                 ReadingManager lReader = new ReadingManager(new ViewDTO());
                 lReader.OnFolderObjectFound += f => lFolders.Add((Folder)f);
-                lReader.IntializeReader(ImapMailbox.USER, lPassword, true);
+                lReader.InitializeReader(ImapMailbox.USER, lPassword, true);
                 lReader.Scan(ImapMailbox.USER);
                 if (lPassword == ImapMailbox.PASSWORD)
                     Assert.Equal(new[] { "INBOX", "Work" }, lFolders.Select(f => f.m_strFolderName).OrderBy(n => n).ToArray());

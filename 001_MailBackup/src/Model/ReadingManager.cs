@@ -91,7 +91,7 @@ namespace MailBackup.Model
         /// New reader for the login, on AppSettings.ImapServerName / PortNumber.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void IntializeReader(string p_strUserName, string p_strPassword, bool p_bIsEmailSelect)
+        internal void InitializeReader(string p_strUserName, string p_strPassword, bool p_bIsEmailSelect)
         {
             try
             {
@@ -106,7 +106,7 @@ namespace MailBackup.Model
             }
             catch (Exception ex)
             {
-                MessageConst.m_ExceptionLogger.LogError(CLASS_NAME, "IntializeReader", ex);
+                MessageConst.m_ExceptionLogger.LogError(CLASS_NAME, "InitializeReader", ex);
             }
         }
 
@@ -114,7 +114,7 @@ namespace MailBackup.Model
         /// Reader restored from the state file getSerializePath wrote.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void IntializeReader(string p_strDeserializePath)
+        internal void InitializeReader(string p_strDeserializePath)
         {
             try
             {
@@ -125,7 +125,7 @@ namespace MailBackup.Model
             }
             catch (Exception ex)
             {
-                MessageConst.m_ExceptionLogger.LogError(CLASS_NAME, "IntializeReader(string)", ex);
+                MessageConst.m_ExceptionLogger.LogError(CLASS_NAME, "InitializeReader(string)", ex);
             }
         }
 

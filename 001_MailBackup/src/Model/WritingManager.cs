@@ -525,7 +525,7 @@ namespace MailBackup.Model
         /// <param name="p_ExportType">Writer Type</param>
         /// <param name="p_strUserName">String User Name</param>
         /// <param name="p_strDestPath">Destination Path</param>
-        internal void IntializeWriter(string p_strDestPathWithUser, Common.ExportType p_ExportType, string p_strUserName, string p_strDestPath)
+        internal void InitializeWriter(string p_strDestPathWithUser, Common.ExportType p_ExportType, string p_strUserName, string p_strDestPath)
         {
             string strNewPath = string.Empty;
             try
@@ -555,12 +555,12 @@ namespace MailBackup.Model
                 }
                 catch (Exception ex)
                 {
-                    Common.MessageConst.m_ExceptionLogger.LogError("WritingManager", "IntializeWriter", ex);
+                    Common.MessageConst.m_ExceptionLogger.LogError("WritingManager", "InitializeWriter", ex);
                 }
             }
             catch (Exception ex)
             {
-                Common.MessageConst.m_ExceptionLogger.LogError("WritingManager", "IntializeWriter", ex);
+                Common.MessageConst.m_ExceptionLogger.LogError("WritingManager", "InitializeWriter", ex);
             }
 
         }

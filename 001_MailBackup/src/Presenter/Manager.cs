@@ -1314,7 +1314,7 @@ namespace MailBackup.Presenter
                 // throws on a duplicate user name.
                 m_HTUserIdNQue.Clear();
                 // The reader is restored from the serialized state at the given path.
-                m_ObjReaderMang.IntializeReader(p_strDeserializePath);
+                m_ObjReaderMang.InitializeReader(p_strDeserializePath);
 
                 InitIncrementalManager();
                 m_HTUserIdNQue.Add(f_strUserName, f_objQue);
@@ -1565,7 +1565,7 @@ namespace MailBackup.Presenter
                 f_strUserName = f_objReadThreadData.m_strUserName;
                 f_strPassWord = f_objReadThreadData.m_strPassWord;
                 // The email flag is always true at this point.
-                m_ObjReaderMang.IntializeReader(f_strUserName, f_strPassWord, f_bisEmailSelect);
+                m_ObjReaderMang.InitializeReader(f_strUserName, f_strPassWord, f_bisEmailSelect);
 
                 // Hashtable.Add throws if this user already has a queue. The exception is caught
                 // and logged, and Scan is then skipped. ResetUserQueue clears the table.
@@ -1607,18 +1607,18 @@ namespace MailBackup.Presenter
 
                 m_ObjWriterMang.m_isResume = f_objWriteThreadData.isResume;
                 // PST needs at least one item category selected before the writer is initialized.
-                // MSG, MBOX and PDF are always initialized. EML gets no IntializeWriter call here.
+                // MSG, MBOX and PDF are always initialized. EML gets no InitializeWriter call here.
                 if (enmExportType == ExportType.PST
                     && (m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisEmailSelect
                     || m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisCalendarSelect
                     || m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisContactSelect
                     || m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisNotesSelect || m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisTaskSelect))
                 {
-                    m_ObjWriterMang.IntializeWriter(f_strDestPath, GetWriterType(), f_strUserName, f_strDestPath);
+                    m_ObjWriterMang.InitializeWriter(f_strDestPath, GetWriterType(), f_strUserName, f_strDestPath);
                 }
                 else if (enmExportType == ExportType.MSG || enmExportType == ExportType.MBOX || enmExportType == ExportType.PDF)
                 {
-                    m_ObjWriterMang.IntializeWriter(f_strDestPath, GetWriterType(), f_strUserName, f_strDestPath);
+                    m_ObjWriterMang.InitializeWriter(f_strDestPath, GetWriterType(), f_strUserName, f_strDestPath);
                 }
             }
             catch (System.Exception ex)
