@@ -37,7 +37,7 @@ namespace MailBackup.Model
         public static PublicClientApplication IdentityClientApp = new PublicClientApplication(clientId);
 
         public static GraphServiceClient m_graphClient { get; set; }
-        public static string RefershTokenForUser =null;
+        public static string RefreshTokenForUser =null;
         public static string TokenForUser = null;
         public static string m_TokenPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)+"/PrinoVex";
         public static string m_userName = "";
@@ -103,7 +103,7 @@ namespace MailBackup.Model
                 request.Method = "POST";
                 string postData = "client_id=" + HttpUtility.UrlEncode(client_id) + "&";
                 postData += "redirect_uri=" + HttpUtility.UrlEncode("https://login.microsoftonline.com/common/oauth2/nativeclient") + "&";
-                postData += "refresh_token=" + HttpUtility.UrlEncode(RefershTokenForUser) + "&";
+                postData += "refresh_token=" + HttpUtility.UrlEncode(RefreshTokenForUser) + "&";
                 postData += "scope=openid%20offline_access%20https%3A%2F%2Fgraph.microsoft.com%2Ffiles.readwrite.all&";
                 postData += "grant_type=" + HttpUtility.UrlEncode("refresh_token");
                 UTF8Encoding encoding = new UTF8Encoding();
@@ -126,8 +126,8 @@ namespace MailBackup.Model
                         {
                             jsonresult = reader.ReadToEnd();
                             TokenForUser = JObject.Parse(jsonresult)["access_token"].ToString();
-                            RefershTokenForUser = JObject.Parse(jsonresult)["refresh_token"].ToString();
-                            ObjonedriveAuthentication_eventOngetTokenValues(TokenForUser, RefershTokenForUser);
+                            RefreshTokenForUser = JObject.Parse(jsonresult)["refresh_token"].ToString();
+                            ObjonedriveAuthentication_eventOngetTokenValues(TokenForUser, RefreshTokenForUser);
                         }
                     }
                 }
@@ -210,13 +210,13 @@ namespace MailBackup.Model
             try
             {
                 TokenForUser = p_strAccessToken;
-                RefershTokenForUser = p_strRefreshToken;
+                RefreshTokenForUser = p_strRefreshToken;
                 string strAccessTokens = "";
                 if (!string.IsNullOrEmpty(m_TokenPath))
                 {
-                    if ((!string.IsNullOrEmpty(TokenForUser) && !string.IsNullOrEmpty(RefershTokenForUser)))
+                    if ((!string.IsNullOrEmpty(TokenForUser) && !string.IsNullOrEmpty(RefreshTokenForUser)))
                     {
-                        strAccessTokens = TokenForUser + "," + RefershTokenForUser;
+                        strAccessTokens = TokenForUser + "," + RefreshTokenForUser;
                         if (!System.IO.Directory.Exists(m_TokenPath))
                         {
                             System.IO.Directory.CreateDirectory(m_TokenPath);
