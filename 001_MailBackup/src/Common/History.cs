@@ -41,17 +41,16 @@ namespace MailBackup.Common
         private int m_ExportType;
 
         /// <summary>
-        /// One last-downloaded ID per item type, paired with the selection flags below. The
-        /// property names spell Calendar and Task differently from these fields.
+        /// One last-downloaded ID per item type, paired with the selection flags below.
         /// </summary>
-        private string m_LastCalenderID;
+        private string m_LastCalendarID;
         private string m_LastContactID;
         private string m_LastDocumentID;
         private string m_LastEMailID;
-        private string m_LastETaskID;
+        private string m_LastTaskID;
         private string m_LastNotesID;
         private bool m_IsEmailSelect;
-        private bool m_IsCalenderSelect;
+        private bool m_IsCalendarSelect;
         private bool m_IsContactSelect;
         private bool m_IsDocumentSelect;
         private bool m_IsTaskSelect;
@@ -85,8 +84,8 @@ namespace MailBackup.Common
         }
         internal string LastCalendarID
         {
-            get { return m_LastCalenderID; }
-            set { m_LastCalenderID = value; }
+            get { return m_LastCalendarID; }
+            set { m_LastCalendarID = value; }
         }
         internal string LastContactID
         {
@@ -100,8 +99,8 @@ namespace MailBackup.Common
         }
         internal string LastTaskID
         {
-            get { return m_LastETaskID; }
-            set { m_LastETaskID = value; }
+            get { return m_LastTaskID; }
+            set { m_LastTaskID = value; }
         }
         internal string LastNotesID
         {
@@ -130,8 +129,8 @@ namespace MailBackup.Common
         }
         internal bool IsCalendarSelect
         {
-            get { return m_IsCalenderSelect; }
-            set { m_IsCalenderSelect = value; }
+            get { return m_IsCalendarSelect; }
+            set { m_IsCalendarSelect = value; }
         }
         internal bool IsContactSelect
         {
@@ -250,7 +249,7 @@ namespace MailBackup.Common
 
             // The last item IDs start as empty strings rather than null, so they can be read and
             // compared before any item has been downloaded.
-            this.m_LastCalenderID = string.Empty;
+            this.m_LastCalendarID = string.Empty;
 
             this.m_LastContactID = string.Empty;
 
@@ -258,13 +257,13 @@ namespace MailBackup.Common
 
             this.m_LastEMailID = string.Empty;
 
-            this.m_LastETaskID = string.Empty;
+            this.m_LastTaskID = string.Empty;
 
             this.m_LastNotesID = string.Empty;
 
             this.m_IsEmailSelect = false;
 
-            this.m_IsCalenderSelect = false;
+            this.m_IsCalendarSelect = false;
 
             this.m_IsContactSelect = false;
 
