@@ -213,13 +213,13 @@ namespace MailBackup.Model
         /// <returns></returns>
         public int GetMaxPstSize()
         {
-            int MaxSize = 0;
+            int OutlookVersion = 0;
             int x64MaxSize = 18;
             try
             {
-                MaxSize = GetOutlookVersion();
+                OutlookVersion = GetOutlookVersion();
 
-                switch (MaxSize)
+                switch (OutlookVersion)
                 {
                     case 2000:
                         x64MaxSize = 2;
@@ -443,7 +443,7 @@ namespace MailBackup.Model
         {
             Type[] TypeArray = null;
             MethodInfo Method = null;
-            ConstructorInfo constuctor = null;
+            ConstructorInfo constructor = null;
             Type _tobject = null;
             Object Result = null;
             Object LocalObject = null;
@@ -467,8 +467,8 @@ namespace MailBackup.Model
                     }
                 }
                 Method = _tobject.GetMethod(p_MethodName, TypeArray);
-                constuctor = _tobject.GetConstructor(Type.EmptyTypes);
-                LocalObject = constuctor.Invoke(null);
+                constructor = _tobject.GetConstructor(Type.EmptyTypes);
+                LocalObject = constructor.Invoke(null);
                 Result = Method.Invoke(LocalObject, p_ParameterForMethod);
 
             }
@@ -479,7 +479,7 @@ namespace MailBackup.Model
             finally
             {
                 Method = null;
-                constuctor = null;
+                constructor = null;
                 LocalObject = null;
                 _tobject = null;
                 TypeArray = null;
@@ -679,9 +679,9 @@ namespace MailBackup.Model
                         string strID = Guid.NewGuid().ToString();
                         mailItem.m_strEMLFilePath = Common.Common.TempFolderPath + "\\" + strID + ".eml";
 
-                        bool CControl = new MailManipulator().convertEmailItemToEml(ref mailItem, mailItem.m_strEMLFilePath, Common.Common.TempFolderPath);
+                        bool PstEmlCreated = new MailManipulator().convertEmailItemToEml(ref mailItem, mailItem.m_strEMLFilePath, Common.Common.TempFolderPath);
 
-                        if (CControl)
+                        if (PstEmlCreated)
                         {
                             MailBackup.Common.MessageConst.m_ExceptionLogger.LogError("WritingManager", "AddItem", "Inside if of success");
                             objCreateParams = new CreateParams();
@@ -713,9 +713,9 @@ namespace MailBackup.Model
                         string strEEmlID = Guid.NewGuid().ToString();
                         mailItem.m_strEMLFilePath = Common.Common.TempFolderPath + "\\" + strEEmlID + ".eml";
 
-                        bool EControl = new MailManipulator().convertEmailItemToEml(ref mailItem, mailItem.m_strEMLFilePath, Common.Common.TempFolderPath);
+                        bool MboxEmlCreated = new MailManipulator().convertEmailItemToEml(ref mailItem, mailItem.m_strEMLFilePath, Common.Common.TempFolderPath);
 
-                        if (EControl)
+                        if (MboxEmlCreated)
                         {
                             objCreateParams = new CreateParams();
                             objCreateParams.objGenericMsgItem = mailItem;
@@ -960,7 +960,7 @@ namespace MailBackup.Model
 
                         mailItem.m_strEMLFilePath = Common.Common.TempFolderPath + "\\" + strMsgID + ".eml";
 
-                        bool IControl = new MailManipulator().convertEmailItemToEml(ref mailItem, mailItem.m_strEMLFilePath, Common.Common.TempFolderPath);
+                        bool MsgEmlCreated = new MailManipulator().convertEmailItemToEml(ref mailItem, mailItem.m_strEMLFilePath, Common.Common.TempFolderPath);
 
                         if (m_objWriter.AddItem(GetFolderItem(((GenericItemID)mailItem.m_objMailID).m_objFolderID), objCreateParams))
                         {
