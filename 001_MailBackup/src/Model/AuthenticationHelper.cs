@@ -169,13 +169,13 @@ namespace MailBackup.Model
                             if ((httpResponse.StatusCode == HttpStatusCode.Accepted) || (httpResponse.StatusCode == HttpStatusCode.OK))
                             {
                                 httpResponse.Close();
-                             var accessToken = new Thread(() =>
+                             var authenticationThread = new Thread(() =>
                                 loadOneDriveAuthenticationForm(httpResponse));
 
-                                accessToken.SetApartmentState(ApartmentState.STA);
-                                accessToken.Start();
-                                accessToken.Join();
-                                accessToken = null;
+                                authenticationThread.SetApartmentState(ApartmentState.STA);
+                                authenticationThread.Start();
+                                authenticationThread.Join();
+                                authenticationThread = null;
                             }
                         }
                         
