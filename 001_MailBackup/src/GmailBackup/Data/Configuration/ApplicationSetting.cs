@@ -9,14 +9,10 @@ namespace GmailBackup.Data.Configuration
     /// </summary>
     class ApplicationSetting: ConfigurationSection
     {
-        /// <summary>
-        /// The configuration element is called AppSettingCollection, but the property that exposes
-        /// it is called ConnectionManager.
-        /// </summary>
         [ConfigurationProperty("AppSettingCollection")]
         [ConfigurationCollection(typeof(ApplicationSettingCollection),
                                AddItemName = "add")]
-        public ApplicationSettingCollection ConnectionManager
+        public ApplicationSettingCollection AppSettingCollection
         {
             get
             {
