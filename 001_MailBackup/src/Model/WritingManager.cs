@@ -691,7 +691,7 @@ namespace MailBackup.Model
                             objCreateParams.DestinationFolderPath = p_strDestPathWithUser + "\\" + mailItem.m_strFolderPath.TrimStart(new char[] { '\\' });
                             objCreateParams.ShortFolderPath = p_strDestPathWithUser;
                             m_objWriter.DiskFullContinue = true;
-                            if (m_objWriter.AddItem(GetFolderItem(((GenericItemID)mailItem.m_objMailID).m_objFolderID), objCreateParams))
+                            if (m_objWriter.AddItem(GetFolderItem(mailItem.m_objMailID.m_objFolderID), objCreateParams))
                             {
                                 Common.Constants.m_MailCount++;
                                 AddSuccessCount(objCreateParams.DestinationFolderPath, mailItem);
@@ -722,7 +722,7 @@ namespace MailBackup.Model
                             objCreateParams.DestinationFileNameWithoutExtension = mailItem.Subject;
                             objCreateParams.DestinationFolderPath = p_strDestPathWithUser + "\\" + mailItem.m_strFolderPath.TrimStart(new char[] { '\\' });
                             objCreateParams.ShortFolderPath = p_strDestPathWithUser;
-                            Folder objFolder = GetFolderItem(((GenericItemID)mailItem.m_objMailID).m_objFolderID);
+                            Folder objFolder = GetFolderItem(mailItem.m_objMailID.m_objFolderID);
                             objFolder.m_folderPath = mailItem.m_strFolderPath;
                             if (m_objWriter.AddItem(objFolder, objCreateParams))
                             {
@@ -962,7 +962,7 @@ namespace MailBackup.Model
 
                         bool MsgEmlCreated = new MailManipulator().convertEmailItemToEml(ref mailItem, mailItem.m_strEMLFilePath, Common.Common.TempFolderPath);
 
-                        if (m_objWriter.AddItem(GetFolderItem(((GenericItemID)mailItem.m_objMailID).m_objFolderID), objCreateParams))
+                        if (m_objWriter.AddItem(GetFolderItem(mailItem.m_objMailID.m_objFolderID), objCreateParams))
                         {
                             Common.Constants.m_MailCount++;
                             AddSuccessCount(objCreateParams.DestinationFolderPath, mailItem);
@@ -1180,7 +1180,7 @@ namespace MailBackup.Model
                         objCreateParams.pdfPageDetails.Left_Margin = "2.0";
                         objCreateParams.pdfPageDetails.Right_Margin = "2.0";
                         objCreateParams.pdfPageDetails.Paper_Orientation = "Landscape";
-                        Folder objFolderToUse = GetFolderItem(((GenericItemID)mailItem.m_objMailID).m_objFolderID);
+                        Folder objFolderToUse = GetFolderItem(mailItem.m_objMailID.m_objFolderID);
                         objFolderToUse.m_folderPath = mailItem.m_strFolderPath;
                         objCreateParams.TempStorageFolderPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Temp\\";
 
@@ -1288,9 +1288,9 @@ namespace MailBackup.Model
                             string AttachmentStorageLocation = storageLocation + "\\" + MailsubjectFixForSignedEmail;
                             string attachmentPath = "";
 
-                            if (((GenericMessageItem)mailItem).Attachments != null)
+                            if (mailItem.Attachments != null)
                             {
-                                foreach (Attachment attachment in ((GenericMessageItem)mailItem).Attachments)
+                                foreach (Attachment attachment in mailItem.Attachments)
                                 {
                                     if (!System.IO.Directory.Exists(storageLocation))
                                     {
@@ -1303,7 +1303,7 @@ namespace MailBackup.Model
                                     attachmentPath = (AttachmentStorageLocation + "\\" + Path.GetFileName(attachment.FileName));
                                     File.WriteAllBytes(attachmentPath, attachment.AsArray);
                                 }
-                                ((GenericMessageItem)mailItem).Attachments = null;
+                                mailItem.Attachments = null;
                             }
                         }
 
@@ -1688,7 +1688,7 @@ namespace MailBackup.Model
 
                     bool FileCreated = false;
                     string CreatedFileName =
-                    CreateTemporaryEmlFileWithHtmlBody(p_ObjMail.Body, ((GenericMessageItem)p_ObjMail).Attachments, refpath, refpath, p_ObjMail.Subject, out FileCreated, p_ObjMail);
+                    CreateTemporaryEmlFileWithHtmlBody(p_ObjMail.Body, p_ObjMail.Attachments, refpath, refpath, p_ObjMail.Subject, out FileCreated, p_ObjMail);
 
                     if (!FileCreated) throw new IOException("The EML file was not saved: " + refpath);
                     Common.Constants.m_MailCount++;
@@ -1738,11 +1738,11 @@ namespace MailBackup.Model
                     objEmail.AddHtmlAlternativeBody(HtmlString);
                     objEmail.Subject = objMail.Subject;
 
-                    if (((GenericMessageItem)objMail).Attachments != null)
+                    if (objMail.Attachments != null)
                     {
 
 
-                        foreach (Attachment item in ((GenericMessageItem)objMail).Attachments)
+                        foreach (Attachment item in objMail.Attachments)
                         {
                             if (item.FileName.Contains("Inline"))
                             {
@@ -1785,9 +1785,9 @@ namespace MailBackup.Model
                     TemporaryEmlSavedPath = TemporaryEmlStorageFolderPath;
 
                     // Add attachments to save EML File
-                    if (((GenericMessageItem)objMail).Attachments != null)
+                    if (objMail.Attachments != null)
                     {
-                        foreach (Attachment attachment in ((GenericMessageItem)objMail).Attachments)
+                        foreach (Attachment attachment in objMail.Attachments)
                         {
                             if (!attachment.FileName.Contains("Inline"))
                             {
@@ -1833,7 +1833,7 @@ namespace MailBackup.Model
                 objItemInfo.Subject = p_ObjMail.Subject;
                 try
                 {
-                    objItemInfo.ReaderID = ((GenericItemID)p_ObjMail.m_objMail_ID).m_objFolderID.m_objMailboxId.m_strReaderID;
+                    objItemInfo.ReaderID = p_ObjMail.m_objMail_ID.m_objFolderID.m_objMailboxId.m_strReaderID;
                     objItemInfo.ExportedEntryID = p_ObjMail.m_objMailID.GetUniqueID();
                 }
                 catch (Exception)
@@ -1867,7 +1867,7 @@ namespace MailBackup.Model
                 objItemInfo.Subject = p_ObjMail.Subject;
                 try
                 {
-                    objItemInfo.ReaderID = ((GenericItemID)p_ObjMail.m_objMail_ID).m_objFolderID.m_objMailboxId.m_strReaderID;
+                    objItemInfo.ReaderID = p_ObjMail.m_objMail_ID.m_objFolderID.m_objMailboxId.m_strReaderID;
                     objItemInfo.ExportedEntryID = p_ObjMail.m_objMailID.GetUniqueID();
                 }
                 catch (Exception)
