@@ -8,7 +8,6 @@ using MailBackup.Common;
 using MailBackup.View;
 using Microsoft.Identity.Client;
 using Microsoft.Graph;
-using SessionData = MailBackup.Model.SettingsManager.Settings;
 
 using System.Runtime.CompilerServices;
 using System.Threading;
