@@ -1389,7 +1389,7 @@ namespace MailBackup.Model
         /// <returns></returns>
         private string getNewFileSequence(string f_strSrcFilepath)
         {
-            int uno = 1;
+            int iSequence = 1;
             string path = Path.GetDirectoryName(f_strSrcFilepath);
             string strNewFilePathName = f_strSrcFilepath;
             string strFileTitle = Path.GetFileName(f_strSrcFilepath);
@@ -1399,9 +1399,9 @@ namespace MailBackup.Model
                 while (Directory.Exists(strNewFilePathName) || File.Exists(strNewFilePathName))
                 {
                     strNewFilePathName = Path.GetFileNameWithoutExtension(f_strSrcFilepath);
-                    strNewFilePathName = strNewFilePathName + "(" + uno.ToString() + ")";
+                    strNewFilePathName = strNewFilePathName + "(" + iSequence.ToString() + ")";
                     strNewFilePathName = path + "\\" + strNewFilePathName + strFileExtn;
-                    uno++;
+                    iSequence++;
                 }
             }
             catch (Exception ex)
@@ -1751,8 +1751,8 @@ namespace MailBackup.Model
                                 File.WriteAllBytes(newTempPath + inlineName, item.AsArray);
                                 String rePath = newTempPath + inlineName;
                                 string cid = "cid:" + item.ContentID;
-                                bool fc = objEmail.AddRelatedFile2(rePath, cid);
-                                if (!fc) { }
+                                bool RelatedFileAdded = objEmail.AddRelatedFile2(rePath, cid);
+                                if (!RelatedFileAdded) { }
                                 else
                                 {
                                     File.Delete(rePath);
