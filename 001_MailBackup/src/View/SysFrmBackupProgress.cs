@@ -186,7 +186,7 @@ namespace MailBackup.View
                         return;
                     m_bCountsChanged = false;
                 }
-                SysFrmCount1 lCounts = new SysFrmCount1(m_Counts[(int)DOWNLOAD_TYPE.EMAIL], m_Counts[(int)DOWNLOAD_TYPE.CALENDER], m_Counts[(int)DOWNLOAD_TYPE.CONTACT],
+                SysFrmItemCounts lCounts = new SysFrmItemCounts(m_Counts[(int)DOWNLOAD_TYPE.EMAIL], m_Counts[(int)DOWNLOAD_TYPE.CALENDER], m_Counts[(int)DOWNLOAD_TYPE.CONTACT],
                     m_Counts[(int)DOWNLOAD_TYPE.DOCUMENT], m_Counts[(int)DOWNLOAD_TYPE.TASK], m_Counts[(int)DOWNLOAD_TYPE.NOTES]) { Dock = DockStyle.Fill };
                 foreach (Control lOld in pnlCounts.Controls)
                     lOld.Dispose();

@@ -11,7 +11,7 @@ namespace MailBackup.View
 	/// Two-row grid: row 0 holds headings, row 1 the matching counts, column order mail, calendar,
 	/// contact, document, tasks, notes.
 	/// </summary>
-	public class SysFrmCount1 : UserControl
+	public class SysFrmItemCounts : UserControl
 	{
 		private IContainer components = null;
 
@@ -19,7 +19,7 @@ namespace MailBackup.View
 
 		private DevComponents.DotNetBar.LabelX lblDocumentCount;
 
-		private DevComponents.DotNetBar.LabelX blConatctCount;
+		private DevComponents.DotNetBar.LabelX lblContactCount;
 
 		private DevComponents.DotNetBar.LabelX lblCalendarCount;
 
@@ -41,7 +41,7 @@ namespace MailBackup.View
 
 		private DevComponents.DotNetBar.LabelX lblNotes;
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public SysFrmCount1()
+		public SysFrmItemCounts()
 		{
 			InitializeComponent();
 		}
@@ -50,12 +50,12 @@ namespace MailBackup.View
 		/// it.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public SysFrmCount1(int p_MailCount, int p_CalendarCount, int p_ContactCount, int p_DocumentCount, int p_TasksCount, int p_NotesCount)
+		public SysFrmItemCounts(int p_MailCount, int p_CalendarCount, int p_ContactCount, int p_DocumentCount, int p_TasksCount, int p_NotesCount)
 		{
 			InitializeComponent();
 			lblMailCount.Text = p_MailCount.ToString();
 			lblCalendarCount.Text = p_CalendarCount.ToString();
-			blConatctCount.Text = p_ContactCount.ToString();
+			lblContactCount.Text = p_ContactCount.ToString();
 			lblTaskCount.Text = p_TasksCount.ToString();
 			lblNotesCount.Text = p_NotesCount.ToString();
 			lblDocumentCount.Text = p_DocumentCount.ToString();
@@ -83,7 +83,7 @@ namespace MailBackup.View
 			}
 			catch (Exception ex)
 			{
-				MessageConst.m_ExceptionLogger.LogError("SysFrmCount1", "ReadResources", ex);
+				MessageConst.m_ExceptionLogger.LogError("SysFrmItemCounts", "ReadResources", ex);
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -105,7 +105,7 @@ namespace MailBackup.View
 		{
 			tblmain = new System.Windows.Forms.TableLayoutPanel();
 			lblDocumentCount = new DevComponents.DotNetBar.LabelX();
-			blConatctCount = new DevComponents.DotNetBar.LabelX();
+			lblContactCount = new DevComponents.DotNetBar.LabelX();
 			lblCalendarCount = new DevComponents.DotNetBar.LabelX();
 			lblMailCount = new DevComponents.DotNetBar.LabelX();
 			lblTaskCount = new DevComponents.DotNetBar.LabelX();
@@ -131,7 +131,7 @@ namespace MailBackup.View
 			tblmain.Controls.Add(lblNotesCount, 5, 1);
 			tblmain.Controls.Add(lblTaskCount, 4, 1);
 			tblmain.Controls.Add(lblDocumentCount, 3, 1);
-			tblmain.Controls.Add(blConatctCount, 2, 1);
+			tblmain.Controls.Add(lblContactCount, 2, 1);
 			tblmain.Controls.Add(lblCalendarCount, 1, 1);
 			tblmain.Controls.Add(lblMailCount, 0, 1);
 			tblmain.Controls.Add(lblContact, 2, 0);
@@ -161,16 +161,16 @@ namespace MailBackup.View
 			lblDocumentCount.Text = "0";
 			lblDocumentCount.TextAlignment = System.Drawing.StringAlignment.Center;
 			// 
-			// blConatctCount
+			// lblContactCount
 			// 
-			blConatctCount.BackgroundStyle.CornerType = DevComponents.DotNetBar.eCornerType.Square;
-			blConatctCount.Dock = System.Windows.Forms.DockStyle.Fill;
-			blConatctCount.Location = new System.Drawing.Point(155, 49);
-			blConatctCount.Name = "blConatctCount";
-			blConatctCount.Size = new System.Drawing.Size(70, 40);
-			blConatctCount.TabIndex = 6;
-			blConatctCount.Text = "0";
-			blConatctCount.TextAlignment = System.Drawing.StringAlignment.Center;
+			lblContactCount.BackgroundStyle.CornerType = DevComponents.DotNetBar.eCornerType.Square;
+			lblContactCount.Dock = System.Windows.Forms.DockStyle.Fill;
+			lblContactCount.Location = new System.Drawing.Point(155, 49);
+			lblContactCount.Name = "lblContactCount";
+			lblContactCount.Size = new System.Drawing.Size(70, 40);
+			lblContactCount.TabIndex = 6;
+			lblContactCount.Text = "0";
+			lblContactCount.TextAlignment = System.Drawing.StringAlignment.Center;
 			// 
 			// lblCalendarCount
 			// 
@@ -282,7 +282,7 @@ namespace MailBackup.View
 			lblNotes.Text = "Notes";
 			lblNotes.TextAlignment = System.Drawing.StringAlignment.Center;
 			// 
-			// SysFrmCount1
+			// SysFrmItemCounts
 			// 
 			AutoScaleDimensions = new System.Drawing.SizeF(7F, 17F);
 			AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -291,7 +291,7 @@ namespace MailBackup.View
 			Font = new System.Drawing.Font("Segoe UI", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			ForeColor = System.Drawing.Color.FromArgb(92, 92, 92);
 			Margin = new System.Windows.Forms.Padding(0);
-			Name = "SysFrmCount1";
+			Name = "SysFrmItemCounts";
 			Size = new System.Drawing.Size(306, 92);
 			tblmain.ResumeLayout(false);
 			ResumeLayout(false);
