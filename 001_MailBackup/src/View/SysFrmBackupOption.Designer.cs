@@ -14,7 +14,7 @@ namespace MailBackup.View
 
         private System.Windows.Forms.Panel pnlMainOptions;
         private System.Windows.Forms.Panel pnlTable;
-        private System.Windows.Forms.Panel panelEmailFormat1;
+        private System.Windows.Forms.Panel panelEmailFormat;
         private System.Windows.Forms.Panel pnlDestinationPath;
         private System.Windows.Forms.Panel pnlFilter;
         private System.Windows.Forms.Panel pnlExportType;
@@ -39,7 +39,7 @@ namespace MailBackup.View
         private System.Windows.Forms.TableLayoutPanel tlpMain;
         private System.Windows.Forms.TableLayoutPanel tlpFilters;
         private System.Windows.Forms.TableLayoutPanel tlpDestinationPath;
-        private System.Windows.Forms.Panel panel8;
+        private System.Windows.Forms.Panel pnlFormatOptions;
         private DevComponents.DotNetBar.Controls.CheckBoxX rbtnPst;
         private DevComponents.DotNetBar.Controls.CheckBoxX rbtnMbox;
         private DevComponents.DotNetBar.Controls.CheckBoxX rbtnMsg;
@@ -393,7 +393,7 @@ namespace MailBackup.View
         {
             set
             {
-                checkBox1_SaveAttachmentOnDisk.Text = value;
+                checkBox_PdfSaveAttachmentOnDisk.Text = value;
             }
         }
 
@@ -414,9 +414,9 @@ namespace MailBackup.View
 
         internal System.Windows.Forms.Button btnTask;
 
-        private System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
+        private System.Windows.Forms.TableLayoutPanel tableMainFilters;
 
-        private System.Windows.Forms.Panel panel2;
+        private System.Windows.Forms.Panel pnlTabs;
 
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanelSelectCategory;
 
@@ -430,8 +430,8 @@ namespace MailBackup.View
         private DevComponents.DotNetBar.Controls.CheckBoxX rbtnPdf;
         public System.Windows.Forms.CheckBox checkBox_outlookmust;
         public System.Windows.Forms.CheckBox checkBox_SaveAttachmentOnDisk;
-        public System.Windows.Forms.CheckBox checkBox1_SaveAttachmentOnDisk;
-        private System.Windows.Forms.Panel panel1;
+        public System.Windows.Forms.CheckBox checkBox_PdfSaveAttachmentOnDisk;
+        private System.Windows.Forms.Panel pnlNamingConvention;
         private System.Windows.Forms.ComboBox cmb_NamingConvention;
         private System.Windows.Forms.Label lbl_NamingConvention;
         private System.Windows.Forms.ComboBox cmb_Vcardversion;

@@ -27,7 +27,7 @@ namespace MailBackup.View
 
         }
 
-        private void tableLayoutPanel1_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
+        private void tableMainFilters_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
         {
 
         }
@@ -71,7 +71,7 @@ namespace MailBackup.View
             else if (this.cmbSelect_EmailFormat.SelectedIndex == 1)
             {
                 this.rbtnPdf.Checked = true;
-                this.checkBox1_SaveAttachmentOnDisk.Visible = true;
+                this.checkBox_PdfSaveAttachmentOnDisk.Visible = true;
                 this.btnContacts.Enabled = true;
                 this.btnMails.Enabled = true;
                 this.btnCalendar.Enabled = true;
@@ -225,7 +225,7 @@ namespace MailBackup.View
                     this.m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisTaskSelect = false;
                     this.m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisNotesSelect = false;
                 }
-                this.checkBox1_SaveAttachmentOnDisk.Visible = false;
+                this.checkBox_PdfSaveAttachmentOnDisk.Visible = false;
                 this.checkBox_outlookmust.Visible = false;
                 this.btnCalendar.Enabled = false;
                 this.btnMails.Enabled = false;
@@ -284,7 +284,7 @@ namespace MailBackup.View
                     this.btnCalendar.Enabled = false;
                 }
                 this.m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisCalendarSelect = true;
-                this.checkBox1_SaveAttachmentOnDisk.Visible = false;
+                this.checkBox_PdfSaveAttachmentOnDisk.Visible = false;
                 this.checkBox_outlookmust.Visible = false;
                 this.btnContacts.Enabled = false;
                 this.btnDocument.Enabled = false;

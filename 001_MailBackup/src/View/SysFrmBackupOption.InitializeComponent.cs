@@ -108,9 +108,9 @@ namespace MailBackup.View
             pnlExportType.Controls.AddRange(new Control[] { rbtnPst, rbtnPdf, rbtnMbox, rbtnEML, rbtnMsg });
             checkBox_outlookmust = new CheckBox { Location = new Point(4, 4), AutoSize = true };
             lbl_OutlookMust = new Label { Location = new Point(400, 6), AutoSize = true };
-            checkBox1_SaveAttachmentOnDisk = new CheckBox { Location = new Point(4, 4), AutoSize = true, Visible = false };
+            checkBox_PdfSaveAttachmentOnDisk = new CheckBox { Location = new Point(4, 4), AutoSize = true, Visible = false };
             checkBox_SaveAttachmentOnDisk = new CheckBox { Location = new Point(4, 4), AutoSize = true, Visible = false };
-            panel8 = new Panel { Location = new Point(0, 34), Size = new Size(800, 30) };
+            pnlFormatOptions = new Panel { Location = new Point(0, 34), Size = new Size(800, 30) };
             lbl_NamingConvention = new Label { Location = new Point(4, 6), AutoSize = true, Text = "File naming" };
             cmb_NamingConvention = new ComboBox { Location = new Point(100, 2), Width = 280, DropDownStyle = ComboBoxStyle.DropDownList };
             cmb_NamingConvention.Items.AddRange(new object[] { "Subject", "Subject_DD_MM_YYYY", "From_Subject_YYYY_MM_DD", "DD_MM_YYYY_From_Subject", "YYYY_MM_DD_From_Subject",
@@ -120,11 +120,11 @@ namespace MailBackup.View
             cmb_Vcardversion = new ComboBox { Location = new Point(500, 2), Width = 70, DropDownStyle = ComboBoxStyle.DropDownList, Visible = false, Enabled = false };
             cmb_Vcardversion.Items.AddRange(new object[] { "2.1", "3.0", "4.0" });
             check_isMergeVcard = new CheckBox { Location = new Point(590, 4), AutoSize = true, Text = "Merge into one vCard", Visible = false, Enabled = false };
-            panel1 = new Panel { Location = new Point(0, 66), Size = new Size(800, 30) };
-            panel1.Controls.AddRange(new Control[] { lbl_NamingConvention, cmb_NamingConvention, lbl_cardversion, cmb_Vcardversion, check_isMergeVcard });
-            panelEmailFormat1 = new Panel { Dock = DockStyle.Fill };
-            panel8.Controls.AddRange(new Control[] { checkBox_outlookmust, lbl_OutlookMust, checkBox1_SaveAttachmentOnDisk, checkBox_SaveAttachmentOnDisk });
-            panelEmailFormat1.Controls.AddRange(new Control[] { cmbSelect_EmailFormat, pnlExportType, panel8, panel1 });
+            pnlNamingConvention = new Panel { Location = new Point(0, 66), Size = new Size(800, 30) };
+            pnlNamingConvention.Controls.AddRange(new Control[] { lbl_NamingConvention, cmb_NamingConvention, lbl_cardversion, cmb_Vcardversion, check_isMergeVcard });
+            panelEmailFormat = new Panel { Dock = DockStyle.Fill };
+            pnlFormatOptions.Controls.AddRange(new Control[] { checkBox_outlookmust, lbl_OutlookMust, checkBox_PdfSaveAttachmentOnDisk, checkBox_SaveAttachmentOnDisk });
+            panelEmailFormat.Controls.AddRange(new Control[] { cmbSelect_EmailFormat, pnlExportType, pnlFormatOptions, pnlNamingConvention });
             #endregion
 
             #region Options tab: destination and options
@@ -156,7 +156,7 @@ namespace MailBackup.View
             #endregion
 
             tableMain = NewTable(1, 30, 90, 30, 100, 30, 40, 46, 0);
-            tableMain.Controls.AddRange(new Control[] { lblSelectCategory, pnlSelectCategory, lblSelectFormat, panelEmailFormat1, lblSelectDestination, pnlDestinationPath, pnlFilter });
+            tableMain.Controls.AddRange(new Control[] { lblSelectCategory, pnlSelectCategory, lblSelectFormat, panelEmailFormat, lblSelectDestination, pnlDestinationPath, pnlFilter });
             pnlMainOptions = new Panel { Dock = DockStyle.Fill, Padding = new Padding(6) };
             pnlMainOptions.Controls.Add(tableMain);
 
@@ -183,10 +183,10 @@ namespace MailBackup.View
             Processing = new CircularProgress { Dock = DockStyle.Fill, BackColor = Color.White };
             pnlFolder = new Panel { Dock = DockStyle.Fill };
             pnlFolder.Controls.AddRange(new Control[] { Processing, advTreeView });
-            tableLayoutPanel1 = NewTable(1, 30, 46, 30, 0);
-            tableLayoutPanel1.Controls.AddRange(new Control[] { btnDateFilters, pnlDateFilter, lblSelectFolders, pnlFolder });
+            tableMainFilters = NewTable(1, 30, 46, 30, 0);
+            tableMainFilters.Controls.AddRange(new Control[] { btnDateFilters, pnlDateFilter, lblSelectFolders, pnlFolder });
             pnlFilters = new Panel { Dock = DockStyle.Fill };
-            pnlFilters.Controls.Add(tableLayoutPanel1);
+            pnlFilters.Controls.Add(tableMainFilters);
             pnlMainFilters = new Panel { Dock = DockStyle.Fill, Padding = new Padding(6) };
             pnlMainFilters.Controls.Add(pnlFilters);
             #endregion
@@ -206,10 +206,10 @@ namespace MailBackup.View
             btnStart = new SysControls.SysButton { Dock = DockStyle.Right, Width = 140, Text = "Start" };
             pnlStart = new Panel { Dock = DockStyle.Fill, Padding = new Padding(0, 6, 6, 6) };
             pnlStart.Controls.Add(btnStart);
-            panel2 = new Panel { Dock = DockStyle.Fill };
-            panel2.Controls.Add(stcOptionFilter);
+            pnlTabs = new Panel { Dock = DockStyle.Fill };
+            pnlTabs.Controls.Add(stcOptionFilter);
             tlpMain = NewTable(1, 0, 52);
-            tlpMain.Controls.Add(panel2, 0, 0);
+            tlpMain.Controls.Add(pnlTabs, 0, 0);
             tlpMain.Controls.Add(pnlStart, 0, 1);
             pnlMain = new Panel { Dock = DockStyle.Fill };
             pnlMain.Controls.Add(tlpMain);
@@ -236,11 +236,11 @@ namespace MailBackup.View
             btnNotes.Click += new EventHandler(btnNotes_Click);
             pnlSelectCategory.Paint += new PaintEventHandler(pnlSelectCategory_Paint);
             tableMain.Paint += new PaintEventHandler(tableMain_Paint);
-            tableLayoutPanel1.Paint += new PaintEventHandler(tableLayoutPanel1_Paint);
+            tableMainFilters.Paint += new PaintEventHandler(tableMainFilters_Paint);
             pnlMain.Paint += new PaintEventHandler(pnlMain_Paint);
             pnlMainOptions.Paint += new PaintEventHandler(pnlMainOptions_Paint);
             pnlMainFilters.Paint += new PaintEventHandler(pnlMainFilters_Paint);
-            panelEmailFormat1.Paint += new PaintEventHandler(panelEmailFormat1_Paint);
+            panelEmailFormat.Paint += new PaintEventHandler(panelEmailFormat_Paint);
             cmbSelect_EmailFormat.SelectedIndexChanged += new EventHandler(cmbSelect_EmailFormat_SelectedIndexChanged);
             cmb_NamingConvention.SelectedIndexChanged += new EventHandler(cmb_NamingConvention_SelectedIndexChanged);
             cmb_Vcardversion.SelectedIndexChanged += new EventHandler(cmb_Vcardversion_SelectedIndexChanged);
@@ -261,9 +261,9 @@ namespace MailBackup.View
                 lFormat.CheckedChanged += (s, e) => { if (((CheckBoxX)s).Checked) foreach (CheckBoxX lOther in lFormats) if (lOther != s) lOther.Checked = false; };
             checkBox_outlookmust.CheckedChanged += new EventHandler(checkBox_outlookmust_CheckedChanged);
             lbl_OutlookMust.Click += new EventHandler(lbl_OutlookMust_Click);
-            checkBox_SaveAttachmentOnDisk.CheckedChanged += new EventHandler(checkBox1_CheckedChanged);
+            checkBox_SaveAttachmentOnDisk.CheckedChanged += new EventHandler(checkBox_SaveAttachmentOnDisk_CheckedChanged);
             checkBox_SaveAttachmentOnDisk.CheckedChanged += new EventHandler(checkBox1_CheckedChanged_1);
-            checkBox1_SaveAttachmentOnDisk.CheckedChanged += new EventHandler(checkBox1_SaveAttachmentOnDisk_CheckedChanged);
+            checkBox_PdfSaveAttachmentOnDisk.CheckedChanged += new EventHandler(checkBox_PdfSaveAttachmentOnDisk_CheckedChanged);
             btnBrowse.Click += new EventHandler(btnBrowse_Click);
             btnBrowse.MouseEnter += new EventHandler(btnBrowse_MouseEnter);
             btnBrowse.MouseLeave += new EventHandler(btnBrowse_MouseLeave);

@@ -326,7 +326,7 @@ namespace MailBackup.View
                     // The EML box is already checked when this runs, so the PDF handler's fallback
                     // finds a checked format and does not re-check PDF.
                     rbtnPdf.Checked = false;
-                    checkBox1_SaveAttachmentOnDisk.Visible = false;
+                    checkBox_PdfSaveAttachmentOnDisk.Visible = false;
                 }
                 else
                     m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBEML = false;
@@ -346,7 +346,7 @@ namespace MailBackup.View
                 {
                     m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBMBOX = true;
                     rbtnPdf.Checked = false;
-                    checkBox1_SaveAttachmentOnDisk.Visible = false;
+                    checkBox_PdfSaveAttachmentOnDisk.Visible = false;
                 }
                 else
                     m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBMBOX = false;
@@ -366,7 +366,7 @@ namespace MailBackup.View
                 { 
                     m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBMSG = true;
                     rbtnPdf.Checked = false;
-                    checkBox1_SaveAttachmentOnDisk.Visible = false;
+                    checkBox_PdfSaveAttachmentOnDisk.Visible = false;
 
                 }
                 else
@@ -389,7 +389,7 @@ namespace MailBackup.View
                     m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisRBPST = true;
                     checkBox_outlookmust.Visible = true;
                     rbtnPdf.Checked = false;
-                    checkBox1_SaveAttachmentOnDisk.Visible = false;
+                    checkBox_PdfSaveAttachmentOnDisk.Visible = false;
                     lbl_OutlookMust.Visible = true;
                     // Passing nulls is enough because the handler reads only the checkbox itself.
                     // This writes the checkbox's current state to the Outlook XML file as soon as
@@ -667,7 +667,7 @@ namespace MailBackup.View
                     rbtnMbox.Checked = false;
                     rbtnEML.Checked = false;
                     rbtnPst.Checked = false;
-                    checkBox1_SaveAttachmentOnDisk.Visible = true;
+                    checkBox_PdfSaveAttachmentOnDisk.Visible = true;
                 }
                 else
                 {
@@ -747,13 +747,13 @@ namespace MailBackup.View
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void panelEmailFormat1_Paint(object sender, PaintEventArgs e)
+        private void panelEmailFormat_Paint(object sender, PaintEventArgs e)
         {
             
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void checkBox1_CheckedChanged(object sender, EventArgs e)
+        private void checkBox_SaveAttachmentOnDisk_CheckedChanged(object sender, EventArgs e)
         {
             // Both this handler and the one below write the same shared flag, so the checkbox
             // changed last decides it.
@@ -769,10 +769,10 @@ namespace MailBackup.View
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void checkBox1_SaveAttachmentOnDisk_CheckedChanged(object sender, EventArgs e)
+        private void checkBox_PdfSaveAttachmentOnDisk_CheckedChanged(object sender, EventArgs e)
         {
             // This checkbox is shown only while PDF is the selected format.
-            if (checkBox1_SaveAttachmentOnDisk.Checked)
+            if (checkBox_PdfSaveAttachmentOnDisk.Checked)
             {
                 Common.Common.SaveAttachmentOnDisk = true;
             }
