@@ -262,7 +262,6 @@ namespace MailBackup.View
             checkBox_outlookmust.CheckedChanged += new EventHandler(checkBox_outlookmust_CheckedChanged);
             lbl_OutlookMust.Click += new EventHandler(lbl_OutlookMust_Click);
             checkBox_SaveAttachmentOnDisk.CheckedChanged += new EventHandler(checkBox_SaveAttachmentOnDisk_CheckedChanged);
-            checkBox_SaveAttachmentOnDisk.CheckedChanged += new EventHandler(checkBox1_CheckedChanged_1);
             checkBox_PdfSaveAttachmentOnDisk.CheckedChanged += new EventHandler(checkBox_PdfSaveAttachmentOnDisk_CheckedChanged);
             btnBrowse.Click += new EventHandler(btnBrowse_Click);
             btnBrowse.MouseEnter += new EventHandler(btnBrowse_MouseEnter);

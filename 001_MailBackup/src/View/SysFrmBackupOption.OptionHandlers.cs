@@ -783,12 +783,6 @@ namespace MailBackup.View
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void checkBox1_CheckedChanged_1(object sender, EventArgs e)
-        {
-          
-        }
-
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void rbtnICS_CheckedChanged(object sender, EventArgs e)
         {
          
