@@ -10,12 +10,6 @@ namespace MailBackup.View
 {
     public partial class SysFrmBackupOption : UserControl
     {
-        #region Events
-        /// <summary>Delegates behind EStartBtnClick and OnUpdatePerc.</summary>
-        private static StartBtnClick bq => EStartBtnClick;
-        private UpdatePerc bp => OnUpdatePerc;
-        #endregion
-
         #region Methods
         /// <summary>
         /// A 16 x 16 check box picture, ticked or empty.

@@ -249,21 +249,21 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
                         Constants.IsExporting = true;
                         try
                         {
-                            // bq is an optional callback raised before the export starts. Its
+                            // EStartBtnClick is raised before the export starts. Its handlers'
                             // exceptions are ignored so that the export still goes ahead.
-                            if (bq != null)
-                                bq();
+                            if (EStartBtnClick != null)
+                                EStartBtnClick();
                         }
                         catch (Exception) { };
 
                         // The order matters. The progress view is loaded first, then the selected
                         // folder ids are stored, and then the percentage is computed from them and
-                        // passed to bp.
+                        // passed to OnUpdatePerc.
                         m_ObjBackupOptionPresenter.LoadBackupProgressView();
                         m_ObjBackupOptionPresenter.InsertFolderIdInDataBase();
                         Percentage = m_ObjBackupOptionPresenter.CalculatePercentage();
-                        if (bp != null)
-                            bp(Percentage);
+                        if (OnUpdatePerc != null)
+                            OnUpdatePerc(Percentage);
                     }
                 }
                 else
