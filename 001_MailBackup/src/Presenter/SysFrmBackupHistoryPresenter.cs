@@ -39,7 +39,7 @@ namespace MailBackup.Presenter
                 m_ObjBackupHistoryView.Lbl_HeaderText = resourceManager.
                     GetString("BACKUPHISTORY_LBL_HEADERTEXT",
                     AppSettings.AppLanguage);
-                m_ObjBackupHistoryView.DestinationPath = resourceManager.
+                m_ObjBackupHistoryView.DestinationHeaderText = resourceManager.
                     GetString("HISTORY_COL_HEADER_DESTINATION_PATH",
                     AppSettings.AppLanguage);
                 m_ObjBackupHistoryView.DateTimeHeaderText = resourceManager.

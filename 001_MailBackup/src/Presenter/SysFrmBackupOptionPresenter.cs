@@ -197,7 +197,7 @@ namespace MailBackup.Presenter
                 m_ObjSysFrmBackupOption.LblFromText = oRM.GetString("BACKUPFORM_FILETR_TIMEINTERVALS_FROM", AppSettings.AppLanguage);
                 m_ObjSysFrmBackupOption.LblToText = oRM.GetString("BACKUPFORM_FILETR_TIMEINTERVALS_TO", AppSettings.AppLanguage);
                 m_ObjSysFrmBackupOption.LblSelectDestinationText = oRM.GetString("BACKUPFORM_SELECT_DESTINATION", AppSettings.AppLanguage);
-                m_ObjSysFrmBackupOption.LblSlectCategoryText = oRM.GetString("BACKUPFORM_SELECTCATEGARY", AppSettings.AppLanguage);
+                m_ObjSysFrmBackupOption.LblSelectCategoryText = oRM.GetString("BACKUPFORM_SELECTCATEGARY", AppSettings.AppLanguage);
                 m_ObjSysFrmBackupOption.cmbSelectEmail = oRM.GetString("BACKUPFORM_SELECTEMAILF",AppSettings.AppLanguage);
                 m_ObjSysFrmBackupOption.LblSelectFormatText = oRM.GetString("BACKUPFORM_SELECT_EMAIL_FORMAT", AppSettings.AppLanguage);
                 m_ObjSysFrmBackupOption.LblSelectFoldersText = oRM.GetString("BACKUPFORM_SELECT_FOLDERS", AppSettings.AppLanguage);
@@ -209,11 +209,11 @@ namespace MailBackup.Presenter
                 m_ObjSysFrmBackupOption.LblNoteSelectCategoryText = oRM.GetString("BACKUPFORM_LBL_NOTE_SELECT_ITEMS_TYPE", AppSettings.AppLanguage);
                 m_ObjSysFrmBackupOption.CheckboxSaveAttachmentonDisk= oRM.GetString("BACKUPFORM_CHECK_SAVE_ATTACHMENT", AppSettings.AppLanguage);
                 m_ObjSysFrmBackupOption.BtnDateFiltersText = oRM.GetString("BACKUPFORM_FILETR_OPTIONS", AppSettings.AppLanguage);
-                m_ObjSysFrmBackupOption.CheckBox_outlookmust = oRM.GetString("CHECKBOX_OUTLOOK_MUST", AppSettings.AppLanguage);
+                m_ObjSysFrmBackupOption.CheckBoxOutlookMustText = oRM.GetString("CHECKBOX_OUTLOOK_MUST", AppSettings.AppLanguage);
 
                 //Incremental Backup
                 m_ObjSysFrmBackupOption.BtnIncrementalBKPText = oRM.GetString("INCREMENTAL_BACKUP", AppSettings.AppLanguage);
-                m_ObjSysFrmBackupOption.Lbl_IncreBackup = oRM.GetString("INCREMENTAL_TEXT", AppSettings.AppLanguage);
+                m_ObjSysFrmBackupOption.LblIncreBackupText = oRM.GetString("INCREMENTAL_TEXT", AppSettings.AppLanguage);
 
             }
             catch (Exception ex)

@@ -106,7 +106,7 @@ namespace MailBackup.View
         /// <summary>
         /// Label of incremental backup
         /// </summary>
-        internal string Lbl_IncreBackup
+        internal string LblIncreBackupText
         {
             set
             {
@@ -170,7 +170,7 @@ namespace MailBackup.View
             }
         }
 
-        internal string CheckBox_outlookmust
+        internal string CheckBoxOutlookMustText
         {
             set
             {
@@ -314,7 +314,7 @@ namespace MailBackup.View
         /// <summary>
         /// Sets Label select category text
         /// </summary>
-        internal string LblSlectCategoryText
+        internal string LblSelectCategoryText
         {
             set
             {
