@@ -672,9 +672,9 @@ namespace MailBackup.View
                         folderStruct = folderStruct.Trim(new char[] { '\\' });
                         if (folderStruct.StartsWith("\\"))
                         { while (folderStruct.StartsWith("\\")) { folderStruct = folderStruct.Trim(); } }
-                        char[] seprator = { '\\' };
-                        char seprators = '\\';
-                        string[] Temporary_Array_For_Hierarchy_List = folderStruct.Split(seprator);
+                        char[] separators = { '\\' };
+                        char separator = '\\';
+                        string[] Temporary_Array_For_Hierarchy_List = folderStruct.Split(separators);
                         tmp = "";
                         temp = null;
 
@@ -685,7 +685,7 @@ namespace MailBackup.View
                             if (string.IsNullOrEmpty(array))
                                 continue;
 
-                            tmp = tmp + array + seprators;
+                            tmp = tmp + array + separator;
                             //If this is the first node, check to see if it already exists in the tree,
                             //if yes, then that's the node we're looking for else if it does not exist 
                             //then add the top-level node to the tree.
@@ -808,11 +808,11 @@ namespace MailBackup.View
         {
             try
             {
-                foreach (DevComponents.AdvTree.Node boolval in lastNode.Nodes)
+                foreach (DevComponents.AdvTree.Node childNode in lastNode.Nodes)
                 {
-                    if (boolval.Text == p_strPath)
+                    if (childNode.Text == p_strPath)
                     {
-                        return boolval;
+                        return childNode;
                     }
                 }
             }

@@ -579,7 +579,7 @@ namespace MailBackup.View
             }
         }
 
-        #region For Increpmetal Backup
+        #region For Incremental Backup
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void btn_IncreBackup_MouseEnter(object sender, EventArgs e)
         {

@@ -131,9 +131,9 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
                 // This lets the changed button images repaint at once.
                 Application.DoEvents();
             }
-            catch (Exception f_eExcption)
+            catch (Exception f_eException)
             {
-                MessageConst.m_ExceptionLogger.LogError("SysFrmBackupOption", "f_btnFolder_Click", f_eExcption);
+                MessageConst.m_ExceptionLogger.LogError("SysFrmBackupOption", "f_btnFolder_Click", f_eException);
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(
