@@ -467,9 +467,8 @@ namespace MailBackup.View
         {
             // This draws straight onto the control surface, so the border is not kept. The next
             // repaint of the picker draws over it.
-            Color ThemeColor = Constants.ThemeColor;
             using (Graphics myGraph = dateTimeFrom.CreateGraphics())
-            using (Pen lPen = new Pen(ThemeColor))
+            using (Pen lPen = new Pen(Constants.ThemeColor))
                 myGraph.DrawRectangle(lPen, 0, 0, dateTimeFrom.Width - 1, dateTimeFrom.Height - 1);
             // Pumps pending window messages so the border appears while the mouse is still
             // hovering.
@@ -478,9 +477,8 @@ namespace MailBackup.View
          [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void dateTimeTo_MouseHover(object sender, EventArgs e)
         {
-            Color ThemeColor = Constants.ThemeColor;
             using (Graphics myGraph = dateTimeTo.CreateGraphics())
-            using (Pen lPen = new Pen(ThemeColor))
+            using (Pen lPen = new Pen(Constants.ThemeColor))
                 myGraph.DrawRectangle(lPen, 0, 0, dateTimeTo.Width - 1, dateTimeTo.Height - 1);
             Application.DoEvents();
         }
