@@ -208,7 +208,7 @@ namespace MailBackup.Presenter
                 m_ObjSysFrmBackupOption.TabItemOptionsText = oRM.GetString("BACKUPFORM_OPTIONS", AppSettings.AppLanguage);
                 m_ObjSysFrmBackupOption.LblNoteSelectCategoryText = oRM.GetString("BACKUPFORM_LBL_NOTE_SELECT_ITEMS_TYPE", AppSettings.AppLanguage);
                 m_ObjSysFrmBackupOption.CheckboxSaveAttachmentonDisk= oRM.GetString("BACKUPFORM_CHECK_SAVE_ATTACHMENT", AppSettings.AppLanguage);
-                m_ObjSysFrmBackupOption.BtnDateFiltersText = oRM.GetString("BACKUPFORM_FILETR_OPTIONS", AppSettings.AppLanguage);
+                m_ObjSysFrmBackupOption.LblDateFiltersText = oRM.GetString("BACKUPFORM_FILETR_OPTIONS", AppSettings.AppLanguage);
                 m_ObjSysFrmBackupOption.CheckBoxOutlookMustText = oRM.GetString("CHECKBOX_OUTLOOK_MUST", AppSettings.AppLanguage);
 
                 //Incremental Backup

@@ -61,7 +61,7 @@ namespace MailBackup.View
         private DevComponents.DotNetBar.LabelX lblSelectCategory;
         private DevComponents.DotNetBar.LabelX lblSelectDestination;
         private DevComponents.DotNetBar.Controls.TextBoxX txtDestinationPath;
-        private DevComponents.DotNetBar.LabelX btnDateFilters;
+        private DevComponents.DotNetBar.LabelX lblDateFilters;
         private DevComponents.DotNetBar.LabelX lblSelectFormat;
         private DevComponents.DotNetBar.LabelX lblSelectFolders;
         private System.Windows.Forms.ImageList ImgList;
@@ -160,13 +160,13 @@ namespace MailBackup.View
         }
 
         /// <summary>
-        /// Backup btn date filters text
+        /// Backup label date filters text
         /// </summary>
-        internal string BtnDateFiltersText
+        internal string LblDateFiltersText
         {
             set
             {
-                this.btnDateFilters.Text = "     " + value;
+                this.lblDateFilters.Text = "     " + value;
             }
         }
 

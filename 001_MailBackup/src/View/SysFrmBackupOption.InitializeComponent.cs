@@ -155,7 +155,7 @@ namespace MailBackup.View
             pnlMainOptions.Controls.Add(tableMain);
 
             #region Filters tab: dates and folders
-            btnDateFilters = NewStrip();
+            lblDateFilters = NewStrip();
             btnTimeInterval = NewOptionButton("Time interval", false);
             pnlTimeIntervals = new Panel { Dock = DockStyle.Fill };
             pnlTimeIntervals.Controls.Add(btnTimeInterval);
@@ -178,7 +178,7 @@ namespace MailBackup.View
             pnlFolder = new Panel { Dock = DockStyle.Fill };
             pnlFolder.Controls.AddRange(new Control[] { Processing, advTreeView });
             tableMainFilters = NewTable(1, 30, 46, 30, 0);
-            tableMainFilters.Controls.AddRange(new Control[] { btnDateFilters, pnlDateFilter, lblSelectFolders, pnlFolder });
+            tableMainFilters.Controls.AddRange(new Control[] { lblDateFilters, pnlDateFilter, lblSelectFolders, pnlFolder });
             pnlFilters = new Panel { Dock = DockStyle.Fill };
             pnlFilters.Controls.Add(tableMainFilters);
             pnlMainFilters = new Panel { Dock = DockStyle.Fill, Padding = new Padding(6) };

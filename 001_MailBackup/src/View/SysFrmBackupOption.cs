@@ -305,7 +305,7 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             Processing.IsRunning = true;
             Processing.BringToFront();
             Processing.Visible = true;
-            btnDateFilters.ForeColor = Constants.ThemeColor;
+            lblDateFilters.ForeColor = Constants.ThemeColor;
             if (Constants.ProductName == Product.YahooBackup)
             {
                 m_ObjViewDTO.m_ObjSysFrmBackupOptionDTO.m_bisContactSelect = false;
@@ -338,7 +338,7 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
                 lblSelectDestination.BackgroundImage = Constants.StripImage;
                 lblSelectFolders.BackgroundImage = Constants.StripImage;
                 lblSelectFormat.BackgroundImage = Constants.StripImage;
-                btnDateFilters.BackgroundImage = Constants.StripImage;
+                lblDateFilters.BackgroundImage = Constants.StripImage;
                 btnBrowse.BackgroundImage = Constants.BtnBgImage;
                 btnStart.BackgroundImage = Constants.BtnBgImage;
                 Processing.ProgressColor = Constants.ThemeColor;
@@ -385,7 +385,7 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
                 lblSelectDestination.BackgroundImage = Constants.StripImage;
                 lblSelectFolders.BackgroundImage = Constants.StripImage;
                 lblSelectFormat.BackgroundImage = Constants.StripImage;
-                btnDateFilters.BackgroundImage = Constants.StripImage;
+                lblDateFilters.BackgroundImage = Constants.StripImage;
                 btnBrowse.BackgroundImage = Constants.BtnBgImage;
                 btnStart.BackgroundImage = Constants.BtnBgImage;
                 Processing.ProgressColor = Constants.ThemeColor;
@@ -415,7 +415,7 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
                 lblSelectDestination.BackgroundImage = Constants.StripImage;
                 lblSelectFolders.BackgroundImage = Constants.StripImage;
                 lblSelectFormat.BackgroundImage = Constants.StripImage;
-                btnDateFilters.BackgroundImage = Constants.StripImage;
+                lblDateFilters.BackgroundImage = Constants.StripImage;
                 btnBrowse.BackgroundImage = Constants.BtnBgImage;
                 btnStart.BackgroundImage = Constants.BtnBgImage;
                 Processing.ProgressColor = Constants.ThemeColor;
