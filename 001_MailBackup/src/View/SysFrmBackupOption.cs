@@ -10,7 +10,6 @@ using DevComponents.DotNetBar;
 using DevComponents.DotNetBar.Controls;
 using MailBackup.Common;
 using MailBackup.Presenter;
-using MailBackup.SysControls;
 using MailBackup.Properties;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.SysLocalLibrary;
