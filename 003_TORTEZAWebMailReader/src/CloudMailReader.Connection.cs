@@ -316,8 +316,8 @@ namespace TORTEZA.WebMailReader
                     int OnOffFlag = 1;
                     bool validInternet = false;
 
-                    // Up to 3 checks with a 10 s sleep before each, so about 30 s in total. ai(1)
-                    // signals offline and ai(0) signals back online. If all three fail,
+                    // Up to 3 checks with a 10 s sleep before each, so about 30 s in total. networkFailureNotify(1)
+                    // signals offline and networkFailureNotify(0) signals back online. If all three fail,
                     // XMLERROR_NETWORK_FILE_EXCEPTION stays set.
                     while (!validInternet && count < 3)
                     {
@@ -325,7 +325,7 @@ namespace TORTEZA.WebMailReader
                         {
                             if (OnOffFlag == 1)
                                 LastErrorCode = ErrorCode_Messages.XMLERROR_NETWORK_FILE_EXCEPTION;
-                            if (!(ai == null)) ai(OnOffFlag);
+                            if (!(networkFailureNotify == null)) networkFailureNotify(OnOffFlag);
 
                             Thread.Sleep(10000);
 
@@ -336,7 +336,7 @@ namespace TORTEZA.WebMailReader
                                 OnOffFlag = 0;
                                 if (OnOffFlag == 0)
                                     LastErrorCode = ErrorCode_Messages.NONE;
-                                if (!(ai == null)) ai(OnOffFlag);
+                                if (!(networkFailureNotify == null)) networkFailureNotify(OnOffFlag);
                                 break;
                             }
 

@@ -14,15 +14,14 @@ namespace TORTEZA.WebMailReader
 
         // The methods raise events through these short names; each one reads the public event of
         // the same meaning, so whoever subscribes there receives what the code raises.
-        private MailFound x { get { return eGetMail; } }
         private MailFound eventMailFound { get { return eGetMail; } }
-        private AttachmentFound v { get { return eGetAttachment; } }
-        private FolderFound w { get { return eGetFolder; } }
-        private MailboxFound y { get { return eGetMailbox; } }
+        private AttachmentFound eventAttachmentFound { get { return eGetAttachment; } }
+        private FolderFound eventFolderFound { get { return eGetFolder; } }
+        private MailboxFound eventMailboxFound { get { return eGetMailbox; } }
         private MailboxFound MailboxDownloading { get { return eGetMailbox; } }
         private UpdatePercentage scanPercentage { get { return eGetPercentage; } }
         private FolderItemsCompletion eventFolderCompleted { get { return eFolderItemsCompletion; } }
-        private NetworkFailure ai { get { return eventNetWorkFailure; } }
+        private NetworkFailure networkFailureNotify { get { return eventNetWorkFailure; } }
 
         // Backing fields of eventDistListFound, eventJournalFound, eventNoteFound, eventTaskFound.
         private DistributionListFound n;

@@ -387,7 +387,7 @@ namespace TORTEZA.WebMailReader
                                 // A mail is passed on only when a receiver is attached, parsing
                                 // succeeded, the file was present and the server reported success;
                                 // anything else falls to the improper-mail path below.
-                                if (x != null && IsSuccess && msg != null && respParams.isMailProper && respParams.result)
+                                if (eventMailFound != null && IsSuccess && msg != null && respParams.isMailProper && respParams.result)
                                 {
                                     MailEntry _MailPL = new MailEntry();
                                     _MailPL.Mail_Uid = df;
@@ -408,7 +408,7 @@ namespace TORTEZA.WebMailReader
                                     }
                                     #endregion
 
-                                    if (x != null)
+                                    if (eventMailFound != null)
                                     {
                                         // The counter grows for every delivered mail, even outside
                                         // demo mode. In demo mode the check after the increment
@@ -423,7 +423,7 @@ namespace TORTEZA.WebMailReader
                                                 break;
                                             }
                                         }
-                                        x(msg);
+                                        eventMailFound(msg);
                                     }
                                     // Recording the UID in MailList makes the duplicate check near
                                     // the top of the loop skip this mail on a later pass;

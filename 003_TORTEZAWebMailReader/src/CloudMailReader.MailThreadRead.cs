@@ -690,11 +690,11 @@ namespace TORTEZA.WebMailReader
             try
             {
                 // Error code 0 is recorded as a lost internet connection before the code is passed
-                // on to ai, if it is set.
+                // on to networkFailureNotify, if it is set.
                 if (p_ErrorCode == 0)
                     LastErrorCode = ErrorCode_Messages.INTERNET_CONNECTION;
-                if (ai != null)
-                    ai(p_ErrorCode);
+                if (networkFailureNotify != null)
+                    networkFailureNotify(p_ErrorCode);
             }
             catch (Exception ex)
             {

@@ -108,8 +108,8 @@ namespace TORTEZA.WebMailReader {
                 return 0;
             foreach (string key in m_folderList.Keys) {
                 folderCount++;
-                if (m_folderList[key] != null && w != null)
-                    w(m_folderList[key].foder);
+                if (m_folderList[key] != null && eventFolderFound != null)
+                    eventFolderFound(m_folderList[key].foder);
             }
             return folderCount;
         }
@@ -124,8 +124,8 @@ namespace TORTEZA.WebMailReader {
         public uint GetAllMailBoxes() {
             uint nCount = 0;
             nCount++;
-            if (y != null)
-                y(m_objMailbox);
+            if (eventMailboxFound != null)
+                eventMailboxFound(m_objMailbox);
             return nCount;
         }
         #endregion
@@ -172,8 +172,8 @@ namespace TORTEZA.WebMailReader {
                 }
                 #endregion
                 objAttach = GetAttachment(objentry);
-                if (this.v != null && objAttach != null) {
-                    v(objAttach);
+                if (this.eventAttachmentFound != null && objAttach != null) {
+                    eventAttachmentFound(objAttach);
                     nCount++;
                 }
             }
@@ -212,11 +212,11 @@ namespace TORTEZA.WebMailReader {
                 #endregion
                 objMail = ProcessMAIL(null, objentry);
 
-                if (this.x != null
+                if (this.eventMailFound != null
                     && objMail != null
                     && m_bStopProcess == false) {
                     nCount++;
-                    x(objMail);
+                    eventMailFound(objMail);
                 }
             }
             #region Handling Pause Request

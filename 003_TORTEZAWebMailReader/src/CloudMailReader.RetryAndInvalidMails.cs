@@ -89,9 +89,9 @@ namespace TORTEZA.WebMailReader
 						return true;
 					}
 				}
-				if (x != null)
+				if (eventMailFound != null)
 				{
-					x(p_objMail);
+					eventMailFound(p_objMail);
 				}
 				#region ForTimestamp
 				// The count rises for every mail that reaches this point, in demo mode or not.
@@ -481,14 +481,14 @@ namespace TORTEZA.WebMailReader
 																		null, m_downLoadParams.DownloadOnlyHeaders,
 																		l_objMM, out l_isImproperFile, l_objReceiveParams.isMailProper, l_strUid);
 					// On this path l_isImproperFile being true marks a mail that ProcessMail
-					// accepted. The mail goes to x only when that flag is true, a Mail object
+					// accepted. The mail goes to eventMailFound only when that flag is true, a Mail object
 					// exists, the process is not stopped, and both receive flags are true.
-					if ((x != null) && (l_isImproperFile) && (l_objMail != null) && !m_bStopProcess && l_objReceiveParams.isMailProper && l_objReceiveParams.result)
+					if ((eventMailFound != null) && (l_isImproperFile) && (l_objMail != null) && !m_bStopProcess && l_objReceiveParams.isMailProper && l_objReceiveParams.result)
 					{
 						m_objLogFile.LogInformation(CLASS_NAME + "readEmailData :: Proper mail");
-						lock (x)
+						lock (eventMailFound)
 						{
-							x(l_objMail);
+							eventMailFound(l_objMail);
 						}
 
 						m_objLogFile.LogInformation(CLASS_NAME + "readEmailData :: emailitem count increased");

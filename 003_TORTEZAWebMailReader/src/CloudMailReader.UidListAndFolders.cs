@@ -685,8 +685,8 @@ namespace TORTEZA.WebMailReader
                 return;
             }
 
-            if (this.v != null)
-                v(p_obj);
+            if (this.eventAttachmentFound != null)
+                eventAttachmentFound(p_obj);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool isPrintable(char c)
@@ -869,9 +869,9 @@ namespace TORTEZA.WebMailReader
 
                 // The folder event is raised even for folders that the include list kept out of
                 // m_folderList.
-                if (this.w != null && !m_bStopProcess)
+                if (this.eventFolderFound != null && !m_bStopProcess)
                 {
-                    w(Folderobj);
+                    eventFolderFound(Folderobj);
                 }
             }
             catch (Exception ex)
