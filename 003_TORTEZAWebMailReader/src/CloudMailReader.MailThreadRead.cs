@@ -66,7 +66,7 @@ namespace TORTEZA.WebMailReader
         }
         /// <summary>
         /// Reads in 2048-byte chunks until Read returns 0 or the whole text gathered so far passes
-        /// CheckForResponceString; the full text is checked again on every pass.
+        /// CheckForResponseString; the full text is checked again on every pass.
         /// </summary>
         string ReadMessage(SslStream sslStream, ReceiveResponseParams p_param)
         {
@@ -80,7 +80,7 @@ namespace TORTEZA.WebMailReader
                 char[] chars = new char[decoder.GetCharCount(buffer, 0, bytes)];
                 decoder.GetChars(buffer, 0, bytes, chars, 0);
                 messageData.Append(chars);
-                if (CheckForResponceString(messageData.ToString(), p_param))
+                if (CheckForResponseString(messageData.ToString(), p_param))
                     break;
             } while (bytes != 0);
             return messageData.ToString();
@@ -163,7 +163,7 @@ namespace TORTEZA.WebMailReader
                         p_FetchStringBuilder.Append(receivedResponse);
                         Console.WriteLine(receivedResponse);
                         if (IsTaggedReplyEnd(p_param, p_FetchStringBuilder)) break;
-                        if (CheckForResponceString(receivedResponse, p_param))
+                        if (CheckForResponseString(receivedResponse, p_param))
                         {
                             break;
                         }
@@ -205,7 +205,7 @@ namespace TORTEZA.WebMailReader
                 }
 
                 // Writes to the file only when appending is requested and neither the loop nor
-                // CheckForResponceString marked the mail bad; otherwise the raw text is handed
+                // CheckForResponseString marked the mail bad; otherwise the raw text is handed
                 // back in DownloadingString.
                 if (p_param.bAppendDataTofile
                     && p_param.isMailProper && p_param.result)
@@ -338,7 +338,7 @@ namespace TORTEZA.WebMailReader
         /// returns false, so a caller that breaks only on true goes on reading. The first matching
         /// branch wins.
         /// </summary>
-        bool CheckForResponceString(string f_replyString, ReceiveResponseParams p_param)
+        bool CheckForResponseString(string f_replyString, ReceiveResponseParams p_param)
         {
             bool retStatus = false;
             try

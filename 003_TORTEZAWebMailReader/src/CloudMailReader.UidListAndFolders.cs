@@ -64,7 +64,7 @@ namespace TORTEZA.WebMailReader
 
                 // This is null when the reply lacks the expected markers. The later command is
                 // then built around a null UID.
-                MoveDestinationFolder = RetriveTheCopiedUID(ResultString);
+                MoveDestinationFolder = RetrieveTheCopiedUID(ResultString);
                 #endregion Search UID in copied folder
                 #region Delete Command
 
@@ -135,7 +135,7 @@ namespace TORTEZA.WebMailReader
         /// <param name="ResultString"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string RetriveTheCopiedUID(string ResultString)
+        private string RetrieveTheCopiedUID(string ResultString)
         {
             m_objLogFile.LogInformation(CLASS_NAME + INFO_STRING_CLASS.COPYED_UID_RETRIVING);
 
@@ -313,7 +313,7 @@ namespace TORTEZA.WebMailReader
                     if (!String.IsNullOrEmpty(R_PARAMS.DownloadingString)
                         && (R_PARAMS.DownloadingString.Contains(ERROR_STRING.WRONG_DATE) || R_PARAMS.DownloadingString.Contains(ERROR_STRING.MONTH_NOT_FALID)))
                     {
-                        ModifyMonthForamt(ref R_PARAMS, StartDate, EndDate);
+                        ModifyMonthFormat(ref R_PARAMS, StartDate, EndDate);
                         // DownloadingString is cleared so that the resent command's reply is not
                         // mixed with the rejected one.
                         R_PARAMS.DownloadingString = null;
@@ -537,7 +537,7 @@ namespace TORTEZA.WebMailReader
         /// Starts with Upper and the following one should be Lower 
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ModifyMonthForamt(ref ReceiveResponseParams f_params, string p_fromDate, string p_toDate)
+        private void ModifyMonthFormat(ref ReceiveResponseParams f_params, string p_fromDate, string p_toDate)
         {
             m_objLogFile.LogInformation(CLASS_NAME + INFO_STRING_CLASS.MONTH_MODIFICATION);
             try
