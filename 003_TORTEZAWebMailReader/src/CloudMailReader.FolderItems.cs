@@ -264,7 +264,7 @@ namespace TORTEZA.WebMailReader
 
                             objMailid = MailID.GetMailIDObject(strMailID);
 
-                            objMail = ProcessMAIL(p_objGetParams, objMailid);
+                            objMail = ProcessStoredMail(p_objGetParams, objMailid);
 
                             // A mail is counted only when a listener receives it, so with no
                             // listener the total stays zero.
@@ -493,14 +493,14 @@ namespace TORTEZA.WebMailReader
 
         public Mail GetMail(GetParams p_objGetParams, MailID p_objMailId)
         {
-            return ProcessMAIL(p_objGetParams, p_objMailId);
+            return ProcessStoredMail(p_objGetParams, p_objMailId);
         }
 
         /// <summary>
         /// Builds a mail from the stored file of a known folder and mail; returns null when
         /// stopped, when either is unknown, or when no file name is stored.
         /// </summary>
-        private Mail ProcessMAIL(GetParams p_objGetParams, MailID p_objMailId)
+        private Mail ProcessStoredMail(GetParams p_objGetParams, MailID p_objMailId)
         {
             Mail objMail = null;
             string strMailID = null;
@@ -603,7 +603,7 @@ namespace TORTEZA.WebMailReader
                 {
                     break;
                 }
-                objMail = ProcessMAIL(p_objGetParams, objMailid);
+                objMail = ProcessStoredMail(p_objGetParams, objMailid);
 
                 if (eventMailFound != null && objMail != null)
                 {

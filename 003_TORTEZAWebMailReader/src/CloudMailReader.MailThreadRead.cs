@@ -578,7 +578,7 @@ namespace TORTEZA.WebMailReader
                         // Multiline mode lets ^ and $ match each line, so every standalone
                         // transfer-encoding header line is removed, not just the first.
                         receivedResponse = System.Text.RegularExpressions.Regex.Replace(receivedResponse, @"^Content-Transfer-Encoding: base64$", "", System.Text.RegularExpressions.RegexOptions.Multiline).Trim();
-                        RemovetimeStamp(ref receivedResponse);                        
+                        ReplaceWhiteSpace(ref receivedResponse);                        
                         p_FetchStringBuilder.Append(receivedResponse);
                     }
 

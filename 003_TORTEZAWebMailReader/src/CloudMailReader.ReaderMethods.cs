@@ -193,7 +193,7 @@ namespace TORTEZA.WebMailReader {
 
         #region GetMail
         public Mail GetMail(MailID p_objMailId) {
-            return ProcessMAIL(null, p_objMailId);
+            return ProcessStoredMail(null, p_objMailId);
         }
 
         /// <summary>
@@ -210,7 +210,7 @@ namespace TORTEZA.WebMailReader {
                     break;
                 }
                 #endregion
-                objMail = ProcessMAIL(null, objentry);
+                objMail = ProcessStoredMail(null, objentry);
 
                 if (this.eventMailFound != null
                     && objMail != null

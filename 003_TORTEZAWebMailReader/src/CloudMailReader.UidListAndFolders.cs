@@ -208,7 +208,7 @@ namespace TORTEZA.WebMailReader
         /// </summary>
         /// <param name="p_ResponseString"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RemovetimeStamp(ref string p_ResponseString)
+        private void ReplaceWhiteSpace(ref string p_ResponseString)
         {
             try
             {
@@ -324,7 +324,7 @@ namespace TORTEZA.WebMailReader
                     {
                         // The search reply is flattened to a single line so that the marker
                         // removal and the split on spaces below can work on it.
-                        RemovetimeStamp(ref ResultString);
+                        ReplaceWhiteSpace(ref ResultString);
                     }
                     if ((String.IsNullOrEmpty(ResultString) || !ResultString.Contains(INFO_STRING_CLASS.SEARCH) && !ResultString.Contains(INFO_STRING_CLASS.GMAIL_RESULT_IN_FIRST_LINE)) && UidList_Retried == false)
                     {
@@ -413,7 +413,7 @@ namespace TORTEZA.WebMailReader
                 {
                     if (ResultString != null)
                     {
-                        RemovetimeStamp(ref ResultString);
+                        ReplaceWhiteSpace(ref ResultString);
                     }
                     ReadUnReadUidList = new Dictionary<string, string>();
 
