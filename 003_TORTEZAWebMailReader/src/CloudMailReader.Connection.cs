@@ -95,7 +95,7 @@ namespace TORTEZA.WebMailReader
             string strFunName = "AuthenticateAndLogin()";
             string response = null;
             bool result = false;
-            ReceiveResponseParams receiveRessponseParams = null;
+            ReceiveResponseParams receiveResponseParams = null;
             int AttemptToAuthenticateCnt = 0;
 
             try
@@ -125,25 +125,25 @@ namespace TORTEZA.WebMailReader
                 if (sslAuthenticationdone)
                 {
                     m_objLogFile.LogInformation(CLASS_NAME + " " + strFunName + " SSLSteam Authenticated, ");
-                    receiveRessponseParams = new ReceiveResponseParams();
-                    receiveRessponseParams.command = "";
-                    receiveRessponseParams.ssl = ssl;
-                    receiveRessponseParams.bAppendDataTofile = false;
+                    receiveResponseParams = new ReceiveResponseParams();
+                    receiveResponseParams.command = "";
+                    receiveResponseParams.ssl = ssl;
+                    receiveResponseParams.bAppendDataTofile = false;
 
                     // Receive SSLSteam data
-                    receiveResponse(receiveRessponseParams);
-                    receiveRessponseParams = null;
+                    receiveResponse(receiveResponseParams);
+                    receiveResponseParams = null;
 
                     // login
-                    receiveRessponseParams = new ReceiveResponseParams();
+                    receiveResponseParams = new ReceiveResponseParams();
                     // The credentials are quoted (QuoteImapString), so a space or a quote in them
                     // keeps the command's shape.
-                    receiveRessponseParams.command = "A01 login " + QuoteImapString(m_sUserName) + " " + QuoteImapString(m_sPassword) + "\r\n";
-                    receiveRessponseParams.ssl = ssl;
-                    receiveRessponseParams.bAppendDataTofile = false;
+                    receiveResponseParams.command = "A01 login " + QuoteImapString(m_sUserName) + " " + QuoteImapString(m_sPassword) + "\r\n";
+                    receiveResponseParams.ssl = ssl;
+                    receiveResponseParams.bAppendDataTofile = false;
 
                     // Receive SSLSteam data
-                    response = receiveResponse(receiveRessponseParams);
+                    response = receiveResponse(receiveResponseParams);
 
                     result = chkForSuccessfulResponse(response);
 

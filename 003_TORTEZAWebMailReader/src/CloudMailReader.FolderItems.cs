@@ -343,14 +343,14 @@ namespace TORTEZA.WebMailReader
             System.Net.Security.SslStream ssl = null;
             FolderContainEntry fce = null;
             String folderName = string.Empty;
-            String strLastDownladedUID = string.Empty;
+            String strLastDownloadedUID = string.Empty;
             String strParentFolderName = string.Empty;
 
             CloudGetParams objGetParams = null;
 
             bool isTCPException = false;
             bool authenticated = false;
-            bool bUID = false;
+            bool bResumeFromUID = false;
 
             try
             {
@@ -415,17 +415,17 @@ namespace TORTEZA.WebMailReader
                 {
                     fce = m_folderList[p_objFolderID.m_strFolderID.ToString()];
                     folderName = fce.DownloadFolderName;
-                    strLastDownladedUID = fce.LastDownloadedUID;
+                    strLastDownloadedUID = fce.LastDownloadedUID;
                     strParentFolderName = fce.foder.m_folderPath;
 
                     // An empty last UID means a full download; any other value resumes from that
                     // UID.
-                    if (String.IsNullOrEmpty(strLastDownladedUID))
-                        bUID = false;
+                    if (String.IsNullOrEmpty(strLastDownloadedUID))
+                        bResumeFromUID = false;
                     else
-                        bUID = true;
+                        bResumeFromUID = true;
 
-                    if (bUID && strLastDownladedUID == "999999")
+                    if (bResumeFromUID && strLastDownloadedUID == "999999")
                     {
                         LastErrorCode = ErrorCode_Messages.MAIL_INTEGRITY_OK;
                         return true;
@@ -438,7 +438,7 @@ namespace TORTEZA.WebMailReader
                         return false;
                     }
 
-                    DownloadFolderMails(folderName, ssl, p_objFolderID, bUID, strLastDownladedUID, strParentFolderName);
+                    DownloadFolderMails(folderName, ssl, p_objFolderID, bResumeFromUID, strLastDownloadedUID, strParentFolderName);
                 }
             }
 
@@ -559,9 +559,9 @@ namespace TORTEZA.WebMailReader
                             strFlag = null;
                         }
 
-                        bool isUIDMiss = false;
+                        bool isProcessed = false;
 
-                        objMail = ProcessMail(strEmlFileName, m_folderList[p_objMailId.m_objFolderID.m_strFolderID.ToString()].foder.m_folderPath, p_objMailId, false, objAttachFilter, false, objMailManipulator, out isUIDMiss, bIsProperlyDownloaded, strUID);
+                        objMail = ProcessMail(strEmlFileName, m_folderList[p_objMailId.m_objFolderID.m_strFolderID.ToString()].foder.m_folderPath, p_objMailId, false, objAttachFilter, false, objMailManipulator, out isProcessed, bIsProperlyDownloaded, strUID);
                     }
                 }
             }

@@ -129,7 +129,7 @@ namespace TORTEZA.WebMailReader
 
                     // Per-UID errors are caught inside the loop so that one bad message does not
                     // stop the rest of the folder.
-                    foreach (var df in mailIDDictionary.Keys)
+                    foreach (var mailUid in mailIDDictionary.Keys)
                     {
                         try
                         {
@@ -143,7 +143,7 @@ namespace TORTEZA.WebMailReader
                                 }
                             }
                             #endregion
-                            m_objLogFile.LogInformation(CLASS_NAME + "iterateMailIDList(): " + "Start Downloading UID: " + df);
+                            m_objLogFile.LogInformation(CLASS_NAME + "iterateMailIDList(): " + "Start Downloading UID: " + mailUid);
 
                             if (m_bStopProcess)
 							{
@@ -176,7 +176,7 @@ namespace TORTEZA.WebMailReader
                             // are not tried again.
                             if (m_folderList != null && m_folderList[folderID.m_strFolderID].SkippedUids != null)
 							{
-                                if (m_folderList[folderID.m_strFolderID].SkippedUids.Contains(df))
+                                if (m_folderList[folderID.m_strFolderID].SkippedUids.Contains(mailUid))
 								{
 									continue;
 								}
@@ -195,7 +195,7 @@ namespace TORTEZA.WebMailReader
                                 // The file name joins reader ID, folder ID and UID, so each
                                 // message has its own file per folder; any stale file is deleted
                                 // first because the fetch appends to it.
-                                FileName = Path.Combine(m_DestinationPath, folderID.m_objMailboxId.m_strReaderID + folderID.m_strFolderID + df) + ".xml";
+                                FileName = Path.Combine(m_DestinationPath, folderID.m_objMailboxId.m_strReaderID + folderID.m_strFolderID + mailUid) + ".xml";
                                 try
                                 {
                                     if (File.Exists(FileName))
@@ -214,7 +214,7 @@ namespace TORTEZA.WebMailReader
                                 }
                                 // Only the exact text of Flags.Unread counts as unread; any other
                                 // dictionary value is handled as already read.
-                                if (mailIDDictionary[df].Equals(Flags.Unread.ToString()))
+                                if (mailIDDictionary[mailUid].Equals(Flags.Unread.ToString()))
                                     reader = false;
                                 else
                                     reader = true;
@@ -224,11 +224,11 @@ namespace TORTEZA.WebMailReader
                                     // The read state is part of the UID given to MailID, so one
                                     // message produces a different unique ID depending on whether
                                     // it was unread when fetched.
-                                    UID = df + "-READ";
+                                    UID = mailUid + "-READ";
                                 }
                                 else
                                 {
-                                    UID = df + "-UNREAD";
+                                    UID = mailUid + "-UNREAD";
                                 }
                                 mailId = new TORTEZA.SysMessagingItems.MailID(m_objMailbox.m_objMailboxID.m_strReaderID, m_objMailbox.m_objMailboxID.m_strMailboxID, folderID.m_strFolderID, UID);
                                 uniqeuMessageId = mailId.GetUniqueID();
@@ -256,7 +256,7 @@ namespace TORTEZA.WebMailReader
 									// only to full-body downloads.
 									if (!string.IsNullOrEmpty(m_downLoadParams.FromFilterDate) && !string.IsNullOrEmpty(m_downLoadParams.ToFilterDate))
 									{
-										bool isDateInRange = ApplyDateFilterBeforeDownloading(sslStreamEmail, df);
+										bool isDateInRange = ApplyDateFilterBeforeDownloading(sslStreamEmail, mailUid);
 										if (!isDateInRange)
 										{
 											continue;
@@ -264,11 +264,11 @@ namespace TORTEZA.WebMailReader
 									}
 									// BODY.PEEK[] leaves the \Seen flag on the server alone, as
 									// the header-only branch does.
-									respParams.command = "W3 UID FETCH " + df + " BODY.PEEK[]\r\n";
+									respParams.command = "W3 UID FETCH " + mailUid + " BODY.PEEK[]\r\n";
 									respParams.ssl = sslStreamEmail;
 									respParams.bAppendDataTofile = true;
 									respParams.fileName = FileName;
-									respParams.f_uid = df;
+									respParams.f_uid = mailUid;
 
 									receiveResponseForMailMessage(ref clientEmail, respParams);
 									int iRetryDownloading = 0;
@@ -278,7 +278,7 @@ namespace TORTEZA.WebMailReader
 									if (respParams.isForceFullyCloseConnection)
 									{
 										retryTCPConnectionEmail(ref clientEmail, ref sslStreamEmail);
-										rr_Params = retryDownloading(df, strfolderName, FileName, ref clientEmail, ref sslStreamEmail);
+										rr_Params = retryDownloading(mailUid, strfolderName, FileName, ref clientEmail, ref sslStreamEmail);
 										if (rr_Params != null)
 										{
 											respParams = rr_Params;
@@ -303,13 +303,13 @@ namespace TORTEZA.WebMailReader
 											if (respParams.result == false)
 												if (m_folderList != null && m_folderList[folderID.m_strFolderID].SkippedUids != null)
 												{
-													m_folderList[folderID.m_strFolderID].SkippedUids.Add(df);
+													m_folderList[folderID.m_strFolderID].SkippedUids.Add(mailUid);
 													break;
 												}
 											break;
 										}
 
-										rr_Params = retryDownloading(df, strfolderName, FileName, ref clientEmail, ref sslStreamEmail);
+										rr_Params = retryDownloading(mailUid, strfolderName, FileName, ref clientEmail, ref sslStreamEmail);
 										if (rr_Params != null)
 										{
 											respParams = rr_Params;
@@ -322,7 +322,7 @@ namespace TORTEZA.WebMailReader
 								{
 									respParams = null;
 									respParams = new ReceiveResponseParams();
-									respParams.command = "W3 UID FETCH " + df + " BODY.PEEK[HEADER]\r\n";
+									respParams.command = "W3 UID FETCH " + mailUid + " BODY.PEEK[HEADER]\r\n";
 									respParams.ssl = sslStreamEmail;
 									respParams.bAppendDataTofile = true;
 									respParams.fileName = FileName;
@@ -337,7 +337,7 @@ namespace TORTEZA.WebMailReader
                                     receiveResponseForEmail(ref clientEmail, respParams);
 									if (respParams.result == false)
 									{
-										m_objLogFile.LogInformation(CLASS_NAME + "StartEmailDataProcessing() : Header not Found for the Mail UID : " + df);
+										m_objLogFile.LogInformation(CLASS_NAME + "StartEmailDataProcessing() : Header not Found for the Mail UID : " + mailUid);
 										continue;
 									}
 								}
@@ -358,7 +358,7 @@ namespace TORTEZA.WebMailReader
 									mailManipulator.m_objMail.UnRead = true;
 									respParams = null;
 									respParams = new ReceiveResponseParams();
-									respParams.command = "W4 UID STORE " + df + " -FLAGS.SILENT (\\Seen)\r\n";
+									respParams.command = "W4 UID STORE " + mailUid + " -FLAGS.SILENT (\\Seen)\r\n";
 									respParams.ssl = sslStreamEmail;
 									respParams.bAppendDataTofile = false;
 									respParams.fileName = FileName;
@@ -390,7 +390,7 @@ namespace TORTEZA.WebMailReader
                                 if (eventMailFound != null && IsSuccess && msg != null && respParams.isMailProper && respParams.result)
                                 {
                                     MailEntry _MailPL = new MailEntry();
-                                    _MailPL.Mail_Uid = df;
+                                    _MailPL.Mail_Uid = mailUid;
                                     _MailPL.EmlFileName = FileName;
 
                                     if (m_bStopProcess)
@@ -437,7 +437,7 @@ namespace TORTEZA.WebMailReader
 										{
 											m_folderList[mailId.m_objFolderID.m_strFolderID].MailList.Add(mailId.GetUniqueID(), _MailPL);
 										}
-										m_folderList[mailId.m_objFolderID.m_strFolderID].LastDownloadedUID = df;
+										m_folderList[mailId.m_objFolderID.m_strFolderID].LastDownloadedUID = mailUid;
 									}
 
 									string StrID = mailId.GetUniqueID();
@@ -473,7 +473,7 @@ namespace TORTEZA.WebMailReader
 									{
 										improperMailInfo.EMLPath = msg.m_strEMLFilePath;
 										improperMailInfo.Subject = msg.Subject;
-										improperMailInfo.UID = df;
+										improperMailInfo.UID = mailUid;
 										improperMailInfo.FolderName = strfolderName;
 										improperMailInfo.FolderId = folderID;
 										improperMailInfo.FolderPath = msg.m_strFolderPath;
@@ -506,7 +506,7 @@ namespace TORTEZA.WebMailReader
 								// A failure anywhere in one mail's processing records that UID as
 								// invalid and moves on to the next UID rather than ending the
 								// folder.
-								AddUidInvalidList(strfolderName, folderID, FileName, mailId, df);
+								AddUidInvalidList(strfolderName, folderID, FileName, mailId, mailUid);
 							}
 							mailId = null;
 						}

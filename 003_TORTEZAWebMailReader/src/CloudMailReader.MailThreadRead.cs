@@ -653,7 +653,7 @@ namespace TORTEZA.WebMailReader
         /// The duplicate check uses the mail id alone as key, within the given folder only; an
         /// unknown folder or a missing mail list counts as not downloaded.
         /// </summary>
-        bool f_ObjEmailEngine_eve_CheckPreviousMailDownload(string p_MailID, string p_FoldeID)
+        bool f_ObjEmailEngine_eve_CheckPreviousMailDownload(string p_MailID, string p_FolderID)
         {
             string f_key = null;
             bool result = false;
@@ -661,10 +661,10 @@ namespace TORTEZA.WebMailReader
             {
                 f_key = (p_MailID);
 
-                if (m_folderList != null && m_folderList.ContainsKey(p_FoldeID))
+                if (m_folderList != null && m_folderList.ContainsKey(p_FolderID))
                 {
-                    if (m_folderList[p_FoldeID].MailList != null)
-                        if (m_folderList[p_FoldeID].MailList.ContainsKey(f_key))
+                    if (m_folderList[p_FolderID].MailList != null)
+                        if (m_folderList[p_FolderID].MailList.ContainsKey(f_key))
                         {
                             result = true;
                         }
@@ -676,7 +676,7 @@ namespace TORTEZA.WebMailReader
                 m_objLogFile.LogError(CLASS_NAME, "Duplicate Message", ex);
             }
             p_MailID = null;
-            p_FoldeID = null;
+            p_FolderID = null;
             f_key = null;
             return result;
         }

@@ -24,31 +24,31 @@ namespace TORTEZA.WebMailReader
 		/// <summary>
 		/// Setting the invlid mail list count in the settings file
 		/// </summary>
-		/// <param name="p_MaiId"></param>
+		/// <param name="p_MailId"></param>
 		/// <param name="p_isremove"></param>
 		/// <param name="p_info"></param>
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
-		void f_ObjEmailEngine_eve_SetInvlidID(string p_MaiId, Boolean p_isremove, ImproperMailInfo p_info)
+		void f_ObjEmailEngine_eve_SetInvlidID(string p_MailId, Boolean p_isremove, ImproperMailInfo p_info)
 		{
 			try
 			{
 				if (p_isremove)
 				{
 
-					if ((m_InvalidMailList != null) && (m_InvalidMailList.ContainsKey(p_MaiId)))
+					if ((m_InvalidMailList != null) && (m_InvalidMailList.ContainsKey(p_MailId)))
 					{
-						m_InvalidMailList.Remove(p_MaiId);
-						p_MaiId = null;
+						m_InvalidMailList.Remove(p_MailId);
+						p_MailId = null;
 					}
 				}
 				else
 				{
 					// In the add branch m_InvalidMailList is not null-checked. A null list throws,
 					// and the exception is logged below.
-					if (!m_InvalidMailList.ContainsKey(p_MaiId))
+					if (!m_InvalidMailList.ContainsKey(p_MailId))
 					{
-						m_InvalidMailList.Add(p_MaiId, p_info);
-						p_MaiId = null;
+						m_InvalidMailList.Add(p_MailId, p_info);
+						p_MailId = null;
 					}
 				}
 			}
@@ -56,7 +56,7 @@ namespace TORTEZA.WebMailReader
 			{
 				m_objLogFile.LogError(CLASS_NAME, "f_ObjEmailEngine_eve_SetInvlidID", ex);
 			}
-			p_MaiId = null;
+			p_MailId = null;
 			p_info = null;
 		}
 		#endregion
@@ -244,7 +244,7 @@ namespace TORTEZA.WebMailReader
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
 		Boolean retryTCPConnectionEmail(ref TcpClient p_TCPClient, ref System.Net.Security.SslStream p_sslStream)
 		{
-			Boolean l_bRetunr = false;
+			Boolean l_bReturn = false;
 			try
 			{
 				// If the connectivity check fails, no reconnect is attempted.
@@ -269,7 +269,7 @@ namespace TORTEZA.WebMailReader
 				p_sslStream = new System.Net.Security.SslStream(p_TCPClient.GetStream());
 				p_sslStream.ReadTimeout = 120000;
 				if (AuthenticateAndLoginforEmail(ref p_TCPClient, ref p_sslStream))
-					l_bRetunr = true;
+					l_bReturn = true;
 				#endregion
 			}
 			catch (Exception ex)
@@ -277,7 +277,7 @@ namespace TORTEZA.WebMailReader
 				m_objLogFile.LogError(CLASS_NAME, "retryConnection :: Retry on different port 143 due to connection problem on 993.", ex);
 				m_objLogFile.LogError(CLASS_NAME, "Retry Connection exception e=", ex.StackTrace);
 			}
-			return l_bRetunr;
+			return l_bReturn;
 		}
 
 		/// <summary>
@@ -469,7 +469,7 @@ namespace TORTEZA.WebMailReader
 					#region Processing the Emails
 					l_objMailID = new MailID(m_objMailbox.m_objMailboxID.m_strReaderID,
 						m_objMailbox.m_objMailboxID.m_strMailboxID, l_folderId.m_strFolderID, l_strFileName);
-					Boolean l_isImproperFile = false;
+					Boolean l_bIsProcessed = false;
 					// A missing file does not stop processing. It only marks the mail improper, so
 					// it is recorded as invalid afterwards.
 					if (!File.Exists(l_strEMLPath))
@@ -479,11 +479,11 @@ namespace TORTEZA.WebMailReader
 					}
 					TORTEZA.SysMessagingItems.Mail l_objMail = ProcessMail(l_strEMLPath, l_strFolderPath, l_objMailID, true,
 																		null, m_downLoadParams.DownloadOnlyHeaders,
-																		l_objMM, out l_isImproperFile, l_objReceiveParams.isMailProper, l_strUid);
-					// On this path l_isImproperFile being true marks a mail that ProcessMail
+																		l_objMM, out l_bIsProcessed, l_objReceiveParams.isMailProper, l_strUid);
+					// On this path l_bIsProcessed being true marks a mail that ProcessMail
 					// accepted. The mail goes to eventMailFound only when that flag is true, a Mail object
 					// exists, the process is not stopped, and both receive flags are true.
-					if ((eventMailFound != null) && (l_isImproperFile) && (l_objMail != null) && !m_bStopProcess && l_objReceiveParams.isMailProper && l_objReceiveParams.result)
+					if ((eventMailFound != null) && (l_bIsProcessed) && (l_objMail != null) && !m_bStopProcess && l_objReceiveParams.isMailProper && l_objReceiveParams.result)
 					{
 						m_objLogFile.LogInformation(CLASS_NAME + "readEmailData :: Proper mail");
 						lock (eventMailFound)
@@ -500,12 +500,12 @@ namespace TORTEZA.WebMailReader
 						}
 					}
 					else
-						l_isImproperFile = false;//evenif the downloaded mail is improper or retry failed keep this flag false;
+						l_bIsProcessed = false;//evenif the downloaded mail is improper or retry failed keep this flag false;
 					#region adding improper mails to invalid maillist
 					// A mail is recorded as invalid when the receive step marked it improper or
 					// processing failed, but only if ProcessMail still returned a Mail object. A
 					// duplicate unique ID is ignored, so the first recorded info is kept.
-					if ((!l_objReceiveParams.isMailProper || !l_isImproperFile) && (l_objMail != null))
+					if ((!l_objReceiveParams.isMailProper || !l_bIsProcessed) && (l_objMail != null))
 					{//Add improper mails to invalid maillist
 						ImproperMailInfo l_objInfo = new ImproperMailInfo();
 						String l_strUniqueID = null;
@@ -533,7 +533,7 @@ namespace TORTEZA.WebMailReader
 					#endregion
 					#region last downloaded Uid
 					//Incrementing the last downloaded Uid
-					if (m_folderList.ContainsKey(l_folderId.m_strFolderID) && l_isImproperFile)
+					if (m_folderList.ContainsKey(l_folderId.m_strFolderID) && l_bIsProcessed)
 					{
 						m_folderList[l_folderId.m_strFolderID].LastDownloadedUID = l_strUid;
 					}
@@ -613,7 +613,7 @@ namespace TORTEZA.WebMailReader
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
 		Boolean RETRY_Connection(ref SslStream sslStream)
 		{
-			bool l_bRetunr = false;
+			bool l_bReturn = false;
 			try
 			{
 				if (m_bStopProcess)
@@ -651,9 +651,9 @@ namespace TORTEZA.WebMailReader
 				sslStream.ReadTimeout = 180000;
 
 
-				if (AuthenticateAndLogin(ref  sslStream)) l_bRetunr = true;
+				if (AuthenticateAndLogin(ref  sslStream)) l_bReturn = true;
 
-				if (l_bRetunr)
+				if (l_bReturn)
 				{
 					// Set followed by Reset releases the threads waiting at that moment, then
 					// leaves the event unset for later waits.
@@ -669,7 +669,7 @@ namespace TORTEZA.WebMailReader
 				m_objLogFile.LogError(CLASS_NAME, "retryConnection :: Retry on 143 due to connection problem on 993.", ex);
 			}
 			m_objLogFile.LogInformation(CLASS_NAME + "RETRY_Connection RETRY_Connection==");
-			return l_bRetunr;
+			return l_bReturn;
 		}
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
 		Boolean retryConnection(String folderName, ref SslStream sslStream)

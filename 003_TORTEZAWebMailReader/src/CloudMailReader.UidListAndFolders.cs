@@ -599,7 +599,7 @@ namespace TORTEZA.WebMailReader
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Mail ProcessMail(string emlFileName, string folderName, MailID mailid, bool raiseEvent, AttachFilterOptions filterOption, bool DownloadOnlyHeaders, MailManipulator mailProcessing, out bool IsSuccess, bool IsProperDownloaded, string uid)
         {
-            string uieDString = null;
+            string uniqueId = null;
             Mail messageItem = null;
             IsSuccess = false;
             try
@@ -615,11 +615,11 @@ namespace TORTEZA.WebMailReader
 
                 // The file is loaded and saved back in place with Chilkat before header mapping
                 // reads it, so the mapping works on Chilkat's rewrite of the file.
-                Chilkat.Email objCilkatMail = new Chilkat.Email();
-                objCilkatMail.LoadEml(emlFileName);
-                objCilkatMail.SaveEml(emlFileName);
-                objCilkatMail.Dispose();
-                objCilkatMail = null;
+                Chilkat.Email objChilkatMail = new Chilkat.Email();
+                objChilkatMail.LoadEml(emlFileName);
+                objChilkatMail.SaveEml(emlFileName);
+                objChilkatMail.Dispose();
+                objChilkatMail = null;
 
 
                 mailProcessing.m_objMail.m_objMailID = mailid;
@@ -639,7 +639,7 @@ namespace TORTEZA.WebMailReader
                 messageItem.m_strFolderPath = folderName;
 
                 MD5 = null;
-                uieDString = mailid.GetUniqueID();
+                uniqueId = mailid.GetUniqueID();
                 // The download entry is recorded only for folders in m_folderList. For a folder
                 // left out, IsSuccess is still true but nothing is recorded.
                 if (m_folderList.ContainsKey(mailid.m_objFolderID.m_strFolderID))
@@ -649,13 +649,13 @@ namespace TORTEZA.WebMailReader
 
                     // Entries are keyed by the mail's unique id. A repeat keeps the first entry
                     // and is not overwritten.
-                    if (!m_folderList[mailid.m_objFolderID.m_strFolderID].MailList.ContainsKey(uieDString))
+                    if (!m_folderList[mailid.m_objFolderID.m_strFolderID].MailList.ContainsKey(uniqueId))
                     {
                         MailEntry entryObj = new MailEntry();
                         entryObj.EmlFileName = emlFileName;
                         entryObj.IsproperDownloaded = IsProperDownloaded;
                         entryObj.Mail_Uid = uid;
-                        m_folderList[mailid.m_objFolderID.m_strFolderID].MailList.Add(uieDString, entryObj);
+                        m_folderList[mailid.m_objFolderID.m_strFolderID].MailList.Add(uniqueId, entryObj);
                         entryObj = null;
                     }
                 }
@@ -669,7 +669,7 @@ namespace TORTEZA.WebMailReader
             }
 
             mailProcessing = null;
-            uieDString = null;
+            uniqueId = null;
             m_objLogFile.LogInformation(CLASS_NAME + INFO_STRING_CLASS.READING_PROCESS_END);
 
             return messageItem;
@@ -763,7 +763,7 @@ namespace TORTEZA.WebMailReader
             Folder Folderobj = null;
             FolderID idFolder = null;
             FolderID ParentID = null;
-            string folderDisplayMail = null;
+            string folderDisplayName = null;
             FolderContainEntry folderobject_Contains = null;
             string HashFolderName = null;
             try
@@ -810,16 +810,16 @@ namespace TORTEZA.WebMailReader
                     tempString = FolderPath.Substring(0, LastIndexofSlash);
 
                 if (LastIndexofSlash > 0)
-                    folderDisplayMail = FolderPath.Substring(LastIndexofSlash + 1);
+                    folderDisplayName = FolderPath.Substring(LastIndexofSlash + 1);
                 else
-                    folderDisplayMail = FolderPath;
+                    folderDisplayName = FolderPath;
 
                 string FromModifiedString = null;
                 // The display name is decoded from modified UTF-7. An empty result keeps the raw
                 // name.
-                FromModifiedString = FromModifiedUTF7String(folderDisplayMail);
+                FromModifiedString = FromModifiedUTF7String(folderDisplayName);
                 if (!String.IsNullOrEmpty(FromModifiedString))
-                    folderDisplayMail = FromModifiedString;
+                    folderDisplayName = FromModifiedString;
 
                 idFolder = new FolderID(m_objMailbox.m_objMailboxID.m_strReaderID,m_objMailbox.m_objMailboxID.m_strMailboxID, HashFolderName, FolderType.IPF_Mail);
 
@@ -833,23 +833,23 @@ namespace TORTEZA.WebMailReader
                     return null;
                 }
                 if (ParentID == null)
-                    Folderobj = new Folder(idFolder, m_objMailbox.m_strMailboxName, m_objMailbox.m_objMailboxID.m_strMailboxID, folderDisplayMail);
+                    Folderobj = new Folder(idFolder, m_objMailbox.m_strMailboxName, m_objMailbox.m_objMailboxID.m_strMailboxID, folderDisplayName);
                 else
-                    Folderobj = new Folder(idFolder, m_objMailbox.m_strMailboxName, ParentID.m_strFolderID, folderDisplayMail);
+                    Folderobj = new Folder(idFolder, m_objMailbox.m_strMailboxName, ParentID.m_strFolderID, folderDisplayName);
                 Folderobj.m_FolderType = FolderType.IPF_Mail;
 
-                folderDisplayMail = FolderPath;
+                folderDisplayName = FolderPath;
                 FromModifiedString = null;
-                FromModifiedString = FromModifiedUTF7String(folderDisplayMail);
+                FromModifiedString = FromModifiedUTF7String(folderDisplayName);
                 if (!String.IsNullOrEmpty(FromModifiedString))
-                    folderDisplayMail = FromModifiedString;
+                    folderDisplayName = FromModifiedString;
 
-                if (folderDisplayMail.Contains(INFO_STRING_CLASS.GMAIL_SLASH))
-                    folderDisplayMail = folderDisplayMail.Replace(INFO_STRING_CLASS.GMAIL_SLASH, ERROR_STRING.BACK_SLASH);
+                if (folderDisplayName.Contains(INFO_STRING_CLASS.GMAIL_SLASH))
+                    folderDisplayName = folderDisplayName.Replace(INFO_STRING_CLASS.GMAIL_SLASH, ERROR_STRING.BACK_SLASH);
 
                 // The folder path is built as the mail prefix, the mailbox name, a backslash, the
                 // decoded path with slashes turned into backslashes, and a final backslash.
-                Folderobj.m_folderPath = INFO_STRING_CLASS.MAIL_SLASH + m_objMailbox.m_strMailboxName + ERROR_STRING.BACK_SLASH + folderDisplayMail + ERROR_STRING.BACK_SLASH;
+                Folderobj.m_folderPath = INFO_STRING_CLASS.MAIL_SLASH + m_objMailbox.m_strMailboxName + ERROR_STRING.BACK_SLASH + folderDisplayName + ERROR_STRING.BACK_SLASH;
                 folderobject_Contains = new FolderContainEntry();
                 folderobject_Contains.foder = Folderobj;
 
@@ -878,7 +878,7 @@ namespace TORTEZA.WebMailReader
             {
                 m_objLogFile.LogError(CLASS_NAME, INFO_STRING_CLASS.GMAIL_CREATE_FOLDER_OBJECT_INITIALIZE_ERROR, ex);
             }
-            folderDisplayMail = null;
+            folderDisplayName = null;
             Folderobj = null;
             ParentID = null;
             folderobject_Contains = null;

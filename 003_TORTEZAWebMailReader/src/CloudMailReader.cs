@@ -311,16 +311,16 @@ namespace TORTEZA.WebMailReader
                         improperMail = item.Value;
                         if (improperMail != null && !string.IsNullOrEmpty(improperMail.UID) && !string.IsNullOrEmpty(improperMail.FolderName))
                         {
-                            ReceiveResponseParams objReceiveResponceParams = null;
+                            ReceiveResponseParams objReceiveResponseParams = null;
                             for (int intDetectProperData = 0; intDetectProperData < RETRY_DOWNLOADING_COUNT; intDetectProperData++)
                             {
-                                if (objReceiveResponceParams != null && objReceiveResponceParams.result == true && objReceiveResponceParams.isMailProper == true)
+                                if (objReceiveResponseParams != null && objReceiveResponseParams.result == true && objReceiveResponseParams.isMailProper == true)
                                 {
                                     break;
                                 }
                             }
 
-                            if (objReceiveResponceParams != null && objReceiveResponceParams.result == true && objReceiveResponceParams.isMailProper == true)
+                            if (objReceiveResponseParams != null && objReceiveResponseParams.result == true && objReceiveResponseParams.isMailProper == true)
                             {
                                 objMailManipulator = new MessagingHelper.MailManipulator();
                                 objMailManipulator.eGetAttachment += new MessagingHelper.AttachmentFound1(m_objMailManipulator_eGetAttachment);
@@ -333,12 +333,12 @@ namespace TORTEZA.WebMailReader
                                 objMailManipulator.m_objMail.UnRead = false;
                                 improperMailID = new MailID(m_objMailbox.m_objMailboxID.m_strReaderID, m_objMailbox.m_objMailboxID.m_strMailboxID, improperMail.FolderId.m_strFolderID, strMessageid);
                                 bool isEmlProcessed = false;
-                                Mail objMail1 = ProcessMail(improperMail.EMLPath, improperMail.FolderPath, improperMailID, true, null, m_downLoadParams.DownloadOnlyHeaders, objMailManipulator, out isEmlProcessed, objReceiveResponceParams.isMailProper, improperMail.UID);
+                                Mail objMail1 = ProcessMail(improperMail.EMLPath, improperMail.FolderPath, improperMailID, true, null, m_downLoadParams.DownloadOnlyHeaders, objMailManipulator, out isEmlProcessed, objReceiveResponseParams.isMailProper, improperMail.UID);
                                 // The host is notified only when the EML was processed and no stop
                                 // was requested in the meantime.
                                 if (m_MailFound != null && isEmlProcessed == true)
                                 {
-                                    if (objMail1 != null && m_bStopProcess == false && objReceiveResponceParams.isMailProper == true && objReceiveResponceParams.result == true)
+                                    if (objMail1 != null && m_bStopProcess == false && objReceiveResponseParams.isMailProper == true && objReceiveResponseParams.result == true)
                                     {
                                         m_objLogFile.LogInformation(CLASS_NAME + "; GetSkippedMailList; Notifying mail found");
                                         m_MailFound.Invoke(objMail1);
