@@ -43,7 +43,7 @@ namespace TORTEZA.WebMailReader
                 R_PARAMS = new ReceiveResponseParams();
                 // This copies the message with the given UID into the move destination folder, so
                 // it survives in that folder once it is removed here.
-                R_PARAMS.command = INFO_STRING_CLASS.GM_UIDCOPY + uid + COMMAND_INFO_STRING.GM_MOVE_FLODER_CONSTANT;
+                R_PARAMS.command = INFO_STRING_CLASS.GM_UIDCOPY + uid + COMMAND_INFO_STRING.GM_MOVE_FOLDER_CONSTANT;
                 R_PARAMS.ssl = sslStream;
                 R_PARAMS.bAppendDataTofile = false;
 
@@ -98,7 +98,7 @@ namespace TORTEZA.WebMailReader
                     R_PARAMS = new ReceiveResponseParams();
                     // This second command targets the UID of the copy in the destination folder,
                     // not the original UID.
-                    R_PARAMS.command = INFO_STRING_CLASS.GM_UIDCOPY + MoveDestinationFolder + INFO_STRING_CLASS.GM_PERMISSION_DENIED;
+                    R_PARAMS.command = INFO_STRING_CLASS.GM_UIDCOPY + MoveDestinationFolder + INFO_STRING_CLASS.GM_TRASH_FOLDER;
                     R_PARAMS.ssl = sslStream;
                     R_PARAMS.bAppendDataTofile = false;
 
@@ -137,7 +137,7 @@ namespace TORTEZA.WebMailReader
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string RetrieveTheCopiedUID(string ResultString)
         {
-            m_objLogFile.LogInformation(CLASS_NAME + INFO_STRING_CLASS.COPYED_UID_RETRIVING);
+            m_objLogFile.LogInformation(CLASS_NAME + INFO_STRING_CLASS.COPIED_UID_RETRIEVING);
 
             string uid = null;
             string ResultStr = null;
@@ -159,11 +159,11 @@ namespace TORTEZA.WebMailReader
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, INFO_STRING_CLASS.GMAIL_COPIED_UID_RETRIVAL_EXECUTION_ERROR, ex);
+                m_objLogFile.LogError(CLASS_NAME, INFO_STRING_CLASS.GMAIL_COPIED_UID_RETRIEVAL_EXECUTION_ERROR, ex);
             }
             ResultStr = null;
             strArray = null;
-            m_objLogFile.LogInformation(CLASS_NAME + INFO_STRING_CLASS.COPYED_UID_RETRIVING_END);
+            m_objLogFile.LogInformation(CLASS_NAME + INFO_STRING_CLASS.COPIED_UID_RETRIEVING_END);
             return uid;
         }
 
@@ -219,7 +219,7 @@ namespace TORTEZA.WebMailReader
             }
             catch (Exception ex)
             {
-                m_objLogFile.LogError(CLASS_NAME, INFO_STRING_CLASS.GMAIL_RETRIVE_UID_LIST_EXECUTION_ERROR, ex);
+                m_objLogFile.LogError(CLASS_NAME, INFO_STRING_CLASS.GMAIL_RETRIEVE_UID_LIST_EXECUTION_ERROR, ex);
             }
 
         }
@@ -247,7 +247,7 @@ namespace TORTEZA.WebMailReader
             string StartDate = null;
             try
             {
-                m_objLogFile.LogInformation(CLASS_NAME + INFO_STRING_CLASS.GMAIL_RETRIVE_UID_LIST_PROCESS);
+                m_objLogFile.LogInformation(CLASS_NAME + INFO_STRING_CLASS.GMAIL_RETRIEVE_UID_LIST_PROCESS);
                 try
                 {
                     // A UID that is not numeric is silently ignored, and LastSuccessfulUiD stays
@@ -300,7 +300,7 @@ namespace TORTEZA.WebMailReader
                         + StartDate
                         + COMMAND_INFO_STRING.GM_SEARCH_COMMAND_MID
                         + EndDate
-                        + COMMAND_INFO_STRING.GM_SEARCH_COMMAND_FIRST2LETTER;
+                        + COMMAND_INFO_STRING.GM_SEARCH_COMMAND_END;
 
                     m_objLogFile.LogInformation(CLASS_NAME + "command is " + R_PARAMS.command);
 
@@ -311,7 +311,7 @@ namespace TORTEZA.WebMailReader
                     // When the server rejects the date or month text, the dates are reformatted in
                     // the command and the search is sent once more.
                     if (!String.IsNullOrEmpty(R_PARAMS.DownloadingString)
-                        && (R_PARAMS.DownloadingString.Contains(ERROR_STRING.WRONG_DATE) || R_PARAMS.DownloadingString.Contains(ERROR_STRING.MONTH_NOT_FALID)))
+                        && (R_PARAMS.DownloadingString.Contains(ERROR_STRING.WRONG_DATE) || R_PARAMS.DownloadingString.Contains(ERROR_STRING.MONTH_NOT_VALID)))
                     {
                         ModifyMonthFormat(ref R_PARAMS, StartDate, EndDate);
                         // DownloadingString is cleared so that the resent command's reply is not
@@ -407,7 +407,7 @@ namespace TORTEZA.WebMailReader
                     // The connection state is logged to help tell a dropped socket from an empty
                     // folder.
                     m_objLogFile.LogInformation(ERROR_STRING.RESULT_STRING_EMPTY + m_tcpClient.Connected.ToString());
-                    m_objLogFile.LogInformation(ERROR_STRING.COULD_NOT_RETRIVE_UID_SERVER_NOT_RESPONDING);
+                    m_objLogFile.LogInformation(ERROR_STRING.COULD_NOT_RETRIEVE_UID_SERVER_NOT_RESPONDING);
                 }
                 else
                 {
@@ -510,7 +510,7 @@ namespace TORTEZA.WebMailReader
                         }
                         catch (Exception ex)
                         {
-                            m_objLogFile.LogError(CLASS_NAME, INFO_STRING_CLASS.GMAIL_RETRIVE_UID_LIST_EXECUTION_ERROR, ex);
+                            m_objLogFile.LogError(CLASS_NAME, INFO_STRING_CLASS.GMAIL_RETRIEVE_UID_LIST_EXECUTION_ERROR, ex);
                         }
                         tempString = null;
                         strArrayString = null;
@@ -525,8 +525,8 @@ namespace TORTEZA.WebMailReader
             catch (Exception ex)
             {
                 // On an outer failure, whatever entries were collected so far are still returned.
-                m_objLogFile.LogError(CLASS_NAME, INFO_STRING_CLASS.GMAIL_RETRIVE_UID_LIST_EXECUTION_ERROR, ex);
-                m_objLogFile.LogInformation(CLASS_NAME + INFO_STRING_CLASS.GMAIL_RETRIVE_UID_LIST_END);
+                m_objLogFile.LogError(CLASS_NAME, INFO_STRING_CLASS.GMAIL_RETRIEVE_UID_LIST_EXECUTION_ERROR, ex);
+                m_objLogFile.LogInformation(CLASS_NAME + INFO_STRING_CLASS.GMAIL_RETRIEVE_UID_LIST_END);
             }
 
             return ReadUnReadUidList;

@@ -98,11 +98,11 @@ namespace TORTEZA.WebMailReader
     {
         /// <summary>Every message of the selected folder with its UID and flags.</summary>
         internal const string SELECT_ALL_COMMAND = "C UID FETCH 1:* (FLAGS)\r\n";
-        /// <summary>GM_SEARCH_COMMAND + " " + from + GM_SEARCH_COMMAND_MID + to + GM_SEARCH_COMMAND_FIRST2LETTER.</summary>
+        /// <summary>GM_SEARCH_COMMAND + " " + from + GM_SEARCH_COMMAND_MID + to + GM_SEARCH_COMMAND_END.</summary>
         internal const string GM_SEARCH_COMMAND = "C UID SEARCH SENTSINCE";
         internal const string GM_SEARCH_COMMAND_MID = " SENTBEFORE ";
-        internal const string GM_SEARCH_COMMAND_FIRST2LETTER = "\r\n";
-        internal const string GM_MOVE_FLODER_CONSTANT = " \"[Gmail]/Trash\"\r\n";
+        internal const string GM_SEARCH_COMMAND_END = "\r\n";
+        internal const string GM_MOVE_FOLDER_CONSTANT = " \"[Gmail]/Trash\"\r\n";
         internal const string SELECT_ALL_MOVED_FOLDER_COMMAND = "C UID SEARCH UID ";
         internal const string SELECT_ALL_MOVED_FOLDER_COMMAND_END = "\r\n";
         internal const string DELETE_COMMAND = "C EXPUNGE\r\n";
@@ -114,7 +114,7 @@ namespace TORTEZA.WebMailReader
     internal static class INFO_STRING_CLASS
     {
         internal const string GM_UIDCOPY = "C UID COPY ";
-        internal const string GM_PERMISSION_DENIED = " \"[Gmail]/Trash\"\r\n";
+        internal const string GM_TRASH_FOLDER = " \"[Gmail]/Trash\"\r\n";
         /// <summary>COPYUID response code: "[COPYUID validity source-uid dest-uid]".</summary>
         internal const string FOLDER_NAME_DETAILS = "[COPYUID";
         internal const string COPIED_UID_END_STRING = "]";
@@ -137,13 +137,13 @@ namespace TORTEZA.WebMailReader
         internal const string DELETE_EMAIL_PROCESS = " deleteTheMail: start";
         internal const string END = " deleteTheMail: end";
         internal const string RECEIVE_RESPONSE_EXECUTION_ERROR = "deleteTheMail";
-        internal const string COPYED_UID_RETRIVING = " RetrieveTheCopiedUID: start";
-        internal const string COPYED_UID_RETRIVING_END = " RetrieveTheCopiedUID: end";
-        internal const string GMAIL_COPIED_UID_RETRIVAL_EXECUTION_ERROR = "RetrieveTheCopiedUID";
+        internal const string COPIED_UID_RETRIEVING = " RetrieveTheCopiedUID: start";
+        internal const string COPIED_UID_RETRIEVING_END = " RetrieveTheCopiedUID: end";
+        internal const string GMAIL_COPIED_UID_RETRIEVAL_EXECUTION_ERROR = "RetrieveTheCopiedUID";
         internal const string GET_MONTH_NAME_EXECUTION_ERROR = "getMonthValue";
-        internal const string GMAIL_RETRIVE_UID_LIST_PROCESS = " GetUIDList: start";
-        internal const string GMAIL_RETRIVE_UID_LIST_END = " GetUIDList: end";
-        internal const string GMAIL_RETRIVE_UID_LIST_EXECUTION_ERROR = "GetUIDList";
+        internal const string GMAIL_RETRIEVE_UID_LIST_PROCESS = " GetUIDList: start";
+        internal const string GMAIL_RETRIEVE_UID_LIST_END = " GetUIDList: end";
+        internal const string GMAIL_RETRIEVE_UID_LIST_EXECUTION_ERROR = "GetUIDList";
         internal const string GMAIL_UID_LIST = "GetUIDList";
         internal const string MONTH_MODIFICATION = " ModifyMonthFormat: start";
         internal const string MONTH_MODIFICATION_END = " ModifyMonthFormat: end";
@@ -179,9 +179,9 @@ namespace TORTEZA.WebMailReader
         internal const string BACK_SLASH = "\\";
         internal const string START_BRACES = "(";
         internal const string WRONG_DATE = "Invalid search date";
-        internal const string MONTH_NOT_FALID = "Invalid month";
+        internal const string MONTH_NOT_VALID = "Invalid month";
         internal const string RESULT_STRING_EMPTY = "GetUIDList: empty reply; connected = ";
-        internal const string COULD_NOT_RETRIVE_UID_SERVER_NOT_RESPONDING = "GetUIDList: could not retrieve the UIDs, the server is not responding";
+        internal const string COULD_NOT_RETRIEVE_UID_SERVER_NOT_RESPONDING = "GetUIDList: could not retrieve the UIDs, the server is not responding";
         internal const string WORKING_STRING_EMPTY = "no FETCH reply to parse";
     }
 
