@@ -636,11 +636,11 @@ namespace TORTEZA.WebMailReader
                     // used for a null or empty list below.
                     if (!bValueSetBasedOnTime)
                         // throttle value should be >=100 ms
-                        throtVal = CalculateThrottleValue((long)0, (float)0);
+                        throtVal = CalculateThrottleValue(0, 0);
                 }
                 else
                     // throttle value should be >=100 ms
-                    throtVal = CalculateThrottleValue((long)0, (float)0);
+                    throtVal = CalculateThrottleValue(0, 0);
             }
             catch (Exception e)
             {

@@ -469,8 +469,7 @@ namespace TORTEZA.WebMailReader
                 {
                     try
                     {
-                        ImproperMailInfo MailInfo = new ImproperMailInfo();
-                        MailInfo = m_InvalidMailList[index];
+                        ImproperMailInfo MailInfo = m_InvalidMailList[index];
 
                         #region demo restriction
                         if (m_IsDemo)

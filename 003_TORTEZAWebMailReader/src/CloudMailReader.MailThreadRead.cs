@@ -141,8 +141,8 @@ namespace TORTEZA.WebMailReader
                         try { n = p_param.ssl.Read(buffer, 0, bufferSize); }
                         catch (IOException exception)
                         {
-                            m_objLogFile.LogError(CLASS_NAME, "byte is less than -1", (Exception)exception);
-                            m_objLogFile.LogError(CLASS_NAME, "Sockectexception2.txt", (Exception)exception);
+                            m_objLogFile.LogError(CLASS_NAME, "byte is less than -1", exception);
+                            m_objLogFile.LogError(CLASS_NAME, "Sockectexception2.txt", exception);
                             // Retries once, and only when nothing has been received yet for this
                             // message; any other read failure leaves the loop with whatever was
                             // gathered.
@@ -253,7 +253,7 @@ namespace TORTEZA.WebMailReader
                                 mail = mail.Replace("--", "");
 
                             if (mail.Contains("@hotmail.com>"))
-                                temp = mail.ToString().Substring(0, mail.ToString().IndexOf("@hotmail.com>") + 1);
+                                temp = mail.Substring(0, mail.IndexOf("@hotmail.com>") + 1);
 
                             // temp stays null when no "@hotmail.com>" is found; Contains(null)
                             // then throws and the catch below handles it.
@@ -310,7 +310,7 @@ namespace TORTEZA.WebMailReader
             {
                 // A dropped connection marks this message for another try and keeps its partial
                 // text out of the file.
-                m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD + "Dialied Up Occurs", (Exception)ioex);
+                m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD + "Dialied Up Occurs", ioex);
                 p_param.isMailProper = false;
                 p_param.result = false;
                 p_param.RetryDownloading = true;
@@ -624,7 +624,7 @@ namespace TORTEZA.WebMailReader
             catch (IOException ioex)
             {
                 // A dropped connection or a failed write marks this message for another try.
-                m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD + "IOException occurs", (Exception)ioex);
+                m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD + "IOException occurs", ioex);
                 p_param.isMailProper = false;
                 p_param.result = false;
                 p_param.RetryDownloading = true;

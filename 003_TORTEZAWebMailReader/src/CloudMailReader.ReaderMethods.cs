@@ -253,21 +253,21 @@ namespace TORTEZA.WebMailReader {
             try {
                 try {
                     if (System.Configuration.ConfigurationManager.AppSettings["CLOUD_DEFAULT_KBPS"] != null)
-                        DEFAULT_KBPS = Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["CLOUD_DEFAULT_KBPS"].ToString());
+                        DEFAULT_KBPS = Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["CLOUD_DEFAULT_KBPS"]);
                 }
                 catch (Exception ex) {
                     m_objLogFile.LogError(CLASS_NAME, "ReadConfigValue", ex);
                 }
                 try {
                     if (System.Configuration.ConfigurationManager.AppSettings["CLOUD_RECEIVE_TIMEOUT"] != null)
-                        RECEIVE_tIMEOUT = Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["CLOUD_RECEIVE_TIMEOUT"].ToString());
+                        RECEIVE_tIMEOUT = Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["CLOUD_RECEIVE_TIMEOUT"]);
                 }
                 catch (Exception ex) {
                     m_objLogFile.LogError(CLASS_NAME, "ReadConfigValue", ex);
                 }
                 try {
                     if (System.Configuration.ConfigurationManager.AppSettings["isUseOneDayBefore_FromDate"] != null) {
-                        if (System.Configuration.ConfigurationManager.AppSettings["isUseOneDayBefore_FromDate"].ToString().ToLower().Equals("true"))
+                        if (System.Configuration.ConfigurationManager.AppSettings["isUseOneDayBefore_FromDate"].ToLower().Equals("true"))
                             isUseOneDayBefore_FromDate = true;
                         else
                             isUseOneDayBefore_FromDate = false;
@@ -278,7 +278,7 @@ namespace TORTEZA.WebMailReader {
                 }
                 try {
                     if (System.Configuration.ConfigurationManager.AppSettings["isUse_Max_Value"] != null) {
-                        if (System.Configuration.ConfigurationManager.AppSettings["isUse_Max_Value"].ToString().ToLower().Equals("true"))
+                        if (System.Configuration.ConfigurationManager.AppSettings["isUse_Max_Value"].ToLower().Equals("true"))
                             isUse_Max_Value = true;
                         else
                             isUse_Max_Value = false;

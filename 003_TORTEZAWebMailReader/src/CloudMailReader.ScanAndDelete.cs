@@ -610,7 +610,6 @@ namespace TORTEZA.WebMailReader
 
                         receiverParams = null;
                         receiverParams = new ReceiveResponseParams();
-                        receiverParams = new ReceiveResponseParams();
                         receiverParams.command = ("C EXPUNGE \r\n");
                         receiverParams.ssl = sslStream;
                         receiverParams.bAppendDataTofile = false;

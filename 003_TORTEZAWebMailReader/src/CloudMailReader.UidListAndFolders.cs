@@ -331,8 +331,7 @@ namespace TORTEZA.WebMailReader
                         // Setting UidList_Retried before the recursive call means the retry
                         // happens at most once while the flag stays true.
                         UidList_Retried = true;
-                        ReadUnReadUidList = GetUIDList(ResumeDownloading, LastDownloadedUid, sslStream);
-                        return ReadUnReadUidList;
+                        return GetUIDList(ResumeDownloading, LastDownloadedUid, sslStream);
                     }
                     if (String.IsNullOrEmpty(ResultString))
                     {

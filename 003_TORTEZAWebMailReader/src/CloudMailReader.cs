@@ -479,8 +479,7 @@ namespace TORTEZA.WebMailReader
                 // starts with the last download parameters.
                 if (m_folderList == null || m_folderList.Count == 0)
                 {
-                    bool bIsSuccess = StartDownloadingMails(m_downLoadParams);
-                    return bIsSuccess;
+                    return StartDownloadingMails(m_downLoadParams);
                 }
                 if (AuthenticateAndLogin(ref ssl) == true)
                 {
