@@ -316,9 +316,9 @@ namespace TORTEZA.WebMailReader
                     int OnOffFlag = 1;
                     bool validInternet = false;
 
-                    // Up to 3 checks with a 10 s sleep before each, so about 30 s in total. networkFailureNotify(1)
-                    // signals offline and networkFailureNotify(0) signals back online. If all three fail,
-                    // XMLERROR_NETWORK_FILE_EXCEPTION stays set.
+                    // Up to 3 checks with a 10 s sleep before each, so about 30 s in total.
+                    // networkFailureNotify(1) signals offline and networkFailureNotify(0) signals back
+                    // online. If all three fail, XMLERROR_NETWORK_FILE_EXCEPTION stays set.
                     while (!validInternet && count < 3)
                     {
                         try

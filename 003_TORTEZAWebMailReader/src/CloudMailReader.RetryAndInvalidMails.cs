@@ -480,9 +480,9 @@ namespace TORTEZA.WebMailReader
 					TORTEZA.SysMessagingItems.Mail l_objMail = ProcessMail(l_strEMLPath, l_strFolderPath, l_objMailID, true,
 																		null, m_downLoadParams.DownloadOnlyHeaders,
 																		l_objMM, out l_bIsProcessed, l_objReceiveParams.isMailProper, l_strUid);
-					// On this path l_bIsProcessed being true marks a mail that ProcessMail
-					// accepted. The mail goes to eventMailFound only when that flag is true, a Mail object
-					// exists, the process is not stopped, and both receive flags are true.
+					// l_bIsProcessed is true for a mail that ProcessMail accepted. The mail goes to
+					// eventMailFound only when that flag is true, a Mail object exists, the process
+					// is not stopped, and both receive flags are true.
 					if ((eventMailFound != null) && (l_bIsProcessed) && (l_objMail != null) && !m_bStopProcess && l_objReceiveParams.isMailProper && l_objReceiveParams.result)
 					{
 						m_objLogFile.LogInformation(CLASS_NAME + "readEmailData :: Proper mail");
