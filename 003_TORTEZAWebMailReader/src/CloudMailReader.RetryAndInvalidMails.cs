@@ -28,7 +28,7 @@ namespace TORTEZA.WebMailReader
 		/// <param name="p_isremove"></param>
 		/// <param name="p_info"></param>
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
-		void f_ObjEmailEngine_eve_SetInvlidID(string p_MailId, Boolean p_isremove, ImproperMailInfo p_info)
+		void f_ObjEmailEngine_eve_SetInvalidID(string p_MailId, Boolean p_isremove, ImproperMailInfo p_info)
 		{
 			try
 			{
@@ -54,7 +54,7 @@ namespace TORTEZA.WebMailReader
 			}
 			catch (Exception ex)
 			{
-				m_objLogFile.LogError(CLASS_NAME, "f_ObjEmailEngine_eve_SetInvlidID", ex);
+				m_objLogFile.LogError(CLASS_NAME, "f_ObjEmailEngine_eve_SetInvalidID", ex);
 			}
 			p_MailId = null;
 			p_info = null;
