@@ -23,12 +23,6 @@ namespace TORTEZA.WebMailReader
         private FolderItemsCompletion eventFolderCompleted { get { return eFolderItemsCompletion; } }
         private NetworkFailure networkFailureNotify { get { return eventNetWorkFailure; } }
 
-        // Backing fields of eventDistListFound, eventJournalFound, eventNoteFound, eventTaskFound.
-        private DistributionListFound n;
-        private JournalFound p;
-        private NoteFound r;
-        private TaskFound t;
-
         /// <summary>
         /// Asked before a folder is downloaded: which UIDs of that folder path the host already has.
         /// </summary>

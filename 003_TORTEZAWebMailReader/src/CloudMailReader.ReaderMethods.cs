@@ -15,23 +15,23 @@ using TORTEZA.Reader;
 namespace TORTEZA.WebMailReader {
     internal partial class CloudMailReader : ICloudReaderExtended {
         public event DistributionListFound eventDistListFound {
-            add { n += value; }
-            remove { n -= value; }
+            add { m_DistributionListFound += value; }
+            remove { m_DistributionListFound -= value; }
         }
 
         public event JournalFound eventJournalFound {
-            add { p += value; }
-            remove { p -= value; }
+            add { m_JournalFound += value; }
+            remove { m_JournalFound -= value; }
         }
 
         public event NoteFound eventNoteFound {
-            add { r += value; }
-            remove { r -= value; }
+            add { m_NoteFound += value; }
+            remove { m_NoteFound -= value; }
         }
 
         public event TaskFound eventTaskFound {
-            add { t += value; }
-            remove { t -= value; }
+            add { m_TaskFound += value; }
+            remove { m_TaskFound -= value; }
         }
 
         #region ICloudReader Interfaces Implementation Region
