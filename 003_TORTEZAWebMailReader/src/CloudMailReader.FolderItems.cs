@@ -289,10 +289,10 @@ namespace TORTEZA.WebMailReader
                 // threads without leaving it set.
                 if (m_bPauseProcess)
                 {
-                    if (m_StopingEvent == null)
-                        m_StopingEvent = new ManualResetEvent(false);
-                    m_StopingEvent.Set();
-                    m_StopingEvent.Reset();
+                    if (m_StoppingEvent == null)
+                        m_StoppingEvent = new ManualResetEvent(false);
+                    m_StoppingEvent.Set();
+                    m_StoppingEvent.Reset();
                 }
             }
 
@@ -398,7 +398,7 @@ namespace TORTEZA.WebMailReader
                 if (isUse_Max_Value)
                     m_tcpClient.ReceiveTimeout = 60000;
                 else
-                    m_tcpClient.ReceiveTimeout = RECEIVE_tIMEOUT;
+                    m_tcpClient.ReceiveTimeout = RECEIVE_TIMEOUT;
 
                 ssl = new SslStream(m_tcpClient.GetStream());
 
@@ -482,10 +482,10 @@ namespace TORTEZA.WebMailReader
 
                 if (m_bPauseProcess)
                 {
-                    if (m_StopingEvent == null)
-                        m_StopingEvent = new ManualResetEvent(false);
-                    m_StopingEvent.Set();
-                    m_StopingEvent.Reset();
+                    if (m_StoppingEvent == null)
+                        m_StoppingEvent = new ManualResetEvent(false);
+                    m_StoppingEvent.Set();
+                    m_StoppingEvent.Reset();
                 }
             }
             return true;
@@ -575,10 +575,10 @@ namespace TORTEZA.WebMailReader
             {
                 if (m_bPauseProcess)
                 {
-                    if (m_StopingEvent == null)
-                        m_StopingEvent = new ManualResetEvent(false);
-                    m_StopingEvent.Set();
-                    m_StopingEvent.Reset();
+                    if (m_StoppingEvent == null)
+                        m_StoppingEvent = new ManualResetEvent(false);
+                    m_StoppingEvent.Set();
+                    m_StoppingEvent.Reset();
                 }
             }
 
@@ -614,10 +614,10 @@ namespace TORTEZA.WebMailReader
 
             if (m_bPauseProcess)
             {
-                if (m_StopingEvent == null)
-                    m_StopingEvent = new ManualResetEvent(false);
-                m_StopingEvent.Set();
-                m_StopingEvent.Reset();
+                if (m_StoppingEvent == null)
+                    m_StoppingEvent = new ManualResetEvent(false);
+                m_StoppingEvent.Set();
+                m_StoppingEvent.Reset();
             }
 
             return totalMailsDownloaded;

@@ -137,8 +137,8 @@ namespace TORTEZA.WebMailReader {
             try {
                 #region Handling Pause
                 if (m_bPauseProcess) {
-                    m_StopingEvent.Set();
-                    m_StopingEvent.Reset();
+                    m_StoppingEvent.Set();
+                    m_StoppingEvent.Reset();
                     return null;
                 }
                 #endregion
@@ -179,8 +179,8 @@ namespace TORTEZA.WebMailReader {
             }
             #region Handling Pause Request
             if (m_bPauseProcess) {
-                m_StopingEvent.Set();
-                m_StopingEvent.Reset();
+                m_StoppingEvent.Set();
+                m_StoppingEvent.Reset();
             }
             #endregion
 
@@ -221,8 +221,8 @@ namespace TORTEZA.WebMailReader {
             }
             #region Handling Pause Request
             if (m_bPauseProcess) {
-                m_StopingEvent.Set();
-                m_StopingEvent.Reset();
+                m_StoppingEvent.Set();
+                m_StoppingEvent.Reset();
             }
             #endregion
             return nCount;
@@ -238,9 +238,9 @@ namespace TORTEZA.WebMailReader {
             try {
                 m_bStopProcess = false;
                 m_bInternetConnection = true;
-                if (m_StopingEvent != null) {
-                    m_StopingEvent.Set();
-                    m_StopingEvent.Reset();
+                if (m_StoppingEvent != null) {
+                    m_StoppingEvent.Set();
+                    m_StoppingEvent.Reset();
                 }
             }
             catch (Exception e) {
@@ -260,7 +260,7 @@ namespace TORTEZA.WebMailReader {
                 }
                 try {
                     if (System.Configuration.ConfigurationManager.AppSettings["CLOUD_RECEIVE_TIMEOUT"] != null)
-                        RECEIVE_tIMEOUT = Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["CLOUD_RECEIVE_TIMEOUT"]);
+                        RECEIVE_TIMEOUT = Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["CLOUD_RECEIVE_TIMEOUT"]);
                 }
                 catch (Exception ex) {
                     m_objLogFile.LogError(CLASS_NAME, "ReadConfigValue", ex);

@@ -263,7 +263,7 @@ namespace TORTEZA.WebMailReader
 				if (isUse_Max_Value)
 					p_TCPClient.ReceiveTimeout = 60000;
 				else
-					p_TCPClient.ReceiveTimeout = RECEIVE_tIMEOUT;
+					p_TCPClient.ReceiveTimeout = RECEIVE_TIMEOUT;
 				// Both ref arguments are replaced, so the caller continues on the new client and
 				// stream.
 				p_sslStream = new System.Net.Security.SslStream(p_TCPClient.GetStream());
@@ -646,7 +646,7 @@ namespace TORTEZA.WebMailReader
 				if (isUse_Max_Value)
 					m_tcpClient.ReceiveTimeout = 60000;
 				else
-					m_tcpClient.ReceiveTimeout = RECEIVE_tIMEOUT;
+					m_tcpClient.ReceiveTimeout = RECEIVE_TIMEOUT;
 				sslStream = new System.Net.Security.SslStream(m_tcpClient.GetStream());
 				sslStream.ReadTimeout = 180000;
 

@@ -66,7 +66,7 @@ namespace TORTEZA.WebMailReader
                 if (isUse_Max_Value)
                     m_tcpClient.ReceiveTimeout = 60000;
                 else
-                    m_tcpClient.ReceiveTimeout = RECEIVE_tIMEOUT;
+                    m_tcpClient.ReceiveTimeout = RECEIVE_TIMEOUT;
 
                 // Only TLS 1.0, 1.1 and 1.2 are allowed for this connection.
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
@@ -207,8 +207,8 @@ namespace TORTEZA.WebMailReader
                     {
                         if (m_bPauseProcess)
                         {
-                            m_StopingEvent.Set();
-                            m_StopingEvent.Reset();
+                            m_StoppingEvent.Set();
+                            m_StoppingEvent.Reset();
                         }
                         return false;
                     }
@@ -295,8 +295,8 @@ namespace TORTEZA.WebMailReader
                 // without leaving the event signalled for the next wait.
                 if (m_bPauseProcess)
                 {
-                    m_StopingEvent.Set();
-                    m_StopingEvent.Reset();
+                    m_StoppingEvent.Set();
+                    m_StoppingEvent.Reset();
                 }
                 // Any run that ends with no error code recorded is reported as a connection
                 // timeout, so callers never see NONE after this method.
@@ -374,7 +374,7 @@ namespace TORTEZA.WebMailReader
                     if (isUse_Max_Value)
                         m_tcpClient.ReceiveTimeout = 60000;
                     else
-                        m_tcpClient.ReceiveTimeout = RECEIVE_tIMEOUT;
+                        m_tcpClient.ReceiveTimeout = RECEIVE_TIMEOUT;
 
                     sslStream = new SslStream(m_tcpClient.GetStream());
                     sslStream.ReadTimeout = 180000;

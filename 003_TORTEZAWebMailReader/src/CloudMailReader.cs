@@ -35,7 +35,7 @@ namespace TORTEZA.WebMailReader
         private string m_DestinationPath = null;
         private System.Net.Sockets.TcpClient m_tcpClient = null;
         private MailExaminerCommon.DownloadParams m_downLoadParams = null;
-        private ManualResetEvent m_StopingEvent = null;
+        private ManualResetEvent m_StoppingEvent = null;
         private int m_MaxThreadCount = 5;
         private int m_MaxTriedCount = 3;
         private ManualResetEvent m_ManualResetEvent = null;
@@ -65,7 +65,7 @@ namespace TORTEZA.WebMailReader
         /// </summary>
         private static object m_lockMethod = new object();
         private static object m_lockWriteSsl = new object();
-        private static object m_lockReceiveResponce = new object();
+        private static object m_lockReceiveResponse = new object();
         private static object m_lockWriteEML = new object();
         #endregion
 
@@ -75,7 +75,7 @@ namespace TORTEZA.WebMailReader
         private long DEFAULT_KBPS = 5120;
         private readonly float DEFAULT_PERCENT = 100;
 
-        private int RECEIVE_tIMEOUT = 2000;
+        private int RECEIVE_TIMEOUT = 2000;
         private ManualResetEvent m_ManualResetTCP = null;
         private readonly int DETECT_BAD_DATA_ATTEMPT_COUNT = 3;
         private readonly int RETRY_DOWNLOADING_COUNT = 3;
@@ -561,8 +561,8 @@ namespace TORTEZA.WebMailReader
                         {
                             // Set followed by Reset pulses the event. It releases threads already
                             // waiting, and later waits block again.
-                            m_StopingEvent.Set();
-                            m_StopingEvent.Reset();
+                            m_StoppingEvent.Set();
+                            m_StoppingEvent.Reset();
                         }
                         return false;
                     }
@@ -634,8 +634,8 @@ namespace TORTEZA.WebMailReader
                 // to pause sees a closed session.
                 if (m_bPauseProcess == true)
                 {
-                    m_StopingEvent.Set();
-                    m_StopingEvent.Reset();
+                    m_StoppingEvent.Set();
+                    m_StoppingEvent.Reset();
                 }
                 if (LastErrorCode == Reader2.ICloudReader.ErrorCode_Messages.WAIT_ERROR)
                 {
