@@ -574,7 +574,7 @@ namespace MailBackup.Model
         /// <returns></returns>
         internal string GetShortFilePathIfExceedsLongPath(string ShortFolderPath, string DestinationFilePath)
         {
-            bool flag = false;
+            bool bIsPathTooLong = false;
             string strDestinationFilePath = DestinationFilePath;
             string strDestinationFileName = null;
             string strDestinationFileExtension = null;
@@ -587,9 +587,9 @@ namespace MailBackup.Model
                     strDestinationFileExtension = DestinationFilePath.Substring(DestinationFilePath.LastIndexOf('.'));
                     if (DestinationFilePath.Length > 242)
                     {
-                        flag = true;
+                        bIsPathTooLong = true;
                     }
-                    if (flag)
+                    if (bIsPathTooLong)
                     {
                         ExportFileInfo objFileinfo = new ExportFileInfo();
                         objFileinfo.OriginalFileName = DestinationFilePath;
